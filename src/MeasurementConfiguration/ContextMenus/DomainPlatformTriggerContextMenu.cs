@@ -1,0 +1,20 @@
+using Triggers = torneTec.Common.MeasurementConfiguration.Triggers;
+using ExtensibleContextMenus = torneTec.Common.ExtensibleContextMenus;
+using torneTec.MeasurementConfiguration.Helpers;
+
+namespace torneTec.MeasurementConfiguration.Manager.ContextMenus
+{
+    internal static class DomainPlatformTriggerContextMenu
+    {
+        public static void Create(ExtensibleContextMenus::IExtensibleMenuItems items, DomainPlatformTrigger trigger)
+        {
+            ExtensibleContextMenus::IExtensibleMenuButton removeItem = items.AddButton();
+            removeItem.Caption = Properties.Resources.stringRemove;
+            removeItem.IsEnabled = ProductModeHelper.IsFullModeActive();
+            removeItem.Execute = (_, _) => trigger.Remove();
+            removeItem.HelpId = "MeasurementConfiguration.PlatformTrigger.Remove";
+
+
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using torneTec.Common.MeasurementConfiguration;
+
+namespace torneTec.MeasurementConfiguration.Manager.InternalInterfaces
+{
+    internal interface ITriggeredRasterInternal : ITriggeredRaster, IRaster, IRasterInternal
+    {
+        bool IsContinuous { get; }
+        void EnableContinuousMode();
+        void EnableTriggeredMode();
+        void Remove();
+        void AutoRestartCapture();
+
+        bool IsDataLoggerRaster { get; }
+    }
+}

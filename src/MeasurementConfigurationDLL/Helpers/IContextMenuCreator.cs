@@ -1,0 +1,9 @@
+using torneTec.Common.ExtensibleContextMenus;
+
+namespace torneTec.MeasurementConfiguration.Helpers
+{
+    interface IContextMenuCreator
+    {
+        void CreateContextMenu(IExtensibleMenuItems items);
+    }
+}

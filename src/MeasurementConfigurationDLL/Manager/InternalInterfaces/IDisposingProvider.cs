@@ -1,0 +1,9 @@
+using System;
+
+namespace torneTec.MeasurementConfiguration.Manager.InternalInterfaces
+{
+    internal interface IDisposingProvider
+    {
+        event EventHandler Disposing;
+    }
+}
