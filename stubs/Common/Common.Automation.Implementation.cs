@@ -1,0 +1,7 @@
+// Stand-in for the maker's common framework assemblies: namespace torneTec.Common.Automation.Implementation.
+
+namespace torneTec.Common.Automation.Implementation
+{
+    public interface IInternalObjectProvider { }
+    public interface IAutomationObjectProvider { }
+}

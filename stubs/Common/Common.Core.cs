@@ -1,0 +1,9 @@
+// Stand-in for the maker's common framework assemblies: namespace torneTec.Common.Core.
+
+namespace torneTec.Common.Core
+{
+    public interface IUniqueKey { }
+    public interface INotifyPropertyChangedCOMEvents { }
+    public interface INotifyPropertyChangedEvents { }
+    public delegate void PropertyChangedEventHandlerCOM(object sender, System.EventArgs e);
+}

@@ -1,0 +1,6 @@
+// Stand-in for the maker's measurement, variable and platform interface assemblies and COM interop libraries: namespace torneTec.Common.VariableFramework.RasterService.Interfaces.Provider.
+
+namespace torneTec.Common.VariableFramework.RasterService.Interfaces.Provider
+{
+    public class SelectedRastersProvider { }
+}
