@@ -2,6 +2,11 @@
 
 namespace torneTec.ControlDesk.Infrastructure.FeatureFlags
 {
-    public interface IFeatureFlagService { }
+    public interface IFeatureFlagService
+    {
+        bool GetState<TFeatureFlag>();
+    }
+
+    /// <summary>Feature flag of the platform triggers.</summary>
     public class PlatformTriggerFeatureFlag { }
 }

@@ -2,5 +2,10 @@
 
 namespace torneTec.ControlDesk.ProductMode
 {
-    public interface IProductModeService { }
+    public interface IProductModeService
+    {
+        bool IsFullModeActive();
+
+        bool IsFullModeOrBusNavigatorStandaloneActive();
+    }
 }

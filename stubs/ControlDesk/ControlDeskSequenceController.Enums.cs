@@ -2,5 +2,14 @@
 
 namespace torneTec.ControlDeskSequenceController.Enums
 {
-    public enum SequenceTypes { }
+    public enum SequenceTypes
+    {
+        CloseExperiment,
+        LoadExperiment,
+        StartGlobalMeasurement,
+        StopGlobalMeasurement,
+        StartLocalOnlineCalibration,
+        StopLocalOnlineCalibration,
+        WithdrawVariableDescription,
+    }
 }
