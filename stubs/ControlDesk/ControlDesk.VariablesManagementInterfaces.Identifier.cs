@@ -68,11 +68,6 @@ namespace torneTec.ControlDesk.VariablesManagementInterfaces.Identifier
         {
             return !(left == right);
         }
-
-        public override string ToString()
-        {
-            return PlatformId + "/" + Path;
-        }
     }
 
     /// <summary>Identifies a signal: a variable, measured in a raster.</summary>
