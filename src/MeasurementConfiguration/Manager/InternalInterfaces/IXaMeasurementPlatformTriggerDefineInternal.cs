@@ -1,0 +1,16 @@
+using System.Collections;
+
+using torneTec.ToolAutomation.ControlDeskNG;
+
+namespace torneTec.MeasurementConfiguration.Manager.InternalInterfaces
+{
+    /// <summary>
+    /// Internal automation interface of <see cref="Automation.PlatformTriggerDefineAutomation"/>.
+    /// </summary>
+    public interface IXaMeasurementPlatformTriggerDefineInternal
+    {
+        string SymbolName { get; set; }
+        string UniformResourceIdentifier { get; set; }
+        void Remove();
+    }
+}
