@@ -7,23 +7,23 @@ namespace torneTec.ToolAutomation.ControlDeskNG.Internal
 
     public interface IXaDataLoggerInternal
     {
+        string GUID { get; }
         bool IsActive { get; }
         bool IsKnown { get; }
         string Name { get; set; }
+        IXaDataLoggerRastersInternal Rasters { get; }
+        IXaDataLoggerSignalsInternal Signals { get; }
         void Activate();
         void Deactivate();
-        IXaDataLoggerRastersInternal Rasters { get; }
         void Remove();
         void Start();
         void Stop();
-        IXaDataLoggerSignalsInternal Signals { get; }
-        string GUID { get; }
     }
 
     public interface IXaDataLoggerPlatformInternal
     {
-        string Name { get; }
         IXaDataLoggersInternal DataLoggers { get; }
+        string Name { get; }
     }
 
     public interface IXaDataLoggerPlatformsInternal
@@ -36,82 +36,82 @@ namespace torneTec.ToolAutomation.ControlDeskNG.Internal
 
     public interface IXaDataLoggerRasterInternal
     {
-        IXaDataLoggerAdditionalRaster AddAdditionalRaster(string name);
         bool AutoRepeatEnabled { get; set; }
         int Downsampling { get; set; }
         bool IsDefault { get; }
-        bool IsVariableSupported(object variableIdentifier);
         string Name { get; }
         double SamplingPeriod { get; }
-        void SetAsDefault();
         object StartTrigger { get; set; }
         object StopTrigger { get; set; }
+        IXaDataLoggerAdditionalRaster AddAdditionalRaster(string name);
+        bool IsVariableSupported(object variableIdentifier);
+        void SetAsDefault();
     }
 
     public interface IXaDataLoggerRastersInternal
     {
-        bool Contains(object raster);
         int Count { get; }
+        object DefaultRaster { get; }
+        bool Contains(object raster);
         IEnumerator GetEnumerator();
         object Item(object raster);
-        object DefaultRaster { get; }
     }
 
     public interface IXaDataLoggerSignalInternal
     {
+        bool Active { get; set; }
         object Definition { get; }
+        IXaVariableIdentifier Identifier { get; }
         string PlatformName { get; }
         string RasterName { get; set; }
         string VariableName { get; }
-        IXaVariableIdentifier Identifier { get; }
-        bool Active { get; set; }
         void Remove();
     }
 
     public interface IXaDataLoggerSignalsInternal
     {
         int Count { get; }
-        IEnumerator GetEnumerator();
         IXaDataLoggerSignalInternal Add(object signalDefinition);
-        IXaDataLoggerSignalInternal Item(object signal);
         bool Contains(object signalDefinition);
+        IEnumerator GetEnumerator();
+        IXaDataLoggerSignalInternal Item(object signal);
         void RemoveAll();
     }
 
     public interface IXaDataLoggersInternal
     {
         int Count { get; }
+        IXaDataLoggerInternal Add(string name);
+        bool Contains(object dataLogger);
         IEnumerator GetEnumerator();
         IXaDataLoggerInternal Item(object dataLogger);
-        bool Contains(object dataLogger);
-        IXaDataLoggerInternal Add(string name);
     }
 
     public interface IXaMainRecorderInternal : IXaStorageInformationBaseInternal
     {
+        bool Active { get; set; }
         bool AutomaticSignalConfigurationEnabled { get; set; }
-        double ElapsedTime { get; }
-        void InvokeTrigger();
-        string[] LastRecordedFiles { get; }
-        string[] LastExportedFiles { get; }
-        string Name { get; set; }
-        void Remove();
-        IXaRecordingSignals Signals { get; }
         IXaDataEventBuffers Buffers { get; }
-        bool WriteToFileEnabled { get; set; }
+        double ElapsedTime { get; }
+        string[] LastExportedFiles { get; }
+        string[] LastRecordedFiles { get; }
         bool MeasurementTimestampsEnabled { get; set; }
-        void Start(bool withTrigger, bool overwriteExisting);
+        string Name { get; set; }
+        IXaRecordingSignals Signals { get; }
         bool StartAudioSignalEnabled { get; set; }
         IXaStartCondition StartCondition { get; }
         RecordingState State { get; }
-        void Stop();
         bool StopAudioSignalEnabled { get; set; }
         IXaStopCondition StopCondition { get; }
-        bool Active { get; set; }
+        bool WriteToFileEnabled { get; set; }
         int CreateClientID();
-        void ReleaseClientID(int clientId);
         void Export(string fullPath, bool overwriteExisting);
         void ImportSignals(string fullPath);
+        void InvokeTrigger();
+        void ReleaseClientID(int clientId);
+        void Remove();
+        void Start(bool withTrigger, bool overwriteExisting);
+        void Stop();
     }
 
     public interface IXaMeasurementAdditionalTriggeredRasterInternal
@@ -130,11 +130,11 @@ namespace torneTec.ToolAutomation.ControlDeskNG.Internal
 
     public interface IXaMeasurementDurationTriggersInternal
     {
-        bool Contains(object durationTrigger);
         int Count { get; }
+        IXaMeasurementDurationTrigger Add(string name);
+        bool Contains(object durationTrigger);
         IEnumerator GetEnumerator();
         IXaMeasurementDurationTrigger Item(object durationTrigger);
-        IXaMeasurementDurationTrigger Add(string name);
     }
 
     public interface IXaMeasurementHardwarePollingRasterInternal
@@ -144,16 +144,16 @@ namespace torneTec.ToolAutomation.ControlDeskNG.Internal
 
     public interface IXaMeasurementHardwarePollingRastersInternal
     {
-        bool Contains(object raster);
         int Count { get; }
+        bool Contains(object raster);
         IEnumerator GetEnumerator();
         IXaMeasurementHardwarePollingRaster Item(object raster);
     }
 
     public interface IXaMeasurementPlatformInternal
     {
-        string Name { get; }
         IXaMeasurementHardwarePollingRasters HardwarePollingRasters { get; }
+        string Name { get; }
         IXaMeasurementTriggers PlatformTriggers { get; }
         IXaMeasurementRasters Rasters { get; }
         bool UsePlatformDefaultRasterForParametersEnabled { get; set; }
@@ -161,47 +161,47 @@ namespace torneTec.ToolAutomation.ControlDeskNG.Internal
 
     public interface IXaMeasurementPlatformsInternal
     {
-        bool Contains(object platform);
         int Count { get; }
+        bool Contains(object platform);
         IEnumerator GetEnumerator();
         IXaMeasurementPlatform Item(object platform);
     }
 
     public interface IXaMeasurementRasterInternal
     {
-        string Name { get; }
-        MeasurementRasterType Type { get; }
-        double SamplingPeriod { get; }
         bool IsDefault { get; }
-        void SetAsDefault();
-        bool IsVariableSupported(object variableIdentifier);
         double MinimumSamplingPeriod { get; set; }
+        string Name { get; }
+        double SamplingPeriod { get; }
+        MeasurementRasterType Type { get; }
+        bool IsVariableSupported(object variableIdentifier);
+        void SetAsDefault();
     }
 
     public interface IXaMeasurementRastersInternal
     {
-        bool Contains(object raster);
         int Count { get; }
+        object DefaultRaster { get; }
+        bool Contains(object raster);
         IEnumerator GetEnumerator();
         object Item(object raster);
-        object DefaultRaster { get; }
     }
 
     public interface IXaMeasurementSampleCountTriggerInternal
     {
-        int SampleCount { get; set; }
         bool Enabled { get; set; }
         string Name { get; set; }
+        int SampleCount { get; set; }
         void Remove();
     }
 
     public interface IXaMeasurementSampleCountTriggersInternal
     {
-        bool Contains(object sampleCountTrigger);
         int Count { get; }
+        IXaMeasurementSampleCountTrigger Add(string name);
+        bool Contains(object sampleCountTrigger);
         IEnumerator GetEnumerator();
         IXaMeasurementSampleCountTrigger Item(object sampleCountTrigger);
-        IXaMeasurementSampleCountTrigger Add(string name);
     }
 
     public interface IXaMeasurementTriggerInternal
@@ -210,40 +210,40 @@ namespace torneTec.ToolAutomation.ControlDeskNG.Internal
         double Delay { get; set; }
         bool Enabled { get; set; }
         string Name { get; set; }
-        object VariableMappings { get; }
         double Timeout { get; set; }
         bool UseTimeout { get; set; }
+        object VariableMappings { get; }
         void Remove();
     }
 
     public interface IXaMeasurementTriggeredRasterInternal
     {
-        torneTec.Common.MeasurementConfiguration.CaptureState CaptureState { get; }
-        bool AutoRepeatEnabled { get; set; }
         torneTec.Common.MeasurementConfiguration.AutoRepeatBehaviorType AutoRepeatBehavior { get; set; }
+        bool AutoRepeatEnabled { get; set; }
+        torneTec.Common.MeasurementConfiguration.CaptureState CaptureState { get; }
         int Downsampling { get; set; }
         bool MultiCaptureHistoryEnabled { get; set; }
         object StartTrigger { get; set; }
         object StopTrigger { get; set; }
+        IXaMeasurementAdditionalTriggeredRaster AddAdditionalRaster(string name);
         void StartCapture();
         void StopCapture();
-        IXaMeasurementAdditionalTriggeredRaster AddAdditionalRaster(string name);
     }
 
     public interface IXaMeasurementTriggersInternal
     {
-        bool Contains(object trigger);
         int Count { get; }
+        IXaMeasurementTrigger Add(string name);
+        bool Contains(object trigger);
         IEnumerator GetEnumerator();
         IXaMeasurementTrigger Item(object trigger);
-        IXaMeasurementTrigger Add(string name);
     }
 
     public interface IXaMeasurementVariableMappingInternal
     {
         string Name { get; }
-        void Remove();
         string VariableName { get; }
+        void Remove();
     }
 
     public interface IXaMeasurementVariableMappingMPInternal
@@ -253,8 +253,8 @@ namespace torneTec.ToolAutomation.ControlDeskNG.Internal
 
     public interface IXaMeasurementVariableMappingsBaseInternal
     {
-        bool Contains(string name);
         int Count { get; }
+        bool Contains(string name);
         IEnumerator GetEnumerator();
         void RemoveAll();
     }
@@ -273,25 +273,25 @@ namespace torneTec.ToolAutomation.ControlDeskNG.Internal
 
     public interface IXaRecordersInternal
     {
-        bool Contains(string recorderName);
         int Count { get; }
-        IEnumerator GetEnumerator();
-        IXaMainRecorder Item(object recorder);
         IXaMainRecorder Add(string recorderName);
+        bool Contains(string recorderName);
+        IEnumerator GetEnumerator();
         IXaMainRecorder Import(string fullPath, string newName);
+        IXaMainRecorder Item(object recorder);
     }
 
     public interface IXaRecordingSignalsInternal
     {
-        bool Contains(object signalDefinition);
         int Count { get; }
+        bool Contains(object signalDefinition);
         IEnumerator GetEnumerator();
+        bool GetRecordedEnabled(object index);
         void Insert(IXaMeasurementSignal signalAutomation);
         IXaMeasurementSignal Item(object index);
         void Remove(object index);
         void RemoveAll();
         void SetRecordedEnabled(object index, bool enabled);
-        bool GetRecordedEnabled(object index);
     }
 
     public interface IXaSaveDisplayedDataStorageInformationInternal
@@ -334,8 +334,8 @@ namespace torneTec.ToolAutomation.ControlDeskNG.Internal
         string BaseFileName { get; set; }
         string Description { get; set; }
         string ExportFullPath { get; set; }
-        bool OpenInMeasurementDataPoolEnabled { get; set; }
         string LastCreatedFile { get; }
+        bool OpenInMeasurementDataPoolEnabled { get; set; }
     }
 
     public interface IXaVariableBaseInternal

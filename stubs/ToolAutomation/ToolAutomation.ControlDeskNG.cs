@@ -397,11 +397,11 @@ namespace torneTec.ToolAutomation.ControlDeskNG
     public interface IXaMeasurementVariableMappingsMP
     {
         int Count { get; }
-        void RemoveAll();
         IXaMeasurementVariableMappingMP Add(string Name, string PlatformName, string VariableName);
         bool Contains(string Name);
         IEnumerator GetEnumerator();
         IXaMeasurementVariableMappingMP Item(object Index);
+        void RemoveAll();
     }
 
     public interface IXaRecorders
@@ -499,8 +499,8 @@ namespace torneTec.ToolAutomation.ControlDeskNG
     public interface IXaVariableIdentifier
     {
         string Path { get; }
-        string SPPath { get; }
         string PlatformName { get; }
+        string SPPath { get; }
         string UniqueName { get; }
     }
 

@@ -1,7 +1,3 @@
-using System.Collections;
-
-using torneTec.ToolAutomation.ControlDeskNG;
-
 namespace torneTec.MeasurementConfiguration.Manager.InternalInterfaces
 {
     /// <summary>

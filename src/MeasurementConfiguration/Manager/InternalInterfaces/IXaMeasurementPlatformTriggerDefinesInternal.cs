@@ -1,7 +1,5 @@
 using System.Collections;
 
-using torneTec.ToolAutomation.ControlDeskNG;
-
 namespace torneTec.MeasurementConfiguration.Manager.InternalInterfaces
 {
     /// <summary>
@@ -9,10 +7,10 @@ namespace torneTec.MeasurementConfiguration.Manager.InternalInterfaces
     /// </summary>
     public interface IXaMeasurementPlatformTriggerDefinesInternal
     {
-        bool Contains(object define);
         int Count { get; }
+        IXaMeasurementPlatformTriggerDefineInternal Add(string symbolName, string uri);
+        bool Contains(object define);
         IEnumerator GetEnumerator();
         IXaMeasurementPlatformTriggerDefineInternal Item(object define);
-        IXaMeasurementPlatformTriggerDefineInternal Add(string symbolName, string uri);
     }
 }

@@ -1,7 +1,3 @@
-using System.Collections;
-
-using torneTec.ToolAutomation.ControlDeskNG;
-
 namespace torneTec.MeasurementConfiguration.Manager.InternalInterfaces
 {
     /// <summary>
@@ -9,13 +5,13 @@ namespace torneTec.MeasurementConfiguration.Manager.InternalInterfaces
     /// </summary>
     public interface IXaMeasurementPlatformTriggerInternal
     {
-        string Name { get; set; }
-        bool IsValid { get; }
-        double Delay { get; set; }
         string Condition { get; set; }
         object Defines { get; }
-        bool UseTimeout { get; set; }
+        double Delay { get; set; }
+        bool IsValid { get; }
+        string Name { get; set; }
         double Timeout { get; set; }
+        bool UseTimeout { get; set; }
         void Remove();
     }
 }

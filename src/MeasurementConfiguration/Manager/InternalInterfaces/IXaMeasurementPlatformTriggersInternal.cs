@@ -1,7 +1,5 @@
 using System.Collections;
 
-using torneTec.ToolAutomation.ControlDeskNG;
-
 namespace torneTec.MeasurementConfiguration.Manager.InternalInterfaces
 {
     /// <summary>
@@ -9,10 +7,10 @@ namespace torneTec.MeasurementConfiguration.Manager.InternalInterfaces
     /// </summary>
     public interface IXaMeasurementPlatformTriggersInternal
     {
-        bool Contains(object trigger);
         int Count { get; }
+        IXaMeasurementPlatformTriggerInternal Add(string name);
+        bool Contains(object trigger);
         IEnumerator GetEnumerator();
         IXaMeasurementPlatformTriggerInternal Item(object trigger);
-        IXaMeasurementPlatformTriggerInternal Add(string name);
     }
 }

@@ -12,10 +12,10 @@ namespace torneTec.MeasurementConfiguration.Manager.InternalInterfaces
         int Count { get; }
         IXaMeasurementSignal Add(object SignalDefinition);
         int AddMultiple(object SignalDefinitions, bool ExceptionOnWarning);
+        BandwidthCheckState CheckBandwidth();
         bool Contains(object SignalDefinition);
         IEnumerator GetEnumerator();
         IXaMeasurementSignal Item(object signalDef);
         void RemoveAll();
-        BandwidthCheckState CheckBandwidth();
     }
 }
