@@ -2,6 +2,13 @@
 
 namespace torneTec.Common.Automation.Implementation
 {
-    public interface IInternalObjectProvider { }
-    public interface IAutomationObjectProvider { }
+    public interface IInternalObjectProvider
+    {
+        object InternalObject { get; }
+    }
+
+    public interface IAutomationObjectProvider
+    {
+        object AutomationObject { get; }
+    }
 }
