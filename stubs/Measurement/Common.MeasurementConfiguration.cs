@@ -42,7 +42,6 @@ namespace torneTec.Common.MeasurementConfiguration
     public interface ISampleCountTriggers { }
     public interface ISignalEventsClient { }
     public enum RecorderStopType { }
-    public class SectionTreeStorage { }
     public enum VariableCharacteristic { }
     public interface IArrayVariable { }
     public interface ILookupVariable { }
