@@ -2,5 +2,10 @@
 
 namespace torneTec.Common.Types.Automation.Events
 {
-    public class CLRAutomationEventInterfaceAttribute : System.Attribute { }
+    public class CLRAutomationEventInterfaceAttribute : System.Attribute
+    {
+        public CLRAutomationEventInterfaceAttribute(System.Type eventInterface)
+        {
+        }
+    }
 }

@@ -1,15 +1,96 @@
 // Stand-in for the maker's common framework assemblies: namespace torneTec.Visualization.PropertyGrid.
+// The property-grid attributes with the constructors the files use (the grid itself is the host's).
+using System;
 
 namespace torneTec.Visualization.PropertyGrid
 {
-    public class HelpIDAttribute : System.Attribute { }
-    public class LocalizableDescriptionAttribute : System.Attribute { }
-    public class LocalizableDisplayNameAttribute : System.Attribute { }
-    public class LocalizableCategoryAttribute : System.Attribute { }
-    public class DependencyInvokeBindingAttribute : System.Attribute { }
-    public class SortOrderAttribute : System.Attribute { }
-    public class RangeCheckAttribute : System.Attribute { }
-    public class DependencyBindingAttribute : System.Attribute { }
-    public class DependencyMasterAttribute : System.Attribute { }
-    public class UnitAttribute : System.Attribute { }
+    public class HelpIDAttribute : Attribute
+    {
+        public HelpIDAttribute(int helpId)
+        {
+        }
+    }
+
+    public class LocalizableDescriptionAttribute : Attribute
+    {
+        public LocalizableDescriptionAttribute(string resourceKey, string resourceBaseName)
+        {
+        }
+
+        public LocalizableDescriptionAttribute(string resourceKey, string resourceBaseName, string assemblyName)
+        {
+        }
+    }
+
+    public class LocalizableDisplayNameAttribute : Attribute
+    {
+        public LocalizableDisplayNameAttribute(string resourceKey, string resourceBaseName)
+        {
+        }
+
+        public LocalizableDisplayNameAttribute(string resourceKey, string resourceBaseName, string assemblyName)
+        {
+        }
+    }
+
+    public class LocalizableCategoryAttribute : Attribute
+    {
+        public LocalizableCategoryAttribute(string resourceKey, string resourceBaseName)
+        {
+        }
+
+        public LocalizableCategoryAttribute(string resourceKey, string resourceBaseName, string assemblyName)
+        {
+        }
+    }
+
+    public class DependencyInvokeBindingAttribute : Attribute
+    {
+        public DependencyInvokeBindingAttribute(string propertyName, object enablingValue)
+        {
+        }
+    }
+
+    public class SortOrderAttribute : Attribute
+    {
+        public SortOrderAttribute(int order)
+        {
+        }
+    }
+
+    public class RangeCheckAttribute : Attribute
+    {
+        public RangeCheckAttribute(double minimum, double maximum)
+        {
+        }
+
+        public RangeCheckAttribute(double minimum, double maximum, bool minimumIncluded, bool maximumIncluded)
+        {
+        }
+    }
+
+    public class DependencyBindingAttribute : Attribute
+    {
+        public DependencyBindingAttribute(string masterId, object enablingValue)
+        {
+        }
+    }
+
+    public class DependencyMasterAttribute : Attribute
+    {
+        public DependencyMasterAttribute(string masterId)
+        {
+        }
+
+        public DependencyMasterAttribute(string masterId, bool refreshAll)
+        {
+        }
+    }
+
+    public class UnitAttribute : Attribute
+    {
+        public UnitAttribute(string unit)
+        {
+        }
+    }
 }
