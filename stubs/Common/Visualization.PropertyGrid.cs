@@ -69,6 +69,7 @@ namespace torneTec.Visualization.PropertyGrid
         }
     }
 
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public class DependencyBindingAttribute : Attribute
     {
         public DependencyBindingAttribute(string masterId, object enablingValue)
