@@ -2,5 +2,8 @@
 
 namespace torneTec.Common.MessageHandler.ComAdapter
 {
-    public interface IComMessage { }
+    public interface IComMessage
+    {
+        string GetMessageText();
+    }
 }

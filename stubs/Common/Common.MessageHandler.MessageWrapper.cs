@@ -2,5 +2,10 @@
 
 namespace torneTec.Common.MessageHandler.MessageWrapper
 {
-    public class MessageWrapper { }
+    public class MessageWrapper
+    {
+        public MessageWrapper(int mainModuleNumber, int subModuleNumber, string moduleName)
+        {
+        }
+    }
 }
