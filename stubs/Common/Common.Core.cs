@@ -2,7 +2,11 @@
 
 namespace torneTec.Common.Core
 {
-    public interface IUniqueKey { }
+    public interface IUniqueKey
+    {
+        ulong Key { get; }
+    }
+
     public interface INotifyPropertyChangedCOMEvents { }
     public interface INotifyPropertyChangedEvents { }
     public delegate void PropertyChangedEventHandlerCOM(object sender, System.EventArgs e);

@@ -47,6 +47,9 @@ namespace torneTec.Common.ExtensibleContextMenus
 
         bool IsChecked { get; set; }
 
+        /// <summary>Any object the caller attaches to the button.</summary>
+        object UserData { get; set; }
+
         /// <summary>Called when the button is clicked.</summary>
         Action<IExtensibleMenuButton, IExtensibleMenuContext> Execute { get; set; }
 

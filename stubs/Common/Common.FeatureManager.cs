@@ -2,5 +2,8 @@
 
 namespace torneTec.Common.FeatureManager
 {
-    public interface IDSFeatureManager { }
+    public interface IDSFeatureManager
+    {
+        bool IsFeatureEnabled(string featureName);
+    }
 }

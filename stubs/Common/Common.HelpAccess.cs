@@ -2,5 +2,8 @@
 
 namespace torneTec.Common.HelpAccess
 {
-    public enum HelpCommands { }
+    public enum HelpCommands
+    {
+        Topic,
+    }
 }

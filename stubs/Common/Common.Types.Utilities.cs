@@ -33,5 +33,22 @@ namespace torneTec.Common.Types.Utilities
                 return services.TryGetValue(typeof(T), out object service) ? (T)service : default(T);
             }
         }
+
+        /// <summary>The service registered under an interface with the GUID, or null.</summary>
+        internal static object GetService(Guid interfaceId)
+        {
+            lock (services)
+            {
+                foreach (KeyValuePair<Type, object> pair in services)
+                {
+                    if (pair.Key.GUID == interfaceId)
+                    {
+                        return pair.Value;
+                    }
+                }
+
+                return null;
+            }
+        }
     }
 }

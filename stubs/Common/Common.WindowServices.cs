@@ -2,5 +2,9 @@
 
 namespace torneTec.Common.WindowServices
 {
-    public interface IOwnerWindowProvider { }
+    public interface IOwnerWindowProvider
+    {
+        /// <summary>The handle of the window that owns the dialogs.</summary>
+        System.IntPtr GetDefaultOwnerWindowHandle();
+    }
 }

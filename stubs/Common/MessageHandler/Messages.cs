@@ -27,7 +27,7 @@ namespace torneTec.Common.MessageHandler
 
     public interface IMessage
     {
-        IMessage Parent { get; }
+        IMessage Parent { get; set; }
 
         string GetMessageText();
     }
