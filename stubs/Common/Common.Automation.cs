@@ -1,10 +1,11 @@
 // Stand-in for the maker's common framework assemblies: namespace torneTec.Common.Automation.
 // AutomationFlag marks the code inside its using block (per thread, nesting-safe) as running for
 // automation. STAInvoker runs calls on the thread that created it: through the synchronization
-// context captured at creation when there is one, else directly.
+// context (or WPF dispatcher) of that thread captured at creation when there is one, else directly.
 using System;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Windows.Threading;
 
 namespace torneTec.Common.Automation
 {
@@ -52,7 +53,15 @@ namespace torneTec.Common.Automation
             SynchronizationContext current = SynchronizationContext.Current;
 
             // The base context runs Send on the calling thread, so it cannot reach the creating thread.
-            context = current != null && current.GetType() != typeof(SynchronizationContext) ? current : null;
+            if (current != null && current.GetType() != typeof(SynchronizationContext))
+            {
+                context = current;
+            }
+            else
+            {
+                Dispatcher dispatcher = Dispatcher.FromThread(thread);
+                context = dispatcher != null ? new DispatcherSynchronizationContext(dispatcher) : null;
+            }
         }
 
         public delegate TResult STACallWrapper<TResult>();
