@@ -209,7 +209,7 @@ namespace torneTec.MeasurementConfiguration.Manager
 		/// <param name="platformMP">The MPPlatform</param>
 		/// <param name="platformNameSub">The sub platform (monitoring)</param>
 		/// <param name="varDescName">An arbitrary variable description name in the monitoring system</param>
-		private void AdjustMPPaths(MPPlatform platformMP, string platformNameSub, string varDescName)
+		private void AdjustMPPaths(MpPlatform platformMP, string platformNameSub, string varDescName)
 		{
 			// determine the platform name used by MP (should be "Platform" but who knows)
 			var platformNameMP = platformMP.Name;
@@ -249,7 +249,7 @@ namespace torneTec.MeasurementConfiguration.Manager
 		/// Adjust the MP paths given the MPPlatform. Similar to above, except that the variable descriptions must be loaded from the variables management.
 		/// </summary>
 		/// <param name="platformMP">The MPPlatform </param>
-		public void AdjustMPPaths(MPPlatform platformMP)
+		public void AdjustMPPaths(MpPlatform platformMP)
 		{
 			try
 			{
