@@ -8,7 +8,8 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
     using torneTec.Common.Automation;
     using torneTec.Common.Automation.Implementation;
     using torneTec.Common.MessageHandler;
-    using torneTec.MeasurementConfiguration.Helpers.MessageHandlerAccess;
+    using torneTec.MeasurementConfiguration.Helpers;
+    using static torneTec.MeasurementConfiguration.Helpers.MessageHandlerAccess;
     using torneTec.MeasurementConfiguration.Manager.DataLogging;
     using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
     using torneTec.MeasurementConfiguration.Messages;

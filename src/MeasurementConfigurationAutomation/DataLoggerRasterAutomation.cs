@@ -2,7 +2,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 {
     using torneTec.Common.Automation;
     using torneTec.Common.Automation.Implementation;
-    using torneTec.Common.Automation.STAInvoker;
+    using static torneTec.Common.Automation.STAInvoker;
     using torneTec.Common.BasicVarDesc;
     using torneTec.Common.DataTypes;
     using torneTec.Common.MeasurementConfiguration;

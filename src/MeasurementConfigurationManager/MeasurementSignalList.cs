@@ -1100,13 +1100,13 @@ namespace torneTec.MeasurementConfiguration.Manager
             if (mpPlatform is not null)
             {
                 var index = uniqueName.IndexOf('/');
-                var varDesc = uniqueName[..index];
+                var varDesc = uniqueName.Substring(0, index);
 
                 var subPlatform = mpPlatform.Platforms.FirstOrDefault(p => IO.Path.GetFileNameWithoutExtension(p.VariableDescriptionFileName) == varDesc);
                 if (subPlatform is not null)
                 {
                     platformName = usePlatformDisplayName ? subPlatform.DisplayName : subPlatform.Name;
-                    uniqueName = uniqueName[(index + 1)..];
+                    uniqueName = uniqueName.Substring(index + 1);
                     success = true;
                 }
             }

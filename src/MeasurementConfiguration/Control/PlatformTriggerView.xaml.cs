@@ -7,6 +7,7 @@ namespace torneTec.MeasurementConfiguration.Control
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
+    using DragDropEffects = System.Windows.DragDropEffects;
     using Common;
     using Common.Automation;
     using Common.MeasurementConfiguration;

@@ -16,6 +16,7 @@ using WinInputMouse = System.Windows.Input.Mouse;
 using WinPoint = System.Windows.Point;
 using WinDragEventArgs = System.Windows.DragEventArgs;
 using WinFormsContextMenuStrip = System.Windows.Forms.ContextMenuStrip;
+using DragDropEffects = System.Windows.DragDropEffects;
 
 
 namespace torneTec.MeasurementConfiguration.Control

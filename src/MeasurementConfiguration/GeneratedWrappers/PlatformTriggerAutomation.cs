@@ -1,6 +1,6 @@
 using torneTec.Common.Automation;
 using torneTec.Common.Automation.Implementation;
-using torneTec.Common.Automation.STAInvoker;
+using static torneTec.Common.Automation.STAInvoker;
 using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
 using torneTec.Test.ControlDesk.MeasurementConfiguration;
 using torneTec.ToolAutomation.ControlDeskNG;

@@ -51,9 +51,9 @@ namespace torneTec.MeasurementConfiguration.Manager
       AutoScaleDimensions = new SizeF(6f, 13f);
       AutoScaleMode = AutoScaleMode.Font;
       ClientSize = new Size(292, 273);
-      Controls.Add((Control) buttonCancel);
-      Controls.Add((Control) buttonOK);
-      Controls.Add((Control) textBoxDescription);
+      Controls.Add((System.Windows.Forms.Control) buttonCancel);
+      Controls.Add((System.Windows.Forms.Control) buttonOK);
+      Controls.Add((System.Windows.Forms.Control) textBoxDescription);
       MinimumSize = new Size(300, 300);
       Name = nameof (DescriptionForm);
       ShowIcon = false;

@@ -5,7 +5,7 @@ using System.Windows;
 using torneTec.Common;
 using torneTec.Common.Automation;
 using torneTec.Common.Automation.Implementation;
-using torneTec.Common.Automation.STAInvoker;
+using static torneTec.Common.Automation.STAInvoker;
 using torneTec.Common.BasicVarDesc;
 using torneTec.Common.DataTypes;
 using torneTec.Common.MeasurementConfiguration;

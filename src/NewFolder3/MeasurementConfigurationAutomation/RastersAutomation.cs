@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 using torneTec.Common;
 using torneTec.Common.Automation;
 using torneTec.Common.Automation.Implementation;
-using torneTec.Common.Automation.STAInvoker;
+using static torneTec.Common.Automation.STAInvoker;
 using torneTec.Common.Automation.Types;
 using torneTec.Common.MeasurementConfiguration;
 using torneTec.Common.Types.Utilities;

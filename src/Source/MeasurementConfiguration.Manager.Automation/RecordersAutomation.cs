@@ -8,8 +8,8 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 
     using torneTec.Common.Automation;
     using torneTec.Common.Automation.Implementation;
-    using torneTec.Common.Automation.STAInvoker;
-    using torneTec.MeasurementConfiguration.Helpers.MessageHandlerAccess;
+    using static torneTec.Common.Automation.STAInvoker;
+    using static torneTec.MeasurementConfiguration.Helpers.MessageHandlerAccess;
     using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
     using torneTec.MeasurementConfiguration.Manager.Recording;
     using torneTec.MeasurementConfiguration.Messages;

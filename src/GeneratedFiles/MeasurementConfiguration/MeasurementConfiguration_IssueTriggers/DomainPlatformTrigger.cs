@@ -318,7 +318,7 @@ namespace torneTec.MeasurementConfiguration.Manager
         [SortOrder(-5)]
         [HelpID(343932931)]
         [DependencyBinding("A37F4C71-E379-4fca-8C09-4BD425741CCF", true)]
-        [DependencyInvokeBinding(nameof(IsAdvancedTriggered), true)]
+        [DependencyInvokeBinding("IsAdvancedTriggered", true)]
         public string Condition
         {
             get => this.condition;
@@ -360,7 +360,7 @@ namespace torneTec.MeasurementConfiguration.Manager
         [SortOrder(-6)]
         [HelpID(343932982)]
         [DependencyMaster("F1C68FB8-DBC1-4ee9-BDDB-F1110EF383DE")]
-        [DependencyInvokeBinding(nameof(IsAdvancedTriggered), true)]
+        [DependencyInvokeBinding("IsAdvancedTriggered", true)]
         public bool TimeoutEnabled
         {
             get => this.timeoutEnabled;
@@ -382,7 +382,7 @@ namespace torneTec.MeasurementConfiguration.Manager
         [LocalizableCategory("MEASUREMENTCONFIGURATION_CATEGORY_TRIGGER", "torneTec.MeasurementConfiguration.Properties.Resources", "MeasurementConfiguration")]
         [HelpID(343932932)]
         [DependencyBinding("F1C68FB8-DBC1-4ee9-BDDB-F1110EF383DE", true)]
-        [DependencyInvokeBinding(nameof(IsAdvancedTriggered), true)]
+        [DependencyInvokeBinding("IsAdvancedTriggered", true)]
         [SortOrder(-7)]
         [RangeCheck(0.0, double.MaxValue)]
         public double Timeout

@@ -16,6 +16,7 @@ using torneTec.MeasurementConfiguration.Helpers;
 using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
 using torneTec.MeasurementConfiguration.Properties;
 using torneTec.Visualization.PropertyGrid;
+using DragDropEffects = System.Windows.DragDropEffects;
 
 namespace torneTec.MeasurementConfiguration.Control
 {

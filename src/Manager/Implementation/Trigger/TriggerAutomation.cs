@@ -1,4 +1,4 @@
-using torneTec.Common.Automation.STAInvoker;
+using static torneTec.Common.Automation.STAInvoker;
 using torneTec.Common.Automation;
 using torneTec.Common.Automation.Implementation;
 using torneTec.InternalAutomationInterfaces;

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using torneTec.Common.ExtensibleContextMenus;
 using torneTec.Common.MeasurementConfiguration;
 using torneTec.MeasurementConfiguration.Properties;

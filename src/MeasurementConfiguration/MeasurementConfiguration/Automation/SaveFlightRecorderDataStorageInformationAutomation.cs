@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 using torneTec.Common.Automation;
 using torneTec.Common.Automation.Implementation;
-using torneTec.Common.Automation.STAInvoker;
+using static torneTec.Common.Automation.STAInvoker;
 using torneTec.Common.MeasurementConfiguration;
 using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
 using torneTec.ToolAutomation.ControlDeskNG;

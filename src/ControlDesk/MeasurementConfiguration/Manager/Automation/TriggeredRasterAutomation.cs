@@ -9,6 +9,7 @@ using torneTec.ToolAutomation.ControlDeskNG;
 using torneTec.ToolAutomation.ControlDeskNG.Internal;
 using torneTec.Common.Automation;
 using torneTec.Common.Automation.Implementation;
+using torneTec.Common.MeasurementConfiguration;
 
 namespace torneTec.MeasurementConfiguration.Manager.Automation
 {

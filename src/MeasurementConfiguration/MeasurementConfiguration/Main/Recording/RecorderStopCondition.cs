@@ -29,7 +29,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Recording
 
         protected override void OnIsMeasuringChanged(object sender, EventArgs e)
         {
-            RaisePropertyChanged(nameof(IsMeasuring));
+            RaisePropertyChanged("IsMeasuring");
             RaisePropertyChanged(nameof(CanSelectTriggerRule)); // IR132
         }
 

@@ -10,7 +10,7 @@ namespace torneTec.MeasurementConfiguration.Helpers
 {
     internal static class WPFHelper
     {
-        public static T FindAncestor<T>(DependencyObject current)
+        public static T FindAncestor<T>(this DependencyObject current)
             where T : DependencyObject
         {
             do
@@ -52,7 +52,7 @@ namespace torneTec.MeasurementConfiguration.Helpers
         /// Get the UI frame handle, and assign it as the owner window to the WPF dialog.
         /// </summary>
         /// <param name="dialogWindow"></param>
-        public static void SetFrameAsOwner(Window dialogWindow)
+        public static void SetFrameAsOwner(this Window dialogWindow)
         {
             var ownerWindowProvider = ServiceAccess.GetService<IOwnerWindowProvider>();
             if (ownerWindowProvider != null)

@@ -27,6 +27,7 @@ using torneTec.MeasurementConfiguration.Helpers;
 using torneTec.MeasurementConfiguration.Manager;
 using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
 using torneTec.MeasurementConfiguration.Manager.Recording;
+using DragDropEffects = System.Windows.DragDropEffects;
 
 
 namespace torneTec.MeasurementConfiguration.Control {
