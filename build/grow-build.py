@@ -1,5 +1,6 @@
 #!/usr/bin/env python3
 """Keeps the project file's list of first-commit files not yet in the build.
+The files that README.md names under "First-commit files out of the build" always stay out.
 
   grow-build.py FILE...   the list becomes every src/ .cs and .xaml file but these (paths under src/)
   grow-build.py --auto    builds with every file, drops from the build each file that has an error,
@@ -10,6 +11,12 @@ import os, re, subprocess, sys
 root = os.path.dirname(os.path.dirname(os.path.abspath(__file__)))
 src = os.path.join(root, "src")
 proj = os.path.join(src, "torneTec.MeasurementConfiguration.csproj")
+
+
+def stay_out():
+    readme = open(os.path.join(root, "README.md")).read()
+    section = readme.split("## First-commit files out of the build")[1].split("\n## ")[0]
+    return set(re.findall(r"^- `src/([^`]+)`", section, re.M))
 
 
 def all_files():
@@ -58,7 +65,7 @@ def error_files():
 
 files = all_files()
 if sys.argv[1:] == ["--auto"]:
-    excluded = set()
+    excluded = with_code_behind(files, stay_out())
     while True:
         write(excluded)
         bad = error_files()
@@ -68,4 +75,4 @@ if sys.argv[1:] == ["--auto"]:
         excluded = with_code_behind(files, excluded | bad)
 else:
     keep = set(sys.argv[1:])
-    write(with_code_behind(files, {f for f in files if f not in keep}))
+    write(with_code_behind(files, {f for f in files if f not in keep} | stay_out()))
