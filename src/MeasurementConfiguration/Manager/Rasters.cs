@@ -29,9 +29,12 @@ namespace torneTec.MeasurementConfiguration.Manager
 
         #region IRasters Members
 
-        public IRaster Item(int item)
+        IEnumerator<IRaster> IEnumerable<IRaster>.GetEnumerator()
         {
-            return this[item];
+            foreach (IRasterInternal raster in this)
+            {
+                yield return raster;
+            }
         }
 
         public bool Contains(string name)
