@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
@@ -18,12 +19,13 @@ namespace torneTec.MeasurementConfiguration.Control
   internal class DataLoggersWrapper : TreeItemWrapperBase<IPlatforms>, IDisposable
   {
     private readonly ObservableCollection<DataLoggerPlatformWrapper> children = new ObservableCollection<DataLoggerPlatformWrapper>();
+    private readonly Dictionary<IPlatform, DataLoggerPlatformWrapper> wrappers = new Dictionary<IPlatform, DataLoggerPlatformWrapper>();
 
     public DataLoggersWrapper(IPlatforms platforms)
     {
       this.InternalInterface = platforms;
       this.IsExpanded = true;
-      this.Fill();
+      this.AddPlatforms(((IEnumerable)platforms).OfType<IPlatform>());
 
       if (platforms is INotifyCollectionChanged notifier)
       {
@@ -44,28 +46,52 @@ namespace torneTec.MeasurementConfiguration.Control
       return supported;
     }
 
-    private void Fill()
+    private void AddPlatforms(IEnumerable<IPlatform> platforms)
     {
-      foreach (IPlatform platform in ((IEnumerable)this.InternalInterface).OfType<IPlatform>().Where(SupportsDataLogging))
+      foreach (IPlatform platform in platforms.Where(p => p is IDataLoggersContainer && !this.wrappers.ContainsKey(p)))
       {
+        // The wrapper follows the data loggers from now on; it is shown once the platform supports data logging.
         var dataLoggerPlatform = new DataLoggerPlatform(platform);
-        this.children.Add(new DataLoggerPlatformWrapper(dataLoggerPlatform) { InternalInterface = dataLoggerPlatform });
+        this.wrappers.Add(platform, new DataLoggerPlatformWrapper(dataLoggerPlatform) { InternalInterface = dataLoggerPlatform });
+        this.ShowIfSupported(platform);
+
+        // A new platform gets its platform object only after it entered the collection: check again then.
+        this.Dispatcher.BeginInvoke(new Action(() => this.ShowIfSupported(platform)));
       }
     }
 
-    private void Clear()
+    private void ShowIfSupported(IPlatform platform)
     {
-      foreach (var child in this.children)
+      if (this.wrappers.TryGetValue(platform, out var wrapper) && !this.children.Contains(wrapper) && SupportsDataLogging(platform))
       {
-        child.Dispose();
+        this.children.Add(wrapper);
       }
-      this.children.Clear();
+    }
+
+    private void RemovePlatforms(IEnumerable<IPlatform> platforms)
+    {
+      foreach (IPlatform platform in platforms)
+      {
+        if (this.wrappers.TryGetValue(platform, out var wrapper))
+        {
+          this.wrappers.Remove(platform);
+          this.children.Remove(wrapper);
+          wrapper.Dispose();
+        }
+      }
     }
 
     private void OnPlatformsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
-      this.Clear();
-      this.Fill();
+      if (e.Action == NotifyCollectionChangedAction.Reset)
+      {
+        this.RemovePlatforms(this.wrappers.Keys.ToList());
+        this.AddPlatforms(((IEnumerable)this.InternalInterface).OfType<IPlatform>());
+        return;
+      }
+
+      this.RemovePlatforms(e.OldItems?.OfType<IPlatform>() ?? Enumerable.Empty<IPlatform>());
+      this.AddPlatforms(e.NewItems?.OfType<IPlatform>() ?? Enumerable.Empty<IPlatform>());
     }
 
     public void Dispose()
@@ -74,7 +100,7 @@ namespace torneTec.MeasurementConfiguration.Control
       {
         notifier.CollectionChanged -= this.OnPlatformsCollectionChanged;
       }
-      this.Clear();
+      this.RemovePlatforms(this.wrappers.Keys.ToList());
     }
   }
 }
