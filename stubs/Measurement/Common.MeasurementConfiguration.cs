@@ -1,150 +1,934 @@
 // Stand-in for the maker's measurement, variable and platform interface assemblies and COM interop libraries: namespace torneTec.Common.MeasurementConfiguration.
+// Declarations only, taken from the classes in src/ that implement these interfaces and from their callers.
+// Small behaviour: PathUtility (invalid characters of the file system), ExacticksAccess (stopwatch per name),
+// ExceptionLogger (writes to System.Diagnostics.Trace).
+
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using torneTec.Common.DataTypes;
 
 namespace torneTec.Common.MeasurementConfiguration
 {
-    public interface IRaster { }
-    public interface IPlatform { }
-    public interface ITriggeredRaster { }
-    public interface ISignal { }
-    public interface ITrigger { }
-    public interface IAdditionalRaster { }
-    public interface IDropSupport { }
-    public enum RasterCapabilities { }
-    public enum DragDropEffects { }
-    public interface IRecorder { }
-    public interface IPlatforms { }
-    public interface ISignalOrigin { }
-    public interface IAcquisition { }
-    public interface IPlatformTrigger { }
-    public enum RecorderState { }
-    public interface IPropertyProvider { }
-    public interface IRasters { }
-    public enum CaptureState { }
-    public interface IPlatformTriggerVariableMapping { }
-    public interface ISignals { }
-    public interface IRecorderStorageInformation { }
-    public interface ICalculatedVariablesPlatform { }
-    public interface IDragSupport { }
-    public interface IDurationTrigger { }
-    public interface IRecorderStorageInformationExtended { }
-    public interface IRecorders { }
-    public interface IDurationTriggers { }
-    public interface IHostTriggers { }
-    public interface IRecorderStartCondition { }
-    public interface IRecorderStateReceiver { }
-    public interface IRecorderStopCondition { }
-    public interface ISignalModification { }
-    public interface ITriggerEventsClient { }
-    public interface IPlatformTriggerVariableMappings { }
-    public interface IRasterDownsampling { }
-    public interface IRasterProvider { }
-    public interface ISampleCountTrigger { }
-    public interface ISampleCountTriggers { }
-    public interface ISignalEventsClient { }
-    public enum RecorderStopType { }
-    public class SectionTreeStorage { }
-    public enum VariableCharacteristic { }
-    public interface IArrayVariable { }
-    public interface ILookupVariable { }
-    public interface IMeasurementConfigurationEvents { }
-    public interface IMeasurementConfigurationProperties { }
-    public interface IMeasurementDataObject { }
-    public interface IMeasurementDragDropServices { }
-    public interface IPlatformObject { }
-    public interface IScalarVariable { }
-    public interface ITriggerEvents { }
-    public class Pair<T1, T2> { }
-    public enum ConnectionModificationType { }
-    public enum DialogResultCode { }
-    public enum HelpPageItem { }
-    public interface IAdditionalRasterGroup { }
-    public interface IAxis { }
-    public interface ICalibratableAxis { }
-    public interface IContextMenuProvider { }
-    public interface IHostTrigger { }
-    public interface IMeasureDataManagementEventsInvoker { }
-    public interface IMessageDataTag { }
-    public interface IRecordersEvents { }
-    public interface IRibbonState { }
-    public interface ISignalEvents { }
-    public interface ISignalIdentifierReader { }
-    public interface ISignalUsage { }
-    public interface IToolTipProvider { }
-    public interface ITriggerEventsClientInformation { }
+    public delegate void TriggerOccurredEventHandler(double timestamp);
+    public delegate void SignalRemovingEventHandler(ISignal sender);
+    public delegate void SignalReplacingEventHandler(ISignal sender, ISignal newSignal);
+    public delegate void RecorderStartedEventHandler(IRecorder recorder, double startTime);
+    public delegate void RecorderStoppedEventHandler(IRecorder recorder, double stopTime, string path);
+    public delegate void ConnectionModificationEventHandler(ConnectionModificationType type);
+    public delegate void ConfigurationFinishedEventHandler(IPlatform platform);
+
+    public interface IRaster
+    {
+        string Name { get; }
+        string ShortName { get; }
+        IPlatform Platform { get; }
+        RasterTypes Type { get; }
+        double SamplingPeriod { get; }
+        double MinimumSamplingPeriod { get; }
+        ISignals Signals { get; }
+    }
+
+    public interface IRasterGroup : IRaster
+    {
+        IRasters Rasters { get; }
+    }
+
+    public interface IRasters : IEnumerable<IRaster>
+    {
+        int Count { get; }
+        bool Contains(string name);
+    }
+
+    public interface IPlatform
+    {
+        string Name { get; }
+        string DisplayName { get; }
+        IRasters Rasters { get; }
+        IEnumerable<IRaster> DisplayedRasters { get; }
+        bool FilteredRastersView { get; set; }
+        RasterCapabilities RasterCapabilities { get; }
+    }
+
+    public interface IPlatforms : IEnumerable<IPlatform>
+    {
+        IPlatform Item(object item);
+    }
+
+    public interface ITriggeredRaster : IRaster
+    {
+        ITrigger StartTrigger { get; set; }
+        ITrigger StopTrigger { get; set; }
+        CaptureState CaptureState { get; set; }
+        bool CaptureActive { get; set; }
+        bool AutoRepeatEnabled { get; set; }
+        bool MultiCaptureHistoryEnabled { get; set; }
+        AutoRepeatBehaviorType AutoRepeatBehavior { get; set; }
+        bool IsRemoteTriggered { get; }
+        void StartCapture();
+        void StopCapture();
+    }
+
+    public interface IAdditionalRaster
+    {
+        IRaster OriginalRaster { get; }
+        void Remove();
+    }
+
+    public interface IRasterDownsampling
+    {
+        int DownsamplingFactor { get; set; }
+    }
+
+    public interface ISignal
+    {
+        ISignalOrigin Origin { get; }
+        IRaster Raster { get; }
+        ISignalUsage Usage { get; }
+        ISignalEventsClient[] Clients { get; }
+        object SignalBuffer { get; }
+    }
+
+    public interface ISignals : IEnumerable<ISignal>
+    {
+        int Count { get; }
+    }
+
+    public interface ISignalOrigin
+    {
+        string DisplayName { get; }
+        bool Active { get; set; }
+        bool IsCalculated { get; }
+        bool IsConnected { get; }
+        bool IsValid { get; }
+        IPlatform Platform { get; }
+        ISignals Signals { get; }
+        VariableCharacteristic Characteristic { get; }
+    }
+
+    public interface ISignalModification
+    {
+        void SwitchRaster(string rasterName);
+        void Replace(ISignal newSignal);
+    }
+
+    public interface ISignalUsage
+    {
+        bool IsRecorded { get; }
+    }
+
+    public interface ISignalEvents
+    {
+        event SignalRemovingEventHandler SignalRemoving;
+        event SignalReplacingEventHandler SignalReplacing;
+    }
+
+    public interface ISignalEventsClient
+    {
+        SignalClientType Type { get; }
+        string DisplayName { get; }
+        bool Temporary { get; }
+    }
+
+    public interface ITrigger
+    {
+        string Name { get; set; }
+        bool Enabled { get; set; }
+    }
+
     public interface ITriggers { }
-    public interface IVariableDescription { }
-    public interface IXGrid { }
-    public static class PathUtility { }
-    public class RasterGroupComparer { }
-    public enum StreamMode { }
-    public enum CaptureCapabilities { }
-    public class ChangeTransportLayer { }
-    public class ChangedEntity { }
-    public class EntityChangedEventArgs { }
-    public static class ExacticksAccess { }
-    public enum ExceptionLogger { }
-    public interface ICalculatedVariableInput { }
-    public interface ICaptureCapabilities { }
-    public interface IConnectionModificationNotifier { }
-    public interface IConnectionModificationNotifierEvents { }
-    public interface IDSComponentSupport { }
-    public interface IDataLoggerTemplateConfiguration { }
-    public interface IEnvironmentAccessor { }
-    public interface IEventSourceCallbacks { }
-    public interface IEventSourceInformation { }
-    public interface IEventSourceInformationDynamic { }
-    public interface IEventSourceInformations { }
-    public interface IGroup { }
-    public interface IHelpManager { }
+
+    public interface ITriggerEvents
+    {
+        event TriggerOccurredEventHandler TriggerOccurred;
+    }
+
+    public interface ITriggerEventsClient
+    {
+        string DisplayName { get; }
+        void TriggerRemoving(ITrigger trigger);
+    }
+
+    public interface ITriggerEventsClientInformation
+    {
+        ITriggerEventsClient[] Clients { get; }
+    }
+
+    public interface IPlatformTrigger : ITrigger
+    {
+        string Condition { get; set; }
+        bool UsesSimpleCondition { get; }
+        IPlatform Platform { get; }
+        IRaster Raster { get; set; }
+        IPlatformTriggerVariableMappings VariableMappings { get; }
+    }
+
+    public interface IPlatformTriggerVariableMapping
+    {
+        string SymbolName { get; set; }
+        string UniqueName { get; set; }
+        void Remove();
+    }
+
+    public interface IPlatformTriggerVariableMappings : IEnumerable<IPlatformTriggerVariableMapping>
+    {
+        int Count { get; }
+        string PlatformName { get; set; }
+        IPlatformTriggerVariableMapping Add(string symbolName, string uniqueName, string platformId);
+        IPlatformTriggerVariableMapping FindBySymbol(string symbolName);
+        IPlatformTriggerVariableMapping Item(int index);
+    }
+
+    public interface IDurationTrigger : ITrigger
+    {
+        IRaster Raster { get; set; }
+    }
+
+    public interface IDurationTriggers : IEnumerable<IDurationTrigger> { }
+
+    public interface ISampleCountTrigger : ITrigger
+    {
+        IRaster Raster { get; set; }
+    }
+
+    public interface ISampleCountTriggers : IEnumerable<ISampleCountTrigger> { }
+
+    public interface IHostTrigger : ITrigger { }
+
+    public interface IHostTriggers : IEnumerable<IHostTrigger> { }
+
     public interface IHostTriggerAliases { }
-    public interface IIconHolder { }
-    public interface IIconProvider { }
-    public interface IKeyboardContext { }
-    public interface ILegacySignalAccess { }
-    public interface ILegacySignalIdentifier { }
-    public interface IMPPlatformConfig { }
-    public interface IMeasureDataManagementAccess { }
-    public interface IMeasurementConfigurationAccess { }
-    public interface IMeasurementConfigurationControlServices { }
+
+    public interface IAcquisition
+    {
+        IPlatforms Platforms { get; }
+        bool IsMeasuring { get; }
+        int SortedColumn { get; set; }
+        bool SortAscending { get; set; }
+        double MeasurementBufferSize { get; set; }
+        bool BufferOverflowWarningEnabled { get; set; }
+        double BufferOverflowWarningTime { get; set; }
+        IRecorder BufferRecorder { get; }
+        IRecorderStorageInformation SaveDisplayedDataSettings { get; }
+        IRecorderStorageInformation SaveFlightRecorderDataSettings { get; }
+        event ConfigurationFinishedEventHandler ConfigurationFinished;
+    }
+
+    public interface IRecorder
+    {
+        string Name { get; set; }
+        bool IsActive { get; set; }
+        bool IsTemporary { get; set; }
+        bool AutomaticSignalConfigurationEnabled { get; set; }
+        bool WriteToFileEnabled { get; set; }
+        bool StartAudioSignalEnabled { get; set; }
+        bool StopAudioSignalEnabled { get; set; }
+        bool MeasurementTimestampsEnabled { get; set; }
+        string[] FilesToBeOverwritten { get; }
+        ISignals Signals { get; }
+        object AutomationObject { get; }
+        IRecorderService RecorderService { get; }
+        IRecorderStartCondition StartCondition { get; }
+        IRecorderStopCondition StopCondition { get; }
+        IRecorderStorageInformation StorageInformation { get; }
+        void AddSignal(ISignal signal);
+        void RemoveSignal(ISignal signal);
+        void RemoveAllSignals();
+        bool GetOriginRecorded(ISignalOrigin origin);
+        void SetOriginRecorded(ISignalOrigin origin, bool recorded);
+        bool StartNow(bool overwrite = false);
+        bool StartTriggered(bool overwrite = false);
+        bool StopNow(bool overwrite = false);
+        bool InvokeStartTrigger();
+        void FireResultReady(int clientId, object buffer);
+        void FireBufferOverflow(int clientId, object buffer);
+        void SendEventSourceDeleting();
+        void SendEventSourceClosing();
+        void SendNameChanged();
+    }
+
+    public interface IRecorders : IEnumerable<IRecorder>
+    {
+        IRecorder CreateRecorder();
+    }
+
+    public interface IRecordersEvents
+    {
+        event RecorderStartedEventHandler RecorderStarted;
+        event RecorderStoppedEventHandler RecorderStopped;
+    }
+
+    public interface IRecordersEventsInvoker { }
+
+    public interface IRecorderStateReceiver
+    {
+        RecorderState State { get; set; }
+        double ElapsedTime { get; set; }
+    }
+
+    public interface IRecorderStartCondition
+    {
+        bool Enabled { get; set; }
+        int RecordingCycleCount { get; set; }
+        string SelectedTriggerRule { get; set; }
+        double TriggerDelay { get; set; }
+    }
+
+    public interface IRecorderStopCondition
+    {
+        RecorderStopType Type { get; set; }
+        string SelectedTriggerRule { get; set; }
+        double TimeLimit { get; set; }
+        double TriggerDelay { get; set; }
+        bool RecordingStopWarningEnabled { get; set; }
+        double RecordingStopWarningTime { get; set; }
+    }
+
+    public interface IRecorderStorageInformation
+    {
+        string FileNamePrefix { get; set; }
+        string Description { get; set; }
+        string RecordingFileType { get; set; }
+        string RecordingFileExtension { get; }
+        bool AutomaticNamingEnabled { get; set; }
+        int AutomaticNamingMinimunDigits { get; set; }
+        int AutomaticNamingStartIndex { get; set; }
+        bool AutomaticSaveDialogEnabled { get; set; }
+        bool AddToExperimentEnabled { get; set; }
+        bool OpenInMeasurementDataPoolEnabled { get; set; }
+        bool AutomaticExportEnabled { get; set; }
+        string AutomaticExportFileNamePrefix { get; set; }
+        string AutomaticExportFileNamePreview { get; }
+        string AutomaticExportFileType { get; set; }
+        string AutomaticExportFolder { get; set; }
+    }
+
+    public interface IRecorderStorageInformationExtended : IRecorderStorageInformation
+    {
+        bool MeasurementTimestampsEnabled { get; set; }
+    }
+
+    public interface IRecorderService
+    {
+        string[] LastRecordedFiles { get; }
+        int Initialize();
+        int Destroy();
+        int StartNow(bool overwrite);
+        int StartTriggered(bool overwrite);
+        int StopNow(bool overwrite);
+        int InvokeStartTrigger();
+        void RasterAdded(IRaster raster);
+        void RasterRemoved(IRaster raster);
+    }
+
+    public interface IMeasureDataManagementAccess
+    {
+        object RootAutomationInterface { get; }
+        IEnumerable<string> AvailableTriggerRules { get; }
+        string LastCreatedFileForSaveDisplayedData { get; }
+        string LastCreatedFileForSaveFlightRecorderData { get; }
+        IRecorderService CreateRecorderService(IRecorder recorder);
+        void DeactivateTriggerRule(string ruleName);
+        string EditHostTriggerRule(string ruleName);
+        object GetDataEventBuffersForAutomation(object recorder);
+        object GetTriggerRuleForAutomation(string ruleName);
+        IRasterProvider GetRasterProviderRecorded(string fileName, string platformName, string variableName);
+        void InvokeAllRecorderStartTriggers();
+        void StartAllRecordersNow(bool overwrite);
+        void StartAllRecordersTriggered(bool overwrite);
+        void StopAllRecordersNow(bool overwrite);
+    }
+
+    public interface IMeasureDataManagementEventsInvoker
+    {
+        void InvokeMeasurementStartingFailed();
+        void InvokeMeasurementRecorderCreated(object recorder);
+        void InvokeMeasurementRecorderRemoving(object recorder);
+        void InvokeMeasurementSignalAdded(ISignal signal);
+        void InvokeMeasurementSignalRemoving(ISignal signal);
+    }
+
+    public interface IDropSupport
+    {
+        DragDropEffects OnDragEnter(object sender, object args);
+        DragDropEffects OnDragOver(object sender, object args);
+        DragDropEffects OnDragLeave(object sender, object args);
+        void OnDrop(object sender, object args);
+    }
+
+    public interface IDragSupport
+    {
+        object DataObject { get; }
+    }
+
+    public interface IPropertyProvider
+    {
+        object PropertyObject { get; }
+    }
+
+    public interface IToolTipProvider
+    {
+        string ToolTip { get; }
+    }
+
+    public interface IContextMenuProvider
+    {
+        System.Windows.Forms.ContextMenuStrip ContextMenu { get; }
+    }
+
+    public interface IIconProvider
+    {
+        Icon Icon { get; }
+    }
+
+    public interface IIconHolder
+    {
+        void AddIcon(Bitmap icon);
+    }
+
+    public interface IMeasurementDataObject
+    {
+        ITriggers Triggers { get; }
+    }
+
+    public interface IMeasurementDragDropServices
+    {
+        IMeasurementDataObject GetMeasurementDataObject(object clipboardObject);
+    }
+
+    public interface IMeasurementConfigurationAccess
+    {
+        IAcquisition Acquisition { get; }
+        IRecorders Recorders { get; }
+    }
+
+    public interface IMeasurementConfigurationMC3Access
+    {
+        void ConfigureRecorder(IRecorder recorder, string streamFilePath, long formatId);
+    }
+
+    public interface IMeasurementConfigurationInit
+    {
+        IAcquisition Acquisition { set; }
+        IDurationTriggers DurationTriggers { set; }
+        ISampleCountTriggers SampleCountTriggers { set; }
+        IHostTriggers HostTriggers { set; }
+        IRecorders Recorders { set; }
+        void Locate(object item, bool showProperties);
+    }
+
+    public interface IMeasurementConfigurationProperties
+    {
+        bool AutoRestartMeasuring { get; set; }
+        bool AskBeforeRestartMeasuring { get; set; }
+    }
+
+    public interface IVariableVisualizationOptionsChangedEvents
+    {
+        bool AutoremoveUnusedSignals { get; set; }
+        bool AskBeforeRemoveUnusedSignal { get; set; }
+    }
+
+    public interface IConnectionModificationNotifier { }
+
+    public interface IConnectionModificationNotifierEvents
+    {
+        event ConnectionModificationEventHandler ConnectionModificationStarted;
+        event ConnectionModificationEventHandler ConnectionModificationEnded;
+    }
+
+    public interface IEventSourceInformation
+    {
+        string Name { get; }
+        int[] UniqueKey { get; }
+        IEventSourceInformation Parent { get; }
+        IEventSourceInformations Children { get; }
+        IEventSourceInformation GetSourceInfoByID(int id);
+    }
+
+    public interface IEventSourceInformations { }
+
+    public interface IEventSourceInformationDynamic
+    {
+        void OnAncestorChanged();
+        void OnParentDeleting();
+        void SetCallbacks(IEventSourceCallbacks eventSourceCallbacks);
+    }
+
+    public interface IEventSourceCallbacks
+    {
+        void EventSourceDeleting();
+        void EventSourceClosing();
+        void NameChanged();
+    }
+
+    public interface IPlatformObject
+    {
+        string ProvidedPlatformType { get; }
+    }
+
+    public interface IRasterClient
+    {
+        void SetRaster(IRaster raster);
+    }
+
+    public interface IRasterDefinition
+    {
+        double? CycleTime { get; }
+    }
+
+    public interface IVariableDescription
+    {
+        bool IsMultiCore { get; }
+        System.Collections.IEnumerable SubVariableDescriptions { get; }
+    }
+
+    public interface IGroup : VariableFramework.VariableDescriptionModel.IVariableDescriptionEntity
+    {
+        string Name { get; }
+        ICollection<VariableFramework.VariableDescriptionModel.IVariable> Variables { get; }
+    }
+
+    public interface IScalarVariable
+    {
+        ControlDesk.VariablesManagementInterfaces.VariableKind Kind { get; }
+    }
+
+    public interface IArrayVariable
+    {
+        ControlDesk.VariablesManagementInterfaces.VariableKind Kind { get; }
+        IArrayTypeInformation TypeInfo { get; }
+    }
+
+    public interface IArrayTypeInformation
+    {
+        object ElementTypeInfo { get; }
+    }
+
+    public interface IResizableTypeInformation
+    {
+        ResizeMode ResizeMode { get; }
+    }
+
+    public interface ILookupVariable
+    {
+        IEnumerable<IAxis> Axes { get; }
+        IResizableTypeInformation TypeInfo { get; }
+    }
+
+    public interface IAxis
+    {
+        VariableFramework.VariableDescriptionModel.IVariable InputQuantity { get; }
+    }
+
+    public interface ICalibratableAxis
+    {
+        bool IsShared { get; }
+        int? AxisPointCount { get; }
+        IResizableTypeInformation TypeInfo { get; }
+    }
+
+    public interface IScalarTypeInformation { }
+    public interface IStringVariable { }
+    public interface IStructVariable { }
+
+    public interface ICalculatedVariableInput
+    {
+        string Uri { get; }
+    }
+
+    public interface IVariableReference
+    {
+        VariableFramework.VariableDescriptionModel.IVariable ReferencedVariable { get; }
+    }
+
+    public interface ILegacySignalIdentifier
+    {
+        string Identifer { get; }
+    }
+
+    public interface ISignalIdentifierReader
+    {
+        ControlDesk.VariablesManagementInterfaces.Identifier.SignalIdentifier Deserialize(string identifier);
+    }
+
+    public interface ISignalIdentifierSerializer { }
+
+    public interface ISignalBuffer2
+    {
+        ISignal Signal { get; set; }
+    }
+
+    public interface IVariableObjectConfigurationScope
+    {
+        void BeginScope();
+        void EndScope();
+    }
+
+    public interface IProgressContext
+    {
+        string Title { get; set; }
+        double Minimum { get; set; }
+        double Maximum { get; set; }
+        double Value { get; set; }
+        string ValueText { get; set; }
+    }
+
+    public interface IProgressWindow
+    {
+        IProgressContext GetContext();
+        void SafeShow();
+        void SafeClose();
+    }
+
+    public interface IProgressWindowFactory { }
+
+    public interface IToolWindowSite
+    {
+        string Caption { get; set; }
+        string HelpID { get; set; }
+        void Activate();
+    }
+
+    public interface IToolWindow { }
+
+    public interface IXGrid
+    {
+        void BringToFront();
+        void SetSelectedObject(object selectedObject, object context);
+    }
+
+    public interface IRibbonState
+    {
+        void Update();
+    }
+
+    public interface IHelpManager
+    {
+        void DisplayHelp(string helpFile, int helpId, Common.HelpAccess.HelpCommands command, int data);
+    }
+
+    public interface IEnvironmentAccessor
+    {
+        string ApplicationSettingsPath { get; }
+    }
+
+    public interface IDSComponentSupport
+    {
+        void AddComponent(string name, object component);
+    }
+
+    public interface ICaptureCapabilities
+    {
+        CaptureCapabilities CaptureCapabilities { get; }
+    }
+
+    public interface ICalculatedVariablesPlatform { }
+    public interface IAdditionalRasterGroup : VariableFramework.RasterService.Interfaces.Consumer.IRasterGroup { }
+    public interface IRasterProvider { }
+    public interface IRasterProviderAccess { }
+    public interface IMeasurementConfigurationEvents { }
     public interface IMeasurementConfigurationEventsCOM { }
-    public interface IMeasurementConfigurationInit { }
-    public interface IMeasurementConfigurationMC3Access { }
+    public interface IMeasurementConfigurationControlServices { }
     public interface IMeasurementConfigurationManagerServices { }
     public interface IMeasurementConfigurationServices { }
     public interface IMeasurementConfigurationTestApi { }
     public interface IMeasurementFileTypeInformation { }
     public interface IMeasurementSignalAccess { }
+    public interface IMessageDataTag { }
+    public interface IDataLoggerTemplateConfiguration { }
+    public interface IKeyboardContext { }
+    public interface ILegacySignalAccess { }
+    public interface IMPPlatformConfig { }
     public interface IPlatformController { }
-    public interface IProgressContext { }
-    public interface IProgressWindow { }
-    public interface IProgressWindowFactory { }
-    public interface IRasterClient { }
     public interface IRasterComEvents { }
-    public interface IRasterDefinition { }
-    public interface IRasterProviderAccess { }
-    public interface IRecorderService { }
-    public interface IRecordersEventsInvoker { }
-    public interface IScalarTypeInformation { }
     public interface ISignalAccess { }
-    public interface ISignalBuffer2 { }
     public interface ISignalBufferProvider { }
     public interface ISignalComEvents { }
-    public interface ISignalIdentifierSerializer { }
-    public interface IStringVariable { }
-    public interface IStructVariable { }
     public interface IToolAutomationObjectsProvider { }
-    public interface IToolWindow { }
-    public interface IToolWindowSite { }
     public interface ITriggerComEvents { }
     public interface ITriggerInvoker { }
-    public interface IVDBase { }
-    public interface IVDBlockGroup { }
-    public interface IVDVirtualVariable { }
-    public interface IVariableObjectConfigurationScope { }
-    public interface IVariableReference { }
-    public interface IVariableVisualizationOptionsChangedEvents { }
-    public static class MouseUtilities { }
+
+    public class Pair<T1, T2>
+    {
+        public Pair(T1 first, T2 second)
+        {
+            First = first;
+            Second = second;
+        }
+
+        public T1 First { get; }
+
+        public T2 Second { get; }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Pair<T1, T2> other
+                && EqualityComparer<T1>.Default.Equals(First, other.First)
+                && EqualityComparer<T2>.Default.Equals(Second, other.Second);
+        }
+
+        public override int GetHashCode()
+        {
+            return ((First?.GetHashCode() ?? 0) * 397) ^ (Second?.GetHashCode() ?? 0);
+        }
+    }
+
+    public static class PathUtility
+    {
+        public static char[] GetInvalidFileNameChars()
+        {
+            return Path.GetInvalidFileNameChars();
+        }
+
+        public static char[] GetInvalidPathChars()
+        {
+            return Path.GetInvalidPathChars();
+        }
+    }
+
+    public static class ExacticksAccess
+    {
+        private static readonly Dictionary<string, Stopwatch> Timers = new Dictionary<string, Stopwatch>();
+
+        public static void StartTimer(string name)
+        {
+            lock (Timers)
+            {
+                Timers[name] = Stopwatch.StartNew();
+            }
+        }
+
+        public static void StopTimer(string name)
+        {
+            lock (Timers)
+            {
+                if (Timers.TryGetValue(name, out var watch))
+                {
+                    watch.Stop();
+                    Trace.WriteLine($"{name}: {watch.ElapsedMilliseconds} ms");
+                    Timers.Remove(name);
+                }
+            }
+        }
+    }
+
+    public static class ExceptionLogger
+    {
+        public static ExceptionLogFactory UnexpectedExceptionLogFactory { get; } = new ExceptionLogFactory();
+    }
+
+    public class ExceptionLogFactory
+    {
+        public ExceptionLog CreateLogger()
+        {
+            return new ExceptionLog();
+        }
+    }
+
+    public class ExceptionLog
+    {
+        public void Error(Exception exception)
+        {
+            Trace.WriteLine(exception);
+        }
+    }
+
+    public static class MouseUtilities
+    {
+        public static System.Windows.Point GetCorrectPosition(System.Windows.Media.Visual relativeTo)
+        {
+            return System.Windows.Input.Mouse.GetPosition((System.Windows.IInputElement)relativeTo);
+        }
+    }
+
+    public class RasterGroupComparer : IComparer<VariableFramework.RasterService.Interfaces.Consumer.IRasterGroup>
+    {
+        public int Compare(VariableFramework.RasterService.Interfaces.Consumer.IRasterGroup x, VariableFramework.RasterService.Interfaces.Consumer.IRasterGroup y)
+        {
+            return string.Compare(x?.Name, y?.Name, StringComparison.CurrentCulture);
+        }
+    }
+
+    public class ChangeTransportLayer : IDisposable
+    {
+        public ChangeTransportLayer(object sequenceController, object client)
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
     public class MultiCheckBoxColumn { }
-    public enum ResizeMode { }
-    public enum StartBehavior { }
+
+    public enum RasterCapabilities
+    {
+        None,
+        Unknown,
+        Simple,
+        Advanced,
+        AutoRepeat,
+        CalculatedVariables,
+        CalibrationRaster,
+        EventTriggered,
+        ExpandedTrigger,
+        Hardware,
+        HardwarePeriodicAndTriggerable,
+        NoTimeout,
+        PeriodicAndTriggered,
+        StimulatedRaster,
+        Timeout,
+    }
+
+    public enum SignalClientType
+    {
+        VariableAccess,
+        VisualizationInput,
+        CalculatedInput,
+        CalculatedVariable,
+        TriggerInput,
+        Trigger,
+        Recorder,
+        Controller,
+        MC3,
+    }
+
+    public enum AutoRepeatBehaviorType
+    {
+        RepeatPreTrigger,
+        EndBeforeTrigger,
+    }
+
+    public enum CaptureCapabilities
+    {
+        Simple,
+        Advanced,
+    }
+
+    public enum CaptureState
+    {
+        Unknown,
+        Undefined,
+        NotActive,
+        NotMeasuring,
+        NotCapturing,
+        Standby,
+        Measuring,
+        MeasuringOmitAcquisition,
+        CaptureStarted,
+        TriggerFired,
+        Triggered,
+        Running,
+        Complete,
+    }
+
+    public enum RecorderState
+    {
+        Inactive,
+        Disabled,
+        Idle,
+        Connected,
+        Configured,
+        Ready,
+        Acquiring,
+        Stopped,
+        Read,
+    }
+
+    public enum RecorderStopType
+    {
+        None,
+        TimeLimit,
+        TriggerRule,
+        StopOnStop,
+        StopOnTrigger,
+    }
+
+    public enum DragDropEffects
+    {
+        None,
+        Copy,
+        Move,
+        Link,
+    }
+
+    public enum VariableCharacteristic
+    {
+        Scalar,
+        Array,
+        ValueInAxisContainer,
+        Measurement,
+        MeasurementArray,
+        Parameter,
+        Curve,
+        Map,
+        Cuboid,
+        ValueBlock,
+        AxisPoints,
+        String,
+        Calculated,
+        Riapp,
+        Real,
+        Char,
+        Uchar,
+        Int,
+        Uint,
+        Short,
+        Ushort,
+        Long,
+        Ulong,
+        Longlong,
+        Ulonglong,
+        Complex,
+        ComplexChar,
+        ComplexUchar,
+        ComplexShort,
+        ComplexUshort,
+    }
+
+    public enum ConnectionModificationType
+    {
+        Dynamic,
+        Platform,
+    }
+
+    public enum DialogResultCode
+    {
+        OK,
+        Yes,
+    }
+
+    public enum HelpPageItem
+    {
+        RasterDownsamplingFactor,
+        RasterTriggeredAutoRepeatBehavior,
+        RasterTriggeredAutoRepeatEnabled,
+        RasterTriggeredCaptureState,
+        RasterTriggeredMultiCaptureHistoryEnabled,
+        RecorderMeasurementTimestampsEnabled,
+        RecorderName,
+        RecorderStorageInformation,
+    }
+
+    public enum StreamMode
+    {
+        Read,
+        Write,
+    }
+
+    public enum ResizeMode
+    {
+        None,
+        COMSInterval,
+    }
+
+    public enum StartBehavior
+    {
+        Visible,
+        Invisible,
+    }
 }

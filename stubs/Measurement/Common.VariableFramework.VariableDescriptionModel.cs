@@ -1,9 +1,48 @@
 // Stand-in for the maker's measurement, variable and platform interface assemblies and COM interop libraries: namespace torneTec.Common.VariableFramework.VariableDescriptionModel.
+// Declarations only.
+
+using System;
+using System.Collections.Generic;
+using torneTec.Common.MeasurementConfiguration;
 
 namespace torneTec.Common.VariableFramework.VariableDescriptionModel
 {
-    public interface IVariable { }
-    public interface ICalculatedVariable { }
-    public interface IVariableDescriptionContainer { }
     public interface IVariableDescriptionEntity { }
+
+    public interface IVariable : IVariableDescriptionEntity
+    {
+        string Name { get; }
+        IVariable ParentVariable { get; }
+        IGroup ParentGroup { get; }
+        IVariableDescriptionContainer ParentContainerPart { get; }
+    }
+
+    public interface ICalculatedVariable : IVariable
+    {
+        string RasterSource { get; }
+        IEnumerable<ICalculatedVariableInput> Inputs { get; }
+    }
+
+    public interface IVariableDescriptionContainer
+    {
+        IVariableDescriptionModel Model { get; }
+    }
+
+    public interface IVariableDescriptionModel
+    {
+        event EventHandler<EntityChangedEventArgs> EntityChanging;
+        event EventHandler<EntityChangedEventArgs> EntityChanged;
+    }
+
+    public class ChangedEntity
+    {
+        public IVariableDescriptionEntity OldEntity { get; set; }
+
+        public IVariableDescriptionEntity NewEntity { get; set; }
+    }
+
+    public class EntityChangedEventArgs : EventArgs
+    {
+        public IEnumerable<ChangedEntity> ChangedEntities { get; set; }
+    }
 }
