@@ -25,6 +25,7 @@ namespace torneTec.Common.BasicVarDesc
 
     public interface IVDVariableDescription
     {
+        int Active { get; }
         IVDInformation Information { get; }
         IVDRelatedFiles RelatedFiles { get; }
     }

@@ -61,8 +61,8 @@ namespace torneTec.Common.MeasurementConfiguration
     {
         ITrigger StartTrigger { get; set; }
         ITrigger StopTrigger { get; set; }
-        CaptureState CaptureState { get; set; }
-        bool CaptureActive { get; set; }
+        CaptureState CaptureState { get; }
+        bool CaptureActive { get; }
         bool AutoRepeatEnabled { get; set; }
         bool MultiCaptureHistoryEnabled { get; set; }
         AutoRepeatBehaviorType AutoRepeatBehavior { get; set; }
@@ -464,11 +464,6 @@ namespace torneTec.Common.MeasurementConfiguration
         void NameChanged();
     }
 
-    public interface IPlatformObject
-    {
-        string ProvidedPlatformType { get; }
-    }
-
     public interface IRasterClient
     {
         void SetRaster(IRaster raster);
@@ -561,12 +556,6 @@ namespace torneTec.Common.MeasurementConfiguration
         ISignal Signal { get; set; }
     }
 
-    public interface IVariableObjectConfigurationScope
-    {
-        void BeginScope();
-        void EndScope();
-    }
-
     public interface IProgressContext
     {
         string Title { get; set; }
@@ -618,11 +607,6 @@ namespace torneTec.Common.MeasurementConfiguration
     public interface IDSComponentSupport
     {
         void AddComponent(string name, object component);
-    }
-
-    public interface ICaptureCapabilities
-    {
-        CaptureCapabilities CaptureCapabilities { get; }
     }
 
     public interface ICalculatedVariablesPlatform { }
@@ -763,8 +747,6 @@ namespace torneTec.Common.MeasurementConfiguration
         }
     }
 
-    public class MultiCheckBoxColumn { }
-
     public enum RasterCapabilities
     {
         None,
@@ -801,12 +783,6 @@ namespace torneTec.Common.MeasurementConfiguration
     {
         RepeatPreTrigger,
         EndBeforeTrigger,
-    }
-
-    public enum CaptureCapabilities
-    {
-        Simple,
-        Advanced,
     }
 
     public enum CaptureState
@@ -848,12 +824,13 @@ namespace torneTec.Common.MeasurementConfiguration
         StopOnTrigger,
     }
 
+    [Flags]
     public enum DragDropEffects
     {
-        None,
-        Copy,
-        Move,
-        Link,
+        None = 0,
+        Copy = 1,
+        Move = 2,
+        Link = 4,
     }
 
     public enum VariableCharacteristic

@@ -1,7 +1,90 @@
 // Stand-in for the maker's measurement, variable and platform interface assemblies and COM interop libraries: namespace torneTec.DSSerializeLib3.
+// Behaviour: XMLSerializeClass really reads and writes a simple XML file (System.Xml.Linq), used by the recorder
+// export/import (Recorder.Export/ImportSignals, Recorders.Import). OpenStream(Read) loads the file, OpenStream(Write)
+// starts an empty document, CloseStream() saves it in write mode. The content is the element tree under Root, which the
+// section tree (SectionTreeStorage.Serialize/Deserialize) writes and reads.
+
+using System;
+using System.IO;
+using System.Xml;
+using System.Xml.Linq;
+using torneTec.Common.MeasurementConfiguration;
+using torneTec.Common.Serialization;
 
 namespace torneTec.DSSerializeLib3
 {
-    public class XMLSerializeClass { }
-    public class XMLSerialize { }
+    public interface XMLSerialize : IDSSerialize
+    {
+        XElement Root { get; }
+        int OpenStream(StreamMode mode, string fileName);
+        int CloseStream();
+    }
+
+    public class XMLSerializeClass : XMLSerialize
+    {
+        private const int Ok = 0;
+        private const int Failed = -1;
+
+        private XDocument document;
+        private StreamMode mode;
+        private string fileName;
+
+        public XElement Root => this.document?.Root;
+
+        public int OpenStream(StreamMode mode, string fileName)
+        {
+            if (this.document != null || string.IsNullOrEmpty(fileName))
+            {
+                return Failed;
+            }
+
+            try
+            {
+                this.document = mode == StreamMode.Read
+                    ? XDocument.Load(fileName)
+                    : new XDocument(new XElement("Root"));
+            }
+            catch (Exception ex) when (ex is IOException || ex is XmlException || ex is UnauthorizedAccessException)
+            {
+                return Failed;
+            }
+
+            if (this.document.Root == null)
+            {
+                this.document = null;
+                return Failed;
+            }
+
+            this.mode = mode;
+            this.fileName = fileName;
+            return Ok;
+        }
+
+        public int CloseStream()
+        {
+            if (this.document == null)
+            {
+                return Failed;
+            }
+
+            try
+            {
+                if (this.mode == StreamMode.Write)
+                {
+                    this.document.Save(this.fileName);
+                }
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                return Failed;
+            }
+            finally
+            {
+                this.document = null;
+                this.fileName = null;
+            }
+
+            return Ok;
+        }
+    }
 }

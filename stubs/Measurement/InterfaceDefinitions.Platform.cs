@@ -1,0 +1,7 @@
+// Stand-in for the maker's measurement, variable and platform interface assemblies and COM interop libraries: namespace torneTec.InterfaceDefinitions.Platform.
+// src/ imports this namespace but uses none of its types; the internal marker only makes the namespace exist.
+
+namespace torneTec.InterfaceDefinitions.Platform
+{
+    internal static class NamespaceMarker { }
+}
