@@ -50,6 +50,7 @@ namespace torneTec.Common.MeasurementConfiguration
         IEnumerable<IRaster> DisplayedRasters { get; }
         bool FilteredRastersView { get; set; }
         RasterCapabilities RasterCapabilities { get; }
+        IPlatformTriggers AvailableTriggers { get; }
     }
 
     public interface IPlatforms : IEnumerable<IPlatform>
@@ -89,6 +90,7 @@ namespace torneTec.Common.MeasurementConfiguration
         ISignalUsage Usage { get; }
         ISignalEventsClient[] Clients { get; }
         object SignalBuffer { get; }
+        void Remove();
     }
 
     public interface ISignals : IEnumerable<ISignal>
@@ -112,11 +114,13 @@ namespace torneTec.Common.MeasurementConfiguration
     {
         void SwitchRaster(string rasterName);
         void Replace(ISignal newSignal);
+        void Remove();
     }
 
     public interface ISignalUsage
     {
         bool IsRecorded { get; }
+        bool IsVisualized { get; }
     }
 
     public interface ISignalEvents
@@ -163,6 +167,13 @@ namespace torneTec.Common.MeasurementConfiguration
         IPlatform Platform { get; }
         IRaster Raster { get; set; }
         IPlatformTriggerVariableMappings VariableMappings { get; }
+    }
+
+    public interface IPlatformTriggers : IEnumerable<IPlatformTrigger>
+    {
+        int Count { get; }
+        IPlatformTrigger Item(int item);
+        bool Contains(string name);
     }
 
     public interface IPlatformTriggerVariableMapping
@@ -227,6 +238,11 @@ namespace torneTec.Common.MeasurementConfiguration
         bool StopAudioSignalEnabled { get; set; }
         bool MeasurementTimestampsEnabled { get; set; }
         string[] FilesToBeOverwritten { get; }
+        string DisplayName { get; }
+        int SectionTreeStorageId { get; set; }
+        bool CanBeStarted { get; }
+        bool CanBeStopped { get; }
+        bool CanStartTriggerBeInvoked { get; }
         ISignals Signals { get; }
         object AutomationObject { get; }
         IRecorderService RecorderService { get; }
@@ -260,7 +276,7 @@ namespace torneTec.Common.MeasurementConfiguration
         event RecorderStoppedEventHandler RecorderStopped;
     }
 
-    public interface IRecordersEventsInvoker { }
+    public interface IRecordersEventsInvoker : IRecordersEvents { }
 
     public interface IRecorderStateReceiver
     {
@@ -289,6 +305,7 @@ namespace torneTec.Common.MeasurementConfiguration
     public interface IRecorderStorageInformation
     {
         string FileNamePrefix { get; set; }
+        string FileNamePreview { get; }
         string Description { get; set; }
         string RecordingFileType { get; set; }
         string RecordingFileExtension { get; }
@@ -313,6 +330,9 @@ namespace torneTec.Common.MeasurementConfiguration
     public interface IRecorderService
     {
         string[] LastRecordedFiles { get; }
+        string[] LastExportedFiles { get; }
+        int CreateClientID();
+        void ReleaseClientID(int clientId);
         int Initialize();
         int Destroy();
         int StartNow(bool overwrite);
@@ -469,11 +489,6 @@ namespace torneTec.Common.MeasurementConfiguration
         void SetRaster(IRaster raster);
     }
 
-    public interface IRasterDefinition
-    {
-        double? CycleTime { get; }
-    }
-
     public interface IVariableDescription
     {
         bool IsMultiCore { get; }
@@ -486,12 +501,12 @@ namespace torneTec.Common.MeasurementConfiguration
         ICollection<VariableFramework.VariableDescriptionModel.IVariable> Variables { get; }
     }
 
-    public interface IScalarVariable
+    public interface IScalarVariable : VariableFramework.VariableDescriptionModel.IVariable
     {
         ControlDesk.VariablesManagementInterfaces.VariableKind Kind { get; }
     }
 
-    public interface IArrayVariable
+    public interface IArrayVariable : VariableFramework.VariableDescriptionModel.IVariable
     {
         ControlDesk.VariablesManagementInterfaces.VariableKind Kind { get; }
         IArrayTypeInformation TypeInfo { get; }
@@ -507,18 +522,18 @@ namespace torneTec.Common.MeasurementConfiguration
         ResizeMode ResizeMode { get; }
     }
 
-    public interface ILookupVariable
+    public interface ILookupVariable : VariableFramework.VariableDescriptionModel.IVariable
     {
         IEnumerable<IAxis> Axes { get; }
         IResizableTypeInformation TypeInfo { get; }
     }
 
-    public interface IAxis
+    public interface IAxis : VariableFramework.VariableDescriptionModel.IVariable
     {
         VariableFramework.VariableDescriptionModel.IVariable InputQuantity { get; }
     }
 
-    public interface ICalibratableAxis
+    public interface ICalibratableAxis : IAxis
     {
         bool IsShared { get; }
         int? AxisPointCount { get; }
@@ -541,7 +556,7 @@ namespace torneTec.Common.MeasurementConfiguration
 
     public interface ILegacySignalIdentifier
     {
-        string Identifer { get; }
+        ControlDesk.VariablesManagementInterfaces.Identifier.SignalIdentifier Identifer { get; }
     }
 
     public interface ISignalIdentifierReader
@@ -549,7 +564,10 @@ namespace torneTec.Common.MeasurementConfiguration
         ControlDesk.VariablesManagementInterfaces.Identifier.SignalIdentifier Deserialize(string identifier);
     }
 
-    public interface ISignalIdentifierSerializer { }
+    public interface ISignalIdentifierSerializer
+    {
+        string ExtractUniqueName(string variableUri);
+    }
 
     public interface ISignalBuffer2
     {

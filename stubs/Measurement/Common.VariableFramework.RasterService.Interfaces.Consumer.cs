@@ -26,8 +26,18 @@ namespace torneTec.Common.VariableFramework.RasterService.Interfaces.Consumer
     public interface IRasterGroup
     {
         string Name { get; }
+        double? CycleTime { get; }
         AcquisitionType AcquisitionType { get; }
+        RasterCapabilities TriggerCapabilities { get; }
         IEnumerable<IRasterDefinition> Rasters { get; }
+    }
+
+    public interface IRasterDefinition
+    {
+        string Name { get; }
+        double? CycleTime { get; }
+        AcquisitionType AcquisitionType { get; }
+        IVariableDescriptionPart Part { get; }
     }
 
     public interface IGenericRasterServiceResult<out T>

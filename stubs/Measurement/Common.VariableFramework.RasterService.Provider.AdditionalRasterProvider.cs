@@ -21,7 +21,11 @@ namespace torneTec.Common.VariableFramework.RasterService.Provider.AdditionalRas
 
         public string Name { get; }
 
+        public double? CycleTime => this.originalGroup.CycleTime;
+
         public AcquisitionType AcquisitionType => this.originalGroup.AcquisitionType;
+
+        public RasterCapabilities TriggerCapabilities => this.originalGroup.TriggerCapabilities;
 
         public IEnumerable<IRasterDefinition> Rasters => this.originalGroup.Rasters;
     }

@@ -14,13 +14,18 @@ namespace torneTec.Common.VariableFramework.VariableDescriptionModel
         string Name { get; }
         IVariable ParentVariable { get; }
         IGroup ParentGroup { get; }
-        IVariableDescriptionContainer ParentContainerPart { get; }
+        IVariableDescriptionPart ParentContainerPart { get; }
     }
 
     public interface ICalculatedVariable : IVariable
     {
         string RasterSource { get; }
         IEnumerable<ICalculatedVariableInput> Inputs { get; }
+    }
+
+    public interface IVariableDescriptionPart
+    {
+        string Name { get; }
     }
 
     public interface IVariableDescriptionContainer
