@@ -39,7 +39,9 @@ namespace torneTec.Common.MeasurementConfiguration
     public interface IRasters : IEnumerable<IRaster>
     {
         int Count { get; }
+        IRaster this[int index] { get; }
         bool Contains(string name);
+        void Clear();
     }
 
     public interface IPlatform
