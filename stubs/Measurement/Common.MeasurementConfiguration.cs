@@ -1,7 +1,8 @@
 // Stand-in for the maker's measurement, variable and platform interface assemblies and COM interop libraries: namespace torneTec.Common.MeasurementConfiguration.
 // Declarations only, taken from the classes in src/ that implement these interfaces and from their callers.
-// Small behaviour: PathUtility (invalid characters of the file system), ExacticksAccess (stopwatch per name),
-// ExceptionLogger (writes to System.Diagnostics.Trace).
+// Small behaviour: Pair (value equality, src/ uses it as a dictionary key), PathUtility (invalid characters of the
+// file system), ExacticksAccess (stopwatch per name, result to Trace), ExceptionLogger (writes to Trace),
+// MouseUtilities (mouse position relative to a visual), RasterGroupComparer (orders raster groups by name).
 
 using System;
 using System.Collections.Generic;
