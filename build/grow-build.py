@@ -30,14 +30,16 @@ def all_files():
     return sorted(out)
 
 
+def items(files):
+    return "".join(f'    <{"Page" if f.endswith(".xaml") else "Compile"} Remove="{f}" />\n' for f in sorted(files))
+
+
 def write(excluded):
-    items = []
-    for f in sorted(excluded):
-        kind = "Page" if f.endswith(".xaml") else "Compile"
-        items.append(f'    <{kind} Remove="{f}" />')
+    out = with_code_behind(all_files(), stay_out())
     text = open(proj).read()
-    text = re.sub(r"(<!-- BEGIN not yet built -->\n).*?(    <!-- END not yet built -->)",
-                  lambda m: m.group(1) + "".join(i + "\n" for i in items) + m.group(2), text, flags=re.S)
+    for marker, files in (("stays out", out), ("not yet built", set(excluded) - out)):
+        text = re.sub(r"(<!-- BEGIN %s -->\n).*?(    <!-- END %s -->)" % (marker, marker),
+                      lambda m: m.group(1) + items(files) + m.group(2), text, flags=re.S)
     open(proj, "w").write(text)
 
 
@@ -65,7 +67,7 @@ def error_files():
 
 files = all_files()
 if sys.argv[1:] == ["--auto"]:
-    excluded = with_code_behind(files, stay_out())
+    excluded = set()
     while True:
         write(excluded)
         bad = error_files()
@@ -75,4 +77,4 @@ if sys.argv[1:] == ["--auto"]:
         excluded = with_code_behind(files, excluded | bad)
 else:
     keep = set(sys.argv[1:])
-    write(with_code_behind(files, {f for f in files if f not in keep} | stay_out()))
+    write(with_code_behind(files, {f for f in files if f not in keep}))
