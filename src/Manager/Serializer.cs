@@ -541,7 +541,7 @@ namespace torneTec.MeasurementConfiguration.Manager
         {
             var secRecorders = new SectionTreeStorage(SerializationTreeSection.Recorders);
             storage.AddSubSection(secRecorders);
-            foreach (Recorder rec in MeasurementSignalList.Instance.Recorders.Where(rec => !rec.IsTemporary))
+            foreach (Recorder rec in MeasurementSignalList.Instance.Recorders.Where<Recorder>(rec => !rec.IsTemporary))
             {
                 var secRecorder = new SectionTreeStorage(SerializationTreeSection.Recorder);
                 secRecorders.AddSubSection(secRecorder);
@@ -697,7 +697,7 @@ namespace torneTec.MeasurementConfiguration.Manager
                 foreach (var recSec in recordersSection.SubSections)
                 {
                     var recName = Convert.ToString(recSec[SerializationTreeSection.Key.Name]);
-                    Recorder recorder = MeasurementSignalList.Instance.Recorders.First(rec => rec.Name == recName);
+                    Recorder recorder = MeasurementSignalList.Instance.Recorders.First<Recorder>(rec => rec.Name == recName);
                     var signalList = recSec.FindSection(SerializationTreeSection.SignalList);
                     if (signalList != null)
                     {
@@ -1062,7 +1062,7 @@ namespace torneTec.MeasurementConfiguration.Manager
             if (secPlatform != null)
             {
                 var rasterName = Convert.ToString(secPlatform[SerializationTreeSection.Key.DefaultRaster]);
-                var raster = rasterContainer.Rasters.FirstOrDefault(r => r.Name == rasterName);
+                var raster = rasterContainer.Rasters.FirstOrDefault<IRasterInternal>(r => r.Name == rasterName);
                 rasterContainer.DefaultRaster = raster;
 
                 FillProp<bool>(secPlatform, SerializationTreeSection.Key.FilteredRastersView, b => { rasterContainer.FilteredRastersView = b; }, ToBoolean);

@@ -22,7 +22,6 @@ namespace torneTec.MeasurementConfiguration.Manager
   using torneTec.InterfaceDefinitions.PlatformManagement;
   using torneTec.LegacyRasterService.Events;
   using torneTec.MeasurementConfiguration.Helpers;
-  using torneTec.MeasurementConfiguration.InternalInterfaces;
   using torneTec.MeasurementConfiguration.Manager.DataLogging;
   using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
   using torneTec.MeasurementConfiguration.Messages;
@@ -362,7 +361,7 @@ namespace torneTec.MeasurementConfiguration.Manager
     public virtual IRaster InsertHardwarePollingRaster(string rasterName)
     {
       IRasterInternal result = null;
-      var hwpRasterInternal = this.HardwarePollingRasters.AsEnumerable();
+      var hwpRasterInternal = this.HardwarePollingRasters.AsEnumerable<IRasterInternal>();
 
       if (hwpRasterInternal.Any(r => r.Name == rasterName))
       {
@@ -420,7 +419,7 @@ namespace torneTec.MeasurementConfiguration.Manager
       IRaster hwPollingRaster = null;
       var hwpRasters = this.HardwarePollingRasters;
 
-      if (hwpRasters.Any())
+      if (hwpRasters.Any<IRasterInternal>())
       {
         IRaster raster = hwpRasters.OrderBy(r => r.SamplingPeriod).FirstOrDefault(r => r.SamplingPeriod >= 0.1);
         if (raster is null)

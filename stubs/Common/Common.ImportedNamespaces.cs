@@ -112,3 +112,17 @@ namespace torneTec.Common.Xml
     {
     }
 }
+
+namespace torneTec.Common.MeasurementDataModel
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace torneTec.Common.RasterService
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -11,5 +11,9 @@ namespace torneTec.ControlDeskSequenceController.Enums
         StartLocalOnlineCalibration,
         StopLocalOnlineCalibration,
         WithdrawVariableDescription,
+        AddVariableDescription,
+        ActivateVariableDescription,
+        PublishVariableDescription,
+        ReloadVariableDescription,
     }
 }

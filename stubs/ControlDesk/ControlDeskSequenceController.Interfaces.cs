@@ -34,6 +34,32 @@ namespace torneTec.ControlDeskSequenceController.Interfaces
         ISubVariableDescription OldVariableDescription { get; }
     }
 
+    public interface ICSCContextAddVariableDescription : ICSCContext
+    {
+        string PlatformId { get; }
+    }
+
+    public interface ICSCContextActivateVariableDescription : ICSCContext
+    {
+        string PlatformId { get; }
+    }
+
+    public interface ICSCContextReloadVariableDescription : ICSCContext
+    {
+        string PlatformId { get; }
+    }
+
+    public interface ICSCContextPublishVariableDescription : ICSCContext
+    {
+        string PlatformId { get; }
+
+        ControlDesk.VariablesManagementInterfaces.Model.IVariableDescription NewVariableDescription { get; }
+
+        IRasterService RasterService { get; }
+
+        IAddRemoveRaster AdditionalRasterProvider { get; }
+    }
+
     public interface ICSCErrorInfo
     {
         bool Success { get; }
@@ -77,5 +103,25 @@ namespace torneTec.ControlDeskSequenceController.Interfaces
     public interface ICSCSequenceEventsWithdrawVariableDescription
     {
         event CSCStepHandler DeleteRasters;
+    }
+
+    public interface ICSCSequenceEventsAddVariableDescription
+    {
+        event CSCStepHandler PrepareRasters;
+    }
+
+    public interface ICSCSequenceEventsActivateVariableDescription
+    {
+        event CSCStepHandler PrepareRasters;
+    }
+
+    public interface ICSCSequenceEventsReloadVariableDescription
+    {
+        event CSCStepHandler PrepareRasters;
+    }
+
+    public interface ICSCSequenceEventsPublishVariableDescription
+    {
+        event CSCStepHandler CreateRasters;
     }
 }

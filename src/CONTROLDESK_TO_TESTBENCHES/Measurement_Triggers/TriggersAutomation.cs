@@ -147,7 +147,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
       bool result = false;
       if(trigger is string)
       {
-        result = Owner.FirstOrDefault(p => p.Name == (string)trigger) != null;
+        result = Owner.FirstOrDefault<PlatformTrigger>(p => p.Name == (string)trigger) != null;
 			}
       return result;
 		}
@@ -182,7 +182,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
       {
         if(trigger is string)
         {
-          return new TriggerAutomation(Owner.First(t => t.Name == (string)trigger));
+          return new TriggerAutomation(Owner.First<PlatformTrigger>(t => t.Name == (string)trigger));
 				}
         else
         {

@@ -62,7 +62,7 @@ namespace torneTec.MeasurementConfiguration.Manager
       {
         ++i;
         triggerName = Resources.stringHostTrigger + " " + i.ToString(CultureInfo.InvariantCulture);
-        htg = this.FirstOrDefault(t => t.Name == triggerName);
+        htg = this.FirstOrDefault<HostTrigger>(t => t.Name == triggerName);
       } while (htg != null);
       return triggerName;
     }
@@ -99,7 +99,7 @@ namespace torneTec.MeasurementConfiguration.Manager
     /// <returns>True if the HostTriggers exist in the collection, false otherwise.</returns>
     public bool Contains(string name)
     {
-      return (this.Any(trigger => trigger.Name == name));
+      return (this.Any<HostTrigger>(trigger => trigger.Name == name));
     }
     #endregion
 

@@ -390,7 +390,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Recording
             set
             {
                 // Don't allow duplicate names when saving is not enabled.
-                if (!SaveMeasurementBufferEnabled && Name != value && MeasurementSignalList.Instance.Recorders.Any(r => r.Name == value))
+                if (!SaveMeasurementBufferEnabled && Name != value && MeasurementSignalList.Instance.Recorders.Any<Recorder>(r => r.Name == value))
                 {
                     if (AutomationFlag.IsAutomated)
                     {

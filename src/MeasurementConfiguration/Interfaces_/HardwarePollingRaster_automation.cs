@@ -317,7 +317,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                     }
                     else if (mpPlatform != null)
                     {
-                        RasterGroup rasterGroup = mpPlatform.Rasters.FirstOrDefault(group => group.Name == Owner.Name) as RasterGroup;
+                        RasterGroup rasterGroup = mpPlatform.Rasters.FirstOrDefault<IRasterInternal>(group => group.Name == Owner.Name) as RasterGroup;
                         if (rasterGroup != null)
                         {
                             rasterGroup.RemoveHardwarePollingRaster();

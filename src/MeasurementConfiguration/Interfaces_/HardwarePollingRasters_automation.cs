@@ -154,7 +154,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             bool result = false;
             if (raster is string)
             {
-                result = Owner.FirstOrDefault(p => p.Name == (string)(raster)) != null;
+                result = Owner.FirstOrDefault<IRasterInternal>(p => p.Name == (string)(raster)) != null;
             }
 
             return result;
@@ -179,7 +179,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             {
                 if (raster is string)
                 {
-                    return new HardwarePollingRasterAutomation(Owner.First(r => r.Name == (string)(raster)));
+                    return new HardwarePollingRasterAutomation(Owner.First<IRasterInternal>(r => r.Name == (string)(raster)));
                 }
                 else
                 {

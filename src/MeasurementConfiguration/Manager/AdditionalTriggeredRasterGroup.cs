@@ -4,7 +4,6 @@ using torneTec.Common.MeasurementConfiguration;
 using torneTec.Common.MessageHandler;
 using torneTec.ControlDesk.VariablesManagementInterfaces.NG;
 using torneTec.MeasurementConfiguration.Helpers;
-using torneTec.MeasurementConfiguration.Manager.Internal.Signal;
 using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
 using torneTec.MeasurementConfiguration.Messages;
 using torneTec.MeasurementConfiguration.Properties;

@@ -11,7 +11,6 @@ using torneTec.Common.VariableFramework.RasterService.Interfaces.Consumer;
 using torneTec.Common.VariableFramework.VariableDescriptionModel;
 using torneTec.ControlDesk.VariablesManagementInterfaces.Identifier;
 using torneTec.MeasurementConfiguration.Helpers;
-using torneTec.MeasurementConfiguration.Manager.Internal.Platform;
 using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
 using torneTec.MeasurementConfiguration.Properties;
 

@@ -5,7 +5,6 @@ using torneTec.Common.Types.Utilities;
 using torneTec.Common.VariableFramework.VariableDescriptionModel;
 using torneTec.ControlDesk.VariablesManagementInterfaces;
 using torneTec.ControlDesk.VariablesManagementInterfaces.Identifier;
-using torneTec.MeasurementConfiguration.Manager.Contexts;
 using torneTec.MeasurementConfiguration.Manager.ContextMenus;
 using torneTec.MeasurementConfiguration.Helpers;
 using torneTec.Common.MeasurementConfiguration;

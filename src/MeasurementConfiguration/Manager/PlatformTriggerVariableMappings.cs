@@ -13,8 +13,6 @@ using torneTec.Common.BasicVarDesc;
 using torneTec.ControlDesk.VariablesManagementInterfaces;
 using torneTec.Common.VariableFramework.VariableDescriptionModel;
 using torneTec.ControlDesk.VariablesManagementInterfaces.Identifier;
-using torneTec.MeasurementConfiguration.Manager.Configuration.Serializing;
-using torneTec.MeasurementConfiguration.Manager.Contexts;
 using torneTec.MeasurementConfiguration.Helpers;
 using torneTec.Common.DaqTCC;
 using System.Linq;

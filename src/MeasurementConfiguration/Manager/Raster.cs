@@ -15,7 +15,6 @@ using torneTec.Common.Types.Utilities;
 using torneTec.ControlDesk.Configuration.Settings;
 using torneTec.MeasurementConfiguration.Helpers;
 using torneTec.MeasurementConfiguration.Manager.ContextMenus;
-using torneTec.MeasurementConfiguration.Manager.Enums;
 using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
 using torneTec.MeasurementConfiguration.Messages;
 using torneTec.MeasurementConfiguration.Properties;

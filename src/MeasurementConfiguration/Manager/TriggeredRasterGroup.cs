@@ -9,7 +9,6 @@ using torneTec.Common.MeasurementConfiguration;
 using torneTec.Common.Serialize;
 using torneTec.MeasurementConfiguration.Manager.ContextMenus;
 using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
-using torneTec.MeasurementConfiguration.Manager.Supporting;
 using torneTec.Serializing;
 using torneTec.Visualization;
 using torneTec.Visualization.PropertyGrid;

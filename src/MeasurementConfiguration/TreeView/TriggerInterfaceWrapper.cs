@@ -4,7 +4,6 @@ using torneTec.Common.ExtensibleContextMenus;
 using torneTec.Common.Types.ExtensionMethods.ImagingExtension;
 using torneTec.MeasurementConfiguration.Manager;
 using torneTec.MeasurementConfiguration.Manager.ContextMenus;
-using torneTec.MeasurementConfiguration.Manager.FieldHandler;
 using System.Windows.Media.Imaging;
 using torneTec.Common.MeasurementConfiguration.Rasters;
 using torneTec.Common.MeasurementConfiguration;

@@ -210,7 +210,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             bool contains = false;
             if (raster is string)
             {
-                contains = Owner.FirstOrDefault(p => p.Name == (string)raster) != null;
+                contains = Owner.FirstOrDefault<IRasterInternal>(p => p.Name == (string)raster) != null;
             }
             return contains;
         }
@@ -252,7 +252,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             {
                 if (raster is string)
                 {
-                    return CreateRasterAutomation(Owner.First(r => r.Name == (string)raster));
+                    return CreateRasterAutomation(Owner.First<IRasterInternal>(r => r.Name == (string)raster));
                 }
                 else
                 {

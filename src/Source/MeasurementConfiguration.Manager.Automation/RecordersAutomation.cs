@@ -278,7 +278,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 throw new InvalidOperationException(Resources.stringInvalidOperationWithoutActiveExperiment);
             }
 
-            return this.Owner.FirstOrDefault(p => p.Name == recorderName) != null;
+            return this.Owner.FirstOrDefault<Recorder>(p => p.Name == recorderName) != null;
         }
 
         int IXaRecordersInternal.Count
@@ -305,7 +305,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             {
                 if (recorder is string)
                 {
-                    return this.GetRecorderAutomation(this.Owner.First(r => r.Name == (string)recorder));
+                    return this.GetRecorderAutomation(this.Owner.First<Recorder>(r => r.Name == (string)recorder));
                 }
                 else
                 {
@@ -353,7 +353,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 throw new System.IO.FileNotFoundException();
             }
 
-            if (!string.IsNullOrEmpty(newName) && this.Owner.Any(rec => rec.Name == newName))
+            if (!string.IsNullOrEmpty(newName) && this.Owner.Any<Recorder>(rec => rec.Name == newName))
             {
                 // recorder name used
                 throw new ArgumentException(MessageHandler.SubmitMessage(new RecorderNameExists(newName)).GetMessageText());

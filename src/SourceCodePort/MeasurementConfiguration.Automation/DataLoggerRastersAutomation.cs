@@ -195,7 +195,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 			Boolean contains = false;
 			if ( raster is String )
 			{
-				contains = Owner.FirstOrDefault( p => p.Name == ( String ) raster ) != null;
+				contains = Owner.FirstOrDefault<IRasterInternal>( p => p.Name == ( String ) raster ) != null;
 			}
 
 			return contains;
@@ -246,7 +246,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 			{
 				if ( raster is String )
 				{
-					return CreateRasterAutomation( Owner.First( r => r.Name == ( String ) raster ) );
+					return CreateRasterAutomation( Owner.First<IRasterInternal>( r => r.Name == ( String ) raster ) );
 				}
 
 				int index = ( Int32 ) raster;

@@ -179,7 +179,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             bool contains = false;
 
             if (platform is string)
-                contains = Owner.FirstOrDefault(p => p.DisplayName == (string)platform) != null;
+                contains = Owner.FirstOrDefault<Platform>(p => p.DisplayName == (string)platform) != null;
 
             return contains;
         }
@@ -210,7 +210,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             try
             {
                 if (platform is string)
-                    return new PlatformAutomation(Owner.First(p => p.DisplayName == (string)platform));
+                    return new PlatformAutomation(Owner.First<Platform>(p => p.DisplayName == (string)platform));
 
                 return new PlatformAutomation(Owner[(int)platform]);
             }

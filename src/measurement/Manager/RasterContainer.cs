@@ -23,7 +23,6 @@ using torneTec.ControlDesk.Windows.Dialogs.InputDialog;
 using torneTec.InterfaceDefinitions.PlatformManagement;
 using torneTec.MeasurementConfiguration.Helpers;
 using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
-using torneTec.MeasurementConfiguration.Manager.ProjectExperimentNx;
 using torneTec.MeasurementConfiguration.Properties;
 using torneTec.Visualization;
 using torneTec.Visualization.PropertyGrid;
@@ -289,7 +288,7 @@ namespace torneTec.MeasurementConfiguration.Manager
             if (!HideRastersForPlatform.Contains(((Platform)this.Platform).PlatformObject.ProvidedPlatformType))
             {
                 int maxCount = MeasurementSignalList.Instance.GeneralProperties.MaximumNumberOfDisplayedRasters;
-                foreach (IRaster raster in this.Rasters.AsEnumerable().Take(maxCount))
+                foreach (IRaster raster in this.Rasters.AsEnumerable<IRasterInternal>().Take(maxCount))
                 {
                     this.DisplayedRastersCollection.Add(raster);
                 }

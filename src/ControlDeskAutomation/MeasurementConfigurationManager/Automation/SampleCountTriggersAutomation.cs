@@ -2,9 +2,7 @@ using torneTec.Common.Automation;
 using torneTec.Common.Automation.Implementation;
 using static torneTec.Common.Automation.STAInvoker;
 using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
-using torneTec.MeasurementConfiguration.Plugins.Internal;
 using torneTec.MeasurementConfiguration.Properties;
-using torneTec.ProjectExperiment.Managed.Triggers.InternalInterfaces;
 using torneTec.ToolAutomation.ControlDeskNG;
 using torneTec.ToolAutomation.ControlDeskNG.Internal;
 using System;
@@ -42,7 +40,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 			bool exists = false;
 			if (sampleCountTrigger is string)
 			{
-				exists = Owner.FirstOrDefault(t => t.Name == (string)sampleCountTrigger) != null;
+				exists = Owner.FirstOrDefault<SampleCountTrigger>(t => t.Name == (string)sampleCountTrigger) != null;
 			}
 			return exists;
 		}
@@ -66,7 +64,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 			{
 				if (sampleCountTrigger is string)
 				{
-					return new SampleCountTriggerAutomation(Owner.First(p => p.Name == (string)sampleCountTrigger));
+					return new SampleCountTriggerAutomation(Owner.First<SampleCountTrigger>(p => p.Name == (string)sampleCountTrigger));
 				}
 				else
 				{

@@ -202,7 +202,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 
             if (durationTrigger is string)
             {
-                contains = Owner.FirstOrDefault(t => t.Name == (string)durationTrigger) != null;
+                contains = Owner.FirstOrDefault<DurationTrigger>(t => t.Name == (string)durationTrigger) != null;
             }
 
             return contains;
@@ -227,7 +227,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             {
                 if (durationTrigger is string)
                 {
-                    return new DurationTriggerAutomation(Owner.First(p => p.Name == (string)durationTrigger));
+                    return new DurationTriggerAutomation(Owner.First<DurationTrigger>(p => p.Name == (string)durationTrigger));
                 }
                 else
                 {

@@ -5,8 +5,6 @@ using torneTec.Common.ExceptionHandling;
 using torneTec.Common.MeasurementConfiguration;
 using torneTec.Common.Serialize;
 using torneTec.MeasurementConfiguration.Manager;
-using torneTec.MeasurementConfiguration.Manager.Serialize;
-using torneTec.MeasurementConfiguration.Manager.Supporting;
 using torneTec.Serializing;
 using torneTec.Visualization;
 using torneTec.Visualization.PropertyGrid;

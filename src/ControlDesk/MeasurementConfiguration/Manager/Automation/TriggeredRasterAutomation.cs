@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 
 using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
-using torneTec.MeasurementConfiguration.Manager.DisposableImplementations;
 using torneTec.MeasurementConfiguration.Properties;
 
 using torneTec.ToolAutomation.ControlDeskNG;

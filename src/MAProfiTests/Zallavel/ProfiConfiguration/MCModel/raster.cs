@@ -2,7 +2,6 @@
 using System;
 using torneTec.Common.MeasurementConfiguration;
 using torneTec.Common.Types.Utilities;
-using torneTec.MeasurementConfiguration.Manager.Adapters;
 using torneTec.Visualization;
 using torneTec.Visualization.PropertyGrid;
 using System.ComponentModel;

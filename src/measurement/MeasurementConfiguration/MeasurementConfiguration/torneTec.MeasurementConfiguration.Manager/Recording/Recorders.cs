@@ -75,7 +75,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Recording
                 return this[(int)item];
 
             if (item is string)
-                return this.FirstOrDefault(rec => rec.DisplayName == item as string);
+                return this.FirstOrDefault<Recorder>(rec => rec.DisplayName == item as string);
 
             throw new ArgumentException();
         }
@@ -87,7 +87,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Recording
         /// <returns>true if it exists, otherwise false.</returns>
         public bool Contains(string name)
         {
-            return this.Any(rec => rec.DisplayName == name);
+            return this.Any<Recorder>(rec => rec.DisplayName == name);
         }
 
         IEnumerator<IRecorder> IEnumerable<IRecorder>.GetEnumerator()
@@ -158,7 +158,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Recording
                     var nameOk = true;
 
                     // Another recorder has the same name, so let the user modify it.
-                    if (this.Any(rec => rec.Name == newName))
+                    if (this.Any<Recorder>(rec => rec.Name == newName))
                     {
                         nameOk = false;
 
@@ -232,7 +232,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Recording
             var oldName = recorder.Name;
             var proposedName = string.IsNullOrEmpty(newName) ? Convert.ToString(root["Name"]) : newName;
 
-            if (string.IsNullOrEmpty(proposedName) || this.Any(rec => rec.Name == proposedName))
+            if (string.IsNullOrEmpty(proposedName) || this.Any<Recorder>(rec => rec.Name == proposedName))
                 proposedName = oldName;
 
             // Create the signal list.
@@ -306,19 +306,19 @@ namespace torneTec.MeasurementConfiguration.Manager.Recording
         [Browsable(false)]
         public bool CanBeStarted
         {
-            get { return this.Any(r => r.CanBeStarted); }
+            get { return this.Any<Recorder>(r => r.CanBeStarted); }
         }
 
         [Browsable(false)]
         public bool CanStartTriggerBeInvoked
         {
-            get { return this.Any(r => r.CanStartTriggerBeInvoked); }
+            get { return this.Any<Recorder>(r => r.CanStartTriggerBeInvoked); }
         }
 
         [Browsable(false)]
         public bool CanBeStopped
         {
-            get { return this.Any(r => r.CanBeStopped); }
+            get { return this.Any<Recorder>(r => r.CanBeStopped); }
         }
 
         public void RaisePropertyChanged(string propertyName)
