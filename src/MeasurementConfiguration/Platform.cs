@@ -421,10 +421,10 @@ namespace torneTec.MeasurementConfiguration.Manager
 
       if (hwpRasters.Any<IRasterInternal>())
       {
-        IRaster raster = hwpRasters.OrderBy(r => r.SamplingPeriod).FirstOrDefault(r => r.SamplingPeriod >= 0.1);
+        IRaster raster = hwpRasters.OrderBy((IRasterInternal r) => r.SamplingPeriod).FirstOrDefault(r => r.SamplingPeriod >= 0.1);
         if (raster is null)
         {
-          raster = hwpRasters.OrderByDescending(r => r.SamplingPeriod).First();
+          raster = hwpRasters.OrderByDescending((IRasterInternal r) => r.SamplingPeriod).First();
         }
 
         hwPollingRaster = raster;
@@ -602,7 +602,7 @@ namespace torneTec.MeasurementConfiguration.Manager
             this.EnsureStartTrigger(triggeredRaster);
             if (triggeredRaster.StopTrigger is null)
             {
-              triggeredRaster.StopTrigger = MeasurementSignalList.Instance.SampleCountTriggers.AddUniqueSampleCountTrigger();
+              triggeredRaster.StopTrigger = ((SampleCountTriggers)MeasurementSignalList.Instance.SampleCountTriggers).AddUniqueSampleCountTrigger();
             }
           }
 
@@ -624,7 +624,7 @@ namespace torneTec.MeasurementConfiguration.Manager
             this.EnsureStartTrigger(triggeredRaster);
             if (triggeredRaster.StopTrigger is null)
             {
-              triggeredRaster.StopTrigger = MeasurementSignalList.Instance.DurationTriggers.AddUniqueDurationTrigger(raster);
+              triggeredRaster.StopTrigger = ((DurationTriggers)MeasurementSignalList.Instance.DurationTriggers).AddUniqueDurationTrigger(raster);
             }
           }
 

@@ -9,5 +9,5 @@ namespace torneTec.Common.Core
 
     public interface INotifyPropertyChangedCOMEvents { }
     public interface INotifyPropertyChangedEvents { }
-    public delegate void PropertyChangedEventHandlerCOM(object sender, System.EventArgs e);
+    public delegate void PropertyChangedEventHandlerCOM(object sender, string propertyName);
 }

@@ -60,6 +60,8 @@ namespace torneTec.ControlDesk.VariablesManagementInterfaces
     public interface IVarDescWrapperConverter
     {
         IVariable GetModernForLegacy(IVDVariable legacyVariable);
+
+        IVDVariable GetLegacyForModern(IVariable variable);
     }
 
     /// <summary>Converts dragged variables to and from drag and drop data.</summary>

@@ -25,9 +25,15 @@ namespace torneTec.Common.BasicVarDesc
 
     public interface IVDVariableDescription
     {
+        IVDVariables Variables { get; }
         int Active { get; }
         IVDInformation Information { get; }
         IVDRelatedFiles RelatedFiles { get; }
+    }
+
+    public interface IVDVariables
+    {
+        IVDVariable Item(string uniqueName);
     }
 
     public interface IVDInformation

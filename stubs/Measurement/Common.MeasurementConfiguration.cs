@@ -577,7 +577,10 @@ namespace torneTec.Common.MeasurementConfiguration
         void SafeClose();
     }
 
-    public interface IProgressWindowFactory { }
+    public interface IProgressWindowFactory
+    {
+        IProgressWindow CreateProgressWindow(StartBehavior startBehavior);
+    }
 
     public interface IToolWindowSite
     {
@@ -883,16 +886,17 @@ namespace torneTec.Common.MeasurementConfiguration
         Yes,
     }
 
-    public enum HelpPageItem
+    /// <summary>Help ids of the property pages (the HelpID attribute takes an int).</summary>
+    public static class HelpPageItem
     {
-        RasterDownsamplingFactor,
-        RasterTriggeredAutoRepeatBehavior,
-        RasterTriggeredAutoRepeatEnabled,
-        RasterTriggeredCaptureState,
-        RasterTriggeredMultiCaptureHistoryEnabled,
-        RecorderMeasurementTimestampsEnabled,
-        RecorderName,
-        RecorderStorageInformation,
+        public const int RasterDownsamplingFactor = 101;
+        public const int RasterTriggeredAutoRepeatBehavior = 102;
+        public const int RasterTriggeredAutoRepeatEnabled = 103;
+        public const int RasterTriggeredCaptureState = 104;
+        public const int RasterTriggeredMultiCaptureHistoryEnabled = 105;
+        public const int RecorderMeasurementTimestampsEnabled = 106;
+        public const int RecorderName = 107;
+        public const int RecorderStorageInformation = 108;
     }
 
     public enum StreamMode

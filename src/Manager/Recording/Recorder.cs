@@ -144,7 +144,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Recording
 
         public IEnumerable<SignalInfo> GetSignalInfos()
         {
-            var infos = from sig in signals
+            var infos = from ISignalInternal sig in signals
                         select new SignalInfo(sig) { Recorded = GetOriginRecorded(sig.Origin), Active = true };
 
             return IsActive ? infos : deactivatedList;
@@ -166,7 +166,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Recording
         private void Deactivate()
         {
             foreach (var info in
-                from sig in signals
+                from ISignalInternal sig in signals
                 select new SignalInfo(sig) { Recorded = GetOriginRecorded(sig.Origin), Active = true })
             {
                 AddInactiveSignal(info);

@@ -8,6 +8,7 @@ using torneTec.Common.MeasurementConfiguration;
 using torneTec.Common.PlatformServices;
 using torneTec.Common.Types.Utilities;
 using torneTec.Common.VariableFramework.RasterService.Interfaces.Consumer;
+using IRasterGroup = torneTec.Common.VariableFramework.RasterService.Interfaces.Consumer.IRasterGroup;
 using torneTec.Common.VariableFramework.VariableDescriptionModel;
 using torneTec.ControlDesk.VariablesManagementInterfaces.Identifier;
 using torneTec.MeasurementConfiguration.Helpers;
@@ -28,7 +29,7 @@ namespace torneTec.MeasurementConfiguration.Manager
       Platforms platforms,
       IRasterService rasterService,
       IVariableDescriptionContainer container)
-      : base("__Calculated", (IPlatforms) platforms, RasterCapabilities.None, rasterService, (IPlatformController) null)
+      : base("__Calculated", platforms, RasterCapabilities.None, rasterService, (IAddRemoveRaster) null)
     {
       this.container = container;
       this.DisplayName = "Calculated";
@@ -75,7 +76,7 @@ namespace torneTec.MeasurementConfiguration.Manager
       RasterGroup obj = this.Rasters.FirstOrDefault<IRaster>((Func<IRaster, bool>) (group => group.Name == raster.Name)) as RasterGroup;
       if (obj == null)
       {
-        obj = new RasterGroup((IRasterContainer) this);
+        obj = new RasterGroup((RasterContainer) this);
         obj.Add(raster);
         int index = raster.Type != RasterTypes.CyclicRaster ? ((Collection<IRasterInternal>) this.Rasters).Count : 0;
         ((Collection<IRasterInternal>) this.Rasters).Insert(index, (IRasterInternal) obj);

@@ -37,6 +37,8 @@ namespace torneTec.MeasurementConfiguration.Manager
             }
         }
 
+        IRaster IRasters.this[int index] => this[index];
+
         public bool Contains(string name)
         {
             return ((IEnumerable<IRasterInternal>)this).Any(raster => raster.Name == name);

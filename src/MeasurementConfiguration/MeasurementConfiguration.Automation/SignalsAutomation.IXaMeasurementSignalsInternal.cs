@@ -157,6 +157,14 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             MeasurementSignalList.Instance.RemoveAllSignals();
         }
 
+        /// <summary>
+        /// Checks the bandwidth of the signals (not checked in this version, as for a single signal).
+        /// </summary>
+        public BandwidthCheckState CheckBandwidth()
+        {
+            return default(BandwidthCheckState);
+        }
+
         #endregion
         #endregion
 

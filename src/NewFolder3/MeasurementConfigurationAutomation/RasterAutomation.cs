@@ -294,7 +294,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 
         MeasurementRasterType IXaMeasurementRasterInternal.Type
         {
-            get { return Owner.Type; }
+            get { return (MeasurementRasterType)Owner.Type; }
         }
 
         double IXaMeasurementRasterInternal.SamplingPeriod
@@ -347,7 +347,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             {
                 string internal_path;
                 MeasurementSignalList.SplitIdentificationString(variableIdentifier as string, out platformName, out internal_path, out uniqueName);
-                MeasurementSignalList.Instance.TranslateFromMpPath(ref platformName, ref uniqueName, loadVariables: true);
+                MeasurementSignalList.Instance.TranslateFromMpPath(ref platformName, ref uniqueName, true);
             }
 
             IPlatformNameProvider platformNameProvider = ServiceAccess.GetService<IPlatformNameProvider>();

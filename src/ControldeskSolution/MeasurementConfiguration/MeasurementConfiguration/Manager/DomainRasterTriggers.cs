@@ -61,7 +61,7 @@ namespace torneTec.MeasurementConfiguration.Manager
         public void Remove(RasterTriggerDto rasterTriggerDto)
         {
             DomainRasterTrigger value;
-            if(!domainRasterTriggers.Remove(rasterTriggerDto.Id, out value))
+            if(!domainRasterTriggers.TryGetValue(rasterTriggerDto.Id, out value) || !domainRasterTriggers.Remove(rasterTriggerDto.Id))
             {
                 throw new ArgumentException();
             }

@@ -11,5 +11,7 @@ namespace torneTec.MeasurementConfiguration.Manager.InternalInterfaces
         void AutoRestartCapture();
 
         bool IsDataLoggerRaster { get; }
+
+        IAdditionalRaster AddAdditionalRaster(string name);
     }
 }

@@ -6,6 +6,7 @@ using torneTec.Common.Types.Collections;
 using torneTec.Common.Types.Utilities;
 using torneTec.Common.VariableFramework.RasterService.Interfaces;
 using torneTec.Common.VariableFramework.RasterService.Interfaces.Consumer;
+using IRasterGroup = torneTec.Common.VariableFramework.RasterService.Interfaces.Consumer.IRasterGroup;
 using torneTec.Common.VariableFramework.VariableDescriptionModel;
 using torneTec.Common.VariableFramework.VariableDescriptionModel.Identifier;
 using torneTec.COORDINAOTRINTERFACESLib2;
@@ -434,6 +435,12 @@ namespace torneTec.MeasurementConfiguration.Manager
         }
 
         return this.FindBestSignal();
+      }
+
+      private ISignalInternal FindBestSignal()
+      {
+        IRaster defaultRaster = this.RasterContainer.DefaultRaster;
+        return this.FirstOrDefault<ISignalInternal>(s => s.Raster == defaultRaster) ?? this.FirstOrDefault<ISignalInternal>();
       }
 
       public void UpdateDisplayName()

@@ -122,7 +122,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Recording
         /// <returns>The created recorder instance.</returns>
         public Recorder CreateRecorder()
         {
-            var existingNames = new HashSet<string>(this.Select(rec => rec.Name));
+            var existingNames = new HashSet<string>(this.Select((Recorder rec) => rec.Name));
             var entry = Enumerable.Range(1, int.MaxValue)
                                    .Select(i => new { Name = string.Format(Resources.stringRecorderDefaultName, i), Index = i })
                                    .First(item => !existingNames.Contains(item.Name));
