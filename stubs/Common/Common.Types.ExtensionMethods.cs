@@ -1,6 +1,7 @@
 // Stand-in for the maker's common framework assemblies: the extension-method namespaces
 // torneTec.Common.Types.ExtensionMethods(.EnumerableExtension, .ImagingExtension, .ListExtension,
 // .ValueTypesExtension) and torneTec.Common.Types.ImagingExtension, with the extensions the files call.
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -43,9 +44,19 @@ namespace torneTec.Common.Types.ExtensionMethods.EnumerableExtension
 
 namespace torneTec.Common.Types.ExtensionMethods.ListExtension
 {
-    // The files import this namespace but call none of its extensions.
     public static class ListExtension
     {
+        /// <summary>Removes every item of the list that matches the predicate.</summary>
+        public static void RemoveItems<T>(this IList<T> list, Func<T, bool> predicate)
+        {
+            for (int i = list.Count - 1; i >= 0; --i)
+            {
+                if (predicate(list[i]))
+                {
+                    list.RemoveAt(i);
+                }
+            }
+        }
     }
 }
 

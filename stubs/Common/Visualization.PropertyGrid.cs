@@ -1,5 +1,6 @@
 // Stand-in for the maker's common framework assemblies: namespace torneTec.Visualization.PropertyGrid.
-// The property-grid attributes with the constructors the files use (the grid itself is the host's).
+// The property-grid attributes with the constructors the files use, and IXGrid, the service interface of the grid
+// (the grid itself is the host's).
 using System;
 
 namespace torneTec.Visualization.PropertyGrid
@@ -93,5 +94,11 @@ namespace torneTec.Visualization.PropertyGrid
         public UnitAttribute(string unit)
         {
         }
+    }
+
+    public interface IXGrid
+    {
+        void BringToFront();
+        void SetSelectedObject(object selectedObject, object context);
     }
 }

@@ -3,7 +3,9 @@
 
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Windows;
+using System.Windows.Media;
 using torneTec.Common.BasicVarDesc;
 using torneTec.Common.VariableFramework.VariableDescriptionModel;
 using torneTec.ControlDesk.VariablesManagementInterfaces.Identifier;
@@ -31,6 +33,8 @@ namespace torneTec.ControlDesk.VariablesManagementInterfaces
         IVariableBrowser VariableBrowser { get; }
 
         IVariableStateManager VariableStateManager { get; }
+
+        IVariablesManagementOptions Options { get; }
 
         event EventHandler<VariableIdentifierChangedEventArgs> VariableIdentifierChanged;
     }
@@ -78,6 +82,14 @@ namespace torneTec.ControlDesk.VariablesManagementInterfaces
     public interface IVariableUrnSerializer : ISignalIdentifierSerializer
     {
         string ExtractVariableMapping(string uri);
+    }
+
+    /// <summary>The options of the variables management that the variable lists follow.</summary>
+    public interface IVariablesManagementOptions
+    {
+        Color AlternatingRowColor { get; }
+
+        event PropertyChangedEventHandler OptionChanged;
     }
 
     public interface IVariablesManagementToolAutomationProvider

@@ -14,7 +14,9 @@ using torneTec.Common.DataTypes;
 namespace torneTec.Common.MeasurementConfiguration
 {
     public delegate void TriggerOccurredEventHandler(double timestamp);
+    public delegate void SignalAddedEventHandler(ISignal signal, bool temporary);
     public delegate void SignalRemovingEventHandler(ISignal sender);
+    public delegate void PrepareRemoveSignalsEventHandler(ISignal[] signals);
     public delegate void SignalReplacingEventHandler(ISignal sender, ISignal newSignal);
     public delegate void RecorderStartedEventHandler(IRecorder recorder, double startTime);
     public delegate void RecorderStoppedEventHandler(IRecorder recorder, double stopTime, string path);
@@ -145,7 +147,11 @@ namespace torneTec.Common.MeasurementConfiguration
         bool Enabled { get; set; }
     }
 
-    public interface ITriggers { }
+    public interface ITriggers
+    {
+        int Count { get; }
+        ITrigger Item(int item);
+    }
 
     public interface ITriggerEvents
     {
@@ -446,6 +452,7 @@ namespace torneTec.Common.MeasurementConfiguration
     {
         bool AutoRestartMeasuring { get; set; }
         bool AskBeforeRestartMeasuring { get; set; }
+        int MaximumNumberOfDisplayedRasters { get; set; }
     }
 
     public interface IVariableVisualizationOptionsChangedEvents
@@ -588,12 +595,6 @@ namespace torneTec.Common.MeasurementConfiguration
 
     public interface IToolWindow { }
 
-    public interface IXGrid
-    {
-        void BringToFront();
-        void SetSelectedObject(object selectedObject, object context);
-    }
-
     public interface IRibbonState
     {
         void Update();
@@ -618,12 +619,26 @@ namespace torneTec.Common.MeasurementConfiguration
     public interface IAdditionalRasterGroup : VariableFramework.RasterService.Interfaces.Consumer.IRasterGroup { }
     public interface IRasterProvider { }
     public interface IRasterProviderAccess { }
-    public interface IMeasurementConfigurationEvents { }
+
+    public interface IMeasurementConfigurationEvents
+    {
+        event SignalAddedEventHandler SignalAdded;
+        event SignalRemovingEventHandler SignalRemoving;
+        event PrepareRemoveSignalsEventHandler PrepareRemoveSignals;
+    }
+
     public interface IMeasurementConfigurationEventsCOM { }
     public interface IMeasurementConfigurationControlServices { }
     public interface IMeasurementConfigurationManagerServices { }
     public interface IMeasurementConfigurationServices { }
-    public interface IMeasurementFileTypeInformation { }
+
+    public interface IMeasurementFileTypeInformation
+    {
+        string ExportFilter { get; }
+        string StreamingFilter { get; }
+        string GetDescriptionForExtension(string extension);
+    }
+
     public interface IMeasurementSignalAccess { }
     public interface IMessageDataTag { }
     public interface IDataLoggerTemplateConfiguration { }

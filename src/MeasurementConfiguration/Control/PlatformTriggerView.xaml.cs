@@ -354,7 +354,7 @@ namespace torneTec.MeasurementConfiguration.Control
             IDropSupport variableMappings = this.VariableMappings as IDropSupport;
             if (variableMappings != null)
             {
-                args.Effects = variableMappings.OnDragEnter(sender, args);
+                args.Effects = (DragDropEffects)variableMappings.OnDragEnter(sender, args);
             }
         }
 
@@ -370,7 +370,7 @@ namespace torneTec.MeasurementConfiguration.Control
             IDropSupport mappings = this.VariableMappings as IDropSupport;
             if (mappings != null)
             {
-                args.Effects = mappings.OnDragOver(sender, args);
+                args.Effects = (DragDropEffects)mappings.OnDragOver(sender, args);
             }
         }
 

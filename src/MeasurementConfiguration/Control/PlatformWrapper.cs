@@ -10,6 +10,7 @@ namespace torneTec.MeasurementConfiguration.Control
     using System.Windows.Data;
     using System.Windows.Media.Imaging;
     using Common;
+    using Common.DataTypes;
     using Common.ManagedResources;
     using Common.MeasurementConfiguration;
     using Common.Types.ExtensionMethods.ImagingExtension;

@@ -92,7 +92,7 @@ namespace torneTec.MeasurementConfiguration.Control
             IDropSupport dropSupport = this.DataContext as IDropSupport;
             if (dropSupport != null)
             {
-                args.Effects = dropSupport.OnDragEnter(sender, args);
+                args.Effects = (System.Windows.DragDropEffects)dropSupport.OnDragEnter(sender, args);
                 args.Handled = true;
             }
         }
@@ -108,7 +108,7 @@ namespace torneTec.MeasurementConfiguration.Control
             IDropSupport dropSupport = this.DataContext as IDropSupport;
             if (dropSupport != null)
             {
-                args.Effects = dropSupport.OnDragOver(sender, args);
+                args.Effects = (System.Windows.DragDropEffects)dropSupport.OnDragOver(sender, args);
                 args.Handled = true;
             }
         }

@@ -330,7 +330,7 @@ namespace torneTec.MeasurementConfiguration.Control
 			
 			if (dropSupport != null)
 			{
-				this.effect = dropSupport.OnDragEnter(sender, args);
+				this.effect = (DragDropEffects)dropSupport.OnDragEnter(sender, args);
 			}
 
 			args.Effects = this.effect;
@@ -342,7 +342,7 @@ namespace torneTec.MeasurementConfiguration.Control
 
 			if (dropSupport != null)
 			{
-				this.effect = dropSupport.OnDragOver(sender, args);
+				this.effect = (DragDropEffects)dropSupport.OnDragOver(sender, args);
 			}
 
 			args.Effects = this.effect;

@@ -93,7 +93,7 @@ namespace torneTec.MeasurementConfiguration.Control
 
 		void IMeasurementConfigurationInit.Locate(object item, bool showProperties)
 		{
-			configurationControl.Locate(item);
+			configurationControl.Locate(item, false);
 
 			if (showProperties)
 			{

@@ -345,7 +345,7 @@ namespace torneTec.MeasurementConfiguration.Control
       var dropSupport = this.treeViewMeasurementConfiguration.SelectedItem as IDropSupport;
       if (dropSupport != null)
       {
-        args.Effects = dropSupport.OnDragOver(sender, args);
+        args.Effects = (DragDropEffects)dropSupport.OnDragOver(sender, args);
         args.Handled = true;
       }
     }
@@ -511,7 +511,7 @@ namespace torneTec.MeasurementConfiguration.Control
 
       if (dropSupport != null)
       {
-        args.Effects = dropSupport.OnDragEnter(sender, args);
+        args.Effects = (DragDropEffects)dropSupport.OnDragEnter(sender, args);
         args.Handled = true;
       }
     }
@@ -526,7 +526,7 @@ namespace torneTec.MeasurementConfiguration.Control
       var dropSupport = this.GetInterfaceForItem<IDropSupport>(sender);
       if (dropSupport != null)
       {
-        args.Effects = dropSupport.OnDragOver(sender, args);
+        args.Effects = (DragDropEffects)dropSupport.OnDragOver(sender, args);
         args.Handled = true;
       }
     }
@@ -544,7 +544,7 @@ namespace torneTec.MeasurementConfiguration.Control
       var dropSupport = this.GetInterfaceForItem<IDropSupport>(sender);
       if (dropSupport != null)
       {
-        args.Effects = dropSupport.OnDragLeave(sender, args);
+        args.Effects = (DragDropEffects)dropSupport.OnDragLeave(sender, args);
         args.Handled = true;
       }
     }

@@ -332,7 +332,7 @@ namespace torneTec.MeasurementConfiguration.Control {
                     : SortDirection.None;
             }
 
-            com1 = (sortedColumnNew == ColumnTypes.Raster)
+            com1 = (sortedColumnNew == ColumnTypes.Rasters)
             ? VariableInfo.GetRasterComparer(sortRaster, ascending)
             : VariableInfo.GetComparer(sortedColumnNew, ascending);
 
@@ -653,14 +653,14 @@ namespace torneTec.MeasurementConfiguration.Control {
 
         protected void OnDragEnter(object sender, DragEventArgs args) {
             args.Effects = WorkingContext is IDropSupport dropSupport && !dragFromHere
-                ? dropSupport.OnDragEnter(sender, args)
+                ? (DragDropEffects)dropSupport.OnDragEnter(sender, args)
                 : DragDropEffects.None;
             args.Handled = true;
         }
 
         private void OnDragOver(object sender, DragEventArgs args) {
             args.Effects = WorkingContext is IDropSupport dropSupport && !dragFromHere
-                ? dropSupport.OnDragOver(sender, args)
+                ? (DragDropEffects)dropSupport.OnDragOver(sender, args)
                 : DragDropEffects.None;
             args.Handled = true;
         }
@@ -776,7 +776,7 @@ namespace torneTec.MeasurementConfiguration.Control {
                     (ColumnTypes)Acquisition.SortedColumn;
             if (Array.IndexOf((ColumnTypes[])Enum.GetValues(typeof(ColumnTypes)), col) == -1
                     || (SelectedRecorder == null && col == ColumnTypes.Recorded)
-                    || col == ColumnTypes.Raster) {
+                    || col == ColumnTypes.Rasters) {
                 col = ColumnTypes.Name;
                 Acquisition.SortAscending = true;
             }
