@@ -1340,6 +1340,16 @@ namespace torneTec.MeasurementConfiguration.Manager
             return SignalManager.GetSignal(GetPlatform(identifier.VariableIdentifier), identifier, false, true);
         }
 
+        public ISignal GetTemporarySignal(SignalIdentifier identifier)
+        {
+            return SignalManager.GetSignal(GetPlatform(identifier.VariableIdentifier), identifier, true, true);
+        }
+
+        public ISignal GetSignalMultiRaster(SignalIdentifier identifier)
+        {
+            return SignalManager.GetSignal(GetPlatform(identifier.VariableIdentifier), identifier, false, true);
+        }
+
         public ISignal FindSignal(SignalIdentifier identifier)
         {
             return SignalManager.FindSignal(GetPlatform(identifier.VariableIdentifier), identifier);

@@ -32,6 +32,8 @@ namespace torneTec.ControlDesk.VariablesManagementInterfaces
 
         IVariableBrowser VariableBrowser { get; }
 
+        IMappingBrowser MappingBrowser { get; }
+
         IVariableStateManager VariableStateManager { get; }
 
         IVariablesManagementOptions Options { get; }
@@ -79,6 +81,13 @@ namespace torneTec.ControlDesk.VariablesManagementInterfaces
     public interface IVariableBrowser
     {
         IEnumerable<VariableIdentifier> SelectedVariables { get; }
+
+        void SelectVariable(VariableIdentifier variable);
+    }
+
+    public interface IMappingBrowser
+    {
+        void SelectVariableMapping(VariableIdentifier variable, bool show);
     }
 
     public interface IVariableUrnSerializer : ISignalIdentifierSerializer

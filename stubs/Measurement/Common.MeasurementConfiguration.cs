@@ -502,7 +502,7 @@ namespace torneTec.Common.MeasurementConfiguration
     public interface IGroup : VariableFramework.VariableDescriptionModel.IVariableDescriptionEntity
     {
         string Name { get; }
-        ICollection<VariableFramework.VariableDescriptionModel.IVariable> Variables { get; }
+        IReadOnlyDictionary<string, VariableFramework.VariableDescriptionModel.IVariable> Variables { get; }
     }
 
     public interface IScalarVariable : VariableFramework.VariableDescriptionModel.IVariable

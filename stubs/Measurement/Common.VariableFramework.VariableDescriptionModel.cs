@@ -26,11 +26,13 @@ namespace torneTec.Common.VariableFramework.VariableDescriptionModel
     public interface IVariableDescriptionPart
     {
         string Name { get; }
+        IGroup RootGroup { get; }
     }
 
     public interface IVariableDescriptionContainer
     {
         IVariableDescriptionModel Model { get; }
+        IEnumerable<IVariableDescriptionPart> VariableDescriptions { get; }
     }
 
     public interface IVariableDescriptionModel
