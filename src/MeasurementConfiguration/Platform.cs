@@ -583,11 +583,11 @@ namespace torneTec.MeasurementConfiguration.Manager
             break;
           }
 
-        case RasterTypes.IOPolling:
+        case RasterTypes.EventDriven:
           raster = this.Rasters.AddRaster(rasterName, this, type, samplingPeriod);
           break;
 
-        case RasterTypes.Measurement:
+        case RasterTypes.PolledSamples:
         {
           if (capabilities == RasterCapabilities.None)
           {
@@ -609,7 +609,7 @@ namespace torneTec.MeasurementConfiguration.Manager
           break;
         }
 
-        case RasterTypes.GlitchCapture:
+        case RasterTypes.PolledDuration:
           if (capabilities == RasterCapabilities.None)
           {
             raster = this.Rasters.AddRaster(rasterName, this, type, samplingPeriod);

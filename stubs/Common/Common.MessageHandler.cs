@@ -1,6 +1,6 @@
 // Stand-in for the maker's common framework assemblies: namespace torneTec.Common.MessageHandler.
-// The message handler itself is the host's (it comes with the start issue); here its interface,
-// the factory the files call and the types they name.
+// The factory's message handler writes each submitted message with its severity and text to the console;
+// displaying a message answers with the message's default button, as a user who presses Enter.
 using System;
 using torneTec.Common.MeasurementConfiguration;
 
@@ -21,7 +21,29 @@ namespace torneTec.Common.MessageHandler
     {
         public static IMessageHandler CreateMessageHandler(int mainModuleNumber, int subModuleNumber, string moduleName)
         {
-            throw new NotImplementedException("The message handler is provided by the host.");
+            return new ConsoleMessageHandler(moduleName);
+        }
+    }
+
+    public class ConsoleMessageHandler : IMessageHandler
+    {
+        private readonly string moduleName;
+
+        public ConsoleMessageHandler(string moduleName)
+        {
+            this.moduleName = moduleName;
+        }
+
+        public IMessage SubmitMessage(BaseMessage message, IMessage parentMessage = null, IMessageDataTag dataTag = null)
+        {
+            message.Parent = parentMessage;
+            Console.WriteLine($"[{moduleName}] {message.Severity}: {message.GetMessageText()}");
+            return message;
+        }
+
+        public DialogResultCode DisplayMessages(IMessage message, IMessage parentMessage = null, string caption = null)
+        {
+            return (message as BaseMessage)?.DialogFormat == DialogFormat.JaNein ? DialogResultCode.Yes : DialogResultCode.OK;
         }
     }
 

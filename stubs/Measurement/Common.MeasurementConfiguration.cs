@@ -899,6 +899,8 @@ namespace torneTec.Common.MeasurementConfiguration
     {
         OK,
         Yes,
+        No,
+        Cancel,
     }
 
     /// <summary>Help ids of the property pages (the HelpID attribute takes an int).</summary>

@@ -1,30 +1,95 @@
-// Stand-in for the maker's measurement, variable and platform interface assemblies and COM interop libraries: namespace torneTec.Common.VariableFramework.RasterService.Core.
-// Declaration only: the raster service itself is the host's; src/ only constructs it and hands it on.
+// Stand-in for the maker's measurement, variable and platform interface assemblies: namespace torneTec.Common.VariableFramework.RasterService.Core.
+// A small working raster service: its raster groups are those of its providers that offer groups
+// (IRasterGroupProvider), plus the additional raster groups of its additional raster provider.
 
-using System;
 using System.Collections.Generic;
+using System.Linq;
 using IRasterProvider = torneTec.Common.MeasurementConfiguration.IRasterProvider;
+using torneTec.Common.MeasurementConfiguration;
 using torneTec.Common.VariableFramework.RasterService.Interfaces.Consumer;
+using torneTec.Common.VariableFramework.RasterService.Interfaces.Provider;
 using torneTec.Common.VariableFramework.VariableDescriptionModel;
+using IRasterGroup = torneTec.Common.VariableFramework.RasterService.Interfaces.Consumer.IRasterGroup;
 
 namespace torneTec.Common.VariableFramework.RasterService.Core
 {
     public class RasterService : IRasterService
     {
+        private readonly List<IRasterProvider> rasterProviders;
+        private readonly AdditionalRasters additionalRasters;
+
         public RasterService(IEnumerable<IRasterProvider> rasterProviders)
+            : this(rasterProviders, new AdditionalRasters())
         {
         }
 
-        public IGenericRasterServiceResult<IEnumerable<IRasterGroup>> Groups => throw new NotSupportedException();
+        private RasterService(IEnumerable<IRasterProvider> rasterProviders, AdditionalRasters additionalRasters)
+        {
+            this.rasterProviders = rasterProviders.ToList();
+            this.additionalRasters = additionalRasters;
+        }
 
-        public IGenericRasterServiceResult<IRasterGroup> GlobalDefault => throw new NotSupportedException();
+        private IEnumerable<IRasterGroup> AllGroups =>
+            rasterProviders.OfType<IRasterGroupProvider>().SelectMany(provider => provider.RasterGroups).Concat(additionalRasters.Groups);
 
-        public IGenericRasterServiceResult<IRasterGroup> GetRasterGroup(string name) => throw new NotSupportedException();
+        public IGenericRasterServiceResult<IEnumerable<IRasterGroup>> Groups => Result.Of(AllGroups.ToList().AsEnumerable());
 
-        public IGenericRasterServiceResult<IRasterGroup> GetRasterGroup(IVariable variable, string rasterName) => throw new NotSupportedException();
+        public IGenericRasterServiceResult<IRasterGroup> GlobalDefault => Result.Of(AllGroups.FirstOrDefault());
 
-        public IGenericRasterServiceResult<IVariableRasterInfo> GetRasterInfo(IVariable variable, IRasterGroup defaultGroup) => throw new NotSupportedException();
+        public IGenericRasterServiceResult<IRasterGroup> GetRasterGroup(string name) => Result.Of(AllGroups.FirstOrDefault(group => group.Name == name));
 
-        public (IRasterService RasterService, IAddRemoveRaster AdditionalRasterProvider) WithReplacedAdditionalRasterProvider() => throw new NotSupportedException();
+        public IGenericRasterServiceResult<IRasterGroup> GetRasterGroup(IVariable variable, string rasterName) => GetRasterGroup(rasterName);
+
+        public IGenericRasterServiceResult<IVariableRasterInfo> GetRasterInfo(IVariable variable, IRasterGroup defaultGroup)
+        {
+            List<IRasterGroup> available = AllGroups.ToList();
+            IRasterGroup preferred = defaultGroup ?? available.FirstOrDefault();
+            return Result.Of<IVariableRasterInfo>(new VariableRasterInfo(available, preferred == null ? new IRasterGroup[0] : new[] { preferred }));
+        }
+
+        public (IRasterService RasterService, IAddRemoveRaster AdditionalRasterProvider) WithReplacedAdditionalRasterProvider()
+        {
+            var replaced = new AdditionalRasters();
+            return (new RasterService(rasterProviders, replaced), replaced);
+        }
+
+        private sealed class AdditionalRasters : IAddRemoveRaster
+        {
+            public List<IRasterGroup> Groups { get; } = new List<IRasterGroup>();
+
+            public void AddAdditionalRasterGroup(IAdditionalRasterGroup group) => Groups.Add(group);
+
+            public void RemoveAdditionalRasterGroup(IAdditionalRasterGroup group) => Groups.Remove(group);
+        }
+
+        private sealed class VariableRasterInfo : IVariableRasterInfo
+        {
+            public VariableRasterInfo(IEnumerable<IRasterGroup> available, IEnumerable<IRasterGroup> defaults)
+            {
+                AvailableRasters = available;
+                DefaultRasters = defaults;
+            }
+
+            public IEnumerable<IRasterGroup> AvailableRasters { get; }
+
+            public IEnumerable<IRasterGroup> DefaultRasters { get; }
+        }
+
+        private static class Result
+        {
+            public static IGenericRasterServiceResult<T> Of<T>(T value) => new ServiceResult<T>(value);
+        }
+
+        private sealed class ServiceResult<T> : IGenericRasterServiceResult<T>
+        {
+            public ServiceResult(T value)
+            {
+                Result = value;
+            }
+
+            public bool HasValue => Result != null;
+
+            public T Result { get; }
+        }
     }
 }

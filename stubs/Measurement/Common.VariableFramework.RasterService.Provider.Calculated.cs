@@ -1,5 +1,6 @@
 // Stand-in for the maker's measurement, variable and platform interface assemblies and COM interop libraries: namespace torneTec.Common.VariableFramework.RasterService.Provider.Calculated.
-// Declarations only: raster providers that src/ creates and hands to the raster service.
+// The raster providers of the calculated variables: the dynamic one offers the rasters selected for them;
+// the static one offers none of its own (the calculated variables follow the rasters of their sources).
 
 using torneTec.Common.MeasurementConfiguration;
 using torneTec.Common.VariableFramework.RasterService.Interfaces.Provider;
@@ -7,11 +8,16 @@ using torneTec.Common.VariableFramework.VariableDescriptionModel;
 
 namespace torneTec.Common.VariableFramework.RasterService.Provider.Calculated
 {
-    public class CalculatedDynamicRasterProvider : IRasterProvider
+    public class CalculatedDynamicRasterProvider : IRasterProvider, IRasterGroupProvider
     {
+        private readonly SelectedRastersProvider selectedRastersProvider;
+
         public CalculatedDynamicRasterProvider(SelectedRastersProvider selectedRastersProvider)
         {
+            this.selectedRastersProvider = selectedRastersProvider;
         }
+
+        public System.Collections.Generic.IEnumerable<RasterService.Interfaces.Consumer.IRasterGroup> RasterGroups => selectedRastersProvider.SelectedRasters;
     }
 
     public static class CalculatedStaticRasterProviderFactory

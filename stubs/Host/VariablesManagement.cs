@@ -1,0 +1,101 @@
+// Stand-in for the host's variables management (torneTec.ControlDesk.VariablesManagementInterfaces): the
+// active experiment's variable descriptions (one per published platform) and its calculated variables, which
+// start empty. The variable-object coordinator's configuration scope counts its nesting.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using torneTec.Common.BasicVarDesc;
+using torneTec.Common.MeasurementConfiguration;
+using torneTec.Common.VariableFramework.VariableDescriptionModel;
+using torneTec.Common.VOCoordinatorServices;
+using torneTec.ControlDesk.VariablesManagementInterfaces;
+using torneTec.ControlDesk.VariablesManagementInterfaces.Identifier;
+using torneTec.ControlDesk.VariablesManagementInterfaces.StateManager;
+
+namespace torneTec.Host
+{
+    public class VariablesManagement : IVariablesManagement, IActiveExperiment
+    {
+        private readonly DeviceCoordinator devices;
+
+        public VariablesManagement(DeviceCoordinator devices)
+        {
+            this.devices = devices;
+        }
+
+        public event EventHandler<VariableIdentifierChangedEventArgs> VariableIdentifierChanged;
+
+        public IActiveExperiment ActiveExperiment => this;
+
+        public IVariableIdentifierConverter IdentifierConverter { get; set; }
+
+        public ISignalIdentifierSerializer IdentifierSerializer { get; set; }
+
+        public ISignalIdentifierSerializer ConnectionStringSerializer { get; set; }
+
+        public IVariableUrnSerializer VariableUriSerializer { get; set; }
+
+        public IVarDescWrapperConverter VarDescWrapperConverter { get; set; }
+
+        public IDataObjectConverter DataObjectConverter { get; set; }
+
+        public IVariableBrowser VariableBrowser { get; set; }
+
+        public IMappingBrowser MappingBrowser { get; set; }
+
+        public IVariableStateManager VariableStateManager { get; set; }
+
+        public IVariablesManagementOptions Options { get; set; }
+
+        public IVariableDescriptionContainer CalculatedVariables { get; } = new CalculatedVariablesContainer();
+
+        public IVDVariableDescription CalculatedVariablesLegacy { get; } = new CalculatedVariablesContainer();
+
+        public string GetPlatformIdOfVariableDescription(object containerPart) =>
+            devices.Devices.FirstOrDefault(device => ReferenceEquals(device, containerPart))?.Id;
+
+        public ISubVariableDescription GetActiveVariableDescriptionOfPlatform(string platformId) =>
+            devices.QueryDeviceInterface(platformId) as ISubVariableDescription;
+
+        public void RaiseVariableIdentifierChanged(VariableIdentifierChangedEventArgs e) => VariableIdentifierChanged?.Invoke(this, e);
+    }
+
+    /// <summary>The experiment's calculated variables: none until the user defines some.</summary>
+    public class CalculatedVariablesContainer : IVariableDescriptionContainer, IVariableDescriptionModel, IVDVariableDescription, IVDVariables, IVDInformation
+    {
+        public event EventHandler<EntityChangedEventArgs> EntityChanging;
+
+        public event EventHandler<EntityChangedEventArgs> EntityChanged;
+
+        public IVariableDescriptionModel Model => this;
+
+        public IEnumerable<IVariableDescriptionPart> VariableDescriptions => Enumerable.Empty<IVariableDescriptionPart>();
+
+        public int Active => 1;
+
+        public IVDInformation Information => this;
+
+        public IVDRelatedFiles RelatedFiles => null;
+
+        public IVDVariables Variables => this;
+
+        public string Name => "Calculated";
+
+        public IVDVariable Item(string uniqueName) => null;
+
+        public void RaiseEntityChange(EntityChangedEventArgs e)
+        {
+            EntityChanging?.Invoke(this, e);
+            EntityChanged?.Invoke(this, e);
+        }
+    }
+
+    public class VariableObjectConfigurationScope : IVariableObjectConfigurationScope
+    {
+        public int Depth { get; private set; }
+
+        public void BeginScope() => Depth++;
+
+        public void EndScope() => Depth--;
+    }
+}
