@@ -42,7 +42,7 @@ namespace torneTec.MeasurementConfiguration.Manager
     /// <summary>
     /// MeasurementConfiguration Control.
     /// </summary>
-    private ConfigurationControl control;
+    private object control;
     #endregion
 
     #region IMeasurementConfiguration members
@@ -120,7 +120,7 @@ namespace torneTec.MeasurementConfiguration.Manager
     /// <param name="e">Event arguments containing user interface parameters. </param>
     private void SiteCreateUserInterface(object sender, torneTec.Common.FrameComponent.CreateUserInterfaceEventArgs e)
     {
-      control = new ConfigurationControl();
+      var control = new ConfigurationControl(); this.control = control;
       control.Recorders = MeasurementSignalList.Instance.Recorders;
       control.HostTriggers = MeasurementSignalList.Instance.HostTriggers;
       control.DurationTriggers = MeasurementSignalList.Instance.DurationTriggers;

@@ -52,15 +52,11 @@ namespace torneTec.Common.Automation
             thread = Thread.CurrentThread;
             SynchronizationContext current = SynchronizationContext.Current;
 
-            // The base context runs Send on the calling thread, so it cannot reach the creating thread.
+            // The base context runs Send on the calling thread, so it cannot reach the creating thread;
+            // a WPF dispatcher thread has its dispatcher's context here.
             if (current != null && current.GetType() != typeof(SynchronizationContext))
             {
                 context = current;
-            }
-            else
-            {
-                Dispatcher dispatcher = Dispatcher.FromThread(thread);
-                context = dispatcher != null ? new DispatcherSynchronizationContext(dispatcher) : null;
             }
         }
 

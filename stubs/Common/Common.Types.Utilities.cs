@@ -41,7 +41,7 @@ namespace torneTec.Common.Types.Utilities
             {
                 foreach (KeyValuePair<Type, object> pair in services)
                 {
-                    if (pair.Key.GUID == interfaceId)
+                    if (interfaceId != Guid.Empty && pair.Key.GUID == interfaceId)
                     {
                         return pair.Value;
                     }

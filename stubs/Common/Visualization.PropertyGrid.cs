@@ -96,6 +96,8 @@ namespace torneTec.Visualization.PropertyGrid
         }
     }
 
+    /// <summary>Looked up by its interface id (COM IID), which the attribute gives on every runtime.</summary>
+    [System.Runtime.InteropServices.Guid("8009671F-25C9-5ED7-ABD9-A675D553246D")]
     public interface IXGrid
     {
         void BringToFront();

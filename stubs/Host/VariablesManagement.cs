@@ -43,7 +43,7 @@ namespace torneTec.Host
 
         public IMappingBrowser MappingBrowser { get; set; }
 
-        public IVariableStateManager VariableStateManager { get; set; }
+        public IVariableStateManager VariableStateManager { get; set; } = new VariableStateManager();
 
         public IVariablesManagementOptions Options { get; set; }
 
@@ -88,6 +88,32 @@ namespace torneTec.Host
             EntityChanging?.Invoke(this, e);
             EntityChanged?.Invoke(this, e);
         }
+    }
+
+    /// <summary>The variables' states: each is connected until the host says otherwise; measured ones are recorded.</summary>
+    public class VariableStateManager : IVariableStateManager
+    {
+        private readonly HashSet<IVariable> disconnected = new HashSet<IVariable>();
+
+        public event EventHandler<VariableStateChangedEventArgs> VariableStateChanged;
+
+        public HashSet<IVariable> Measured { get; } = new HashSet<IVariable>();
+
+        public bool GetConnectedState(IVariable variable) => !disconnected.Contains(variable);
+
+        public void SetMeasuredState(IVariable variable, bool isMeasured)
+        {
+            if (isMeasured)
+            {
+                Measured.Add(variable);
+            }
+            else
+            {
+                Measured.Remove(variable);
+            }
+        }
+
+        public void RaiseVariableStateChanged(VariableStateChangedEventArgs e) => VariableStateChanged?.Invoke(this, e);
     }
 
     public class VariableObjectConfigurationScope : IVariableObjectConfigurationScope

@@ -422,6 +422,8 @@ namespace torneTec.Common.MeasurementConfiguration
         ITriggers Triggers { get; }
     }
 
+    /// <summary>Looked up by its interface id (COM IID), which the attribute gives on every runtime.</summary>
+    [System.Runtime.InteropServices.Guid("DE9BE72D-5C7A-57BB-898A-72014585FC43")]
     public interface IMeasurementDragDropServices
     {
         IMeasurementDataObject GetMeasurementDataObject(object clipboardObject);
@@ -653,7 +655,16 @@ namespace torneTec.Common.MeasurementConfiguration
     public interface ISignalAccess { }
     public interface ISignalBufferProvider { }
     public interface ISignalComEvents { }
-    public interface IToolAutomationObjectsProvider { }
+    /// <summary>The automation objects that the host's automation root hands to scripts.</summary>
+    public interface IToolAutomationObjectsProvider
+    {
+        object AutomationSignals { get; }
+        object AutomationPlatforms { get; }
+        object AutomationDataLoggingPlatforms { get; }
+        object AutomationSaveMeasurementBufferSettings { get; }
+        object AutomationSaveDisplayedDataSettings { get; }
+        object AutomationSaveFlightRecorderDataSettings { get; }
+    }
     public interface ITriggerComEvents { }
     public interface ITriggerInvoker { }
 

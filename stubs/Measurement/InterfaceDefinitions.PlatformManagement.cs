@@ -14,6 +14,8 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         PfmPlatformType ProvidedPlatformType { get; }
     }
 
+    /// <summary>Looked up by its interface id (COM IID), which the attribute gives on every runtime.</summary>
+    [System.Runtime.InteropServices.Guid("B690453B-88EF-5FDB-82EB-1A6E03D4DACE")]
     public interface IExperimentPlatformAccess
     {
         IPlatformObject GetPlatform(string platformName);

@@ -1,0 +1,138 @@
+// The host's part, as the tool's main program does it: it creates the services it hands to its components,
+// loads the measurement configuration component, opens an experiment, publishes a platform and prints the
+// platforms and their rasters as a script reads them through the component's automation objects.
+using System;
+using System.Collections;
+using System.IO;
+using torneTec.Common.Configuration;
+using torneTec.Common.ExtensibleContextMenus;
+using torneTec.Common.MeasurementConfiguration;
+using torneTec.Common.PlatformServices;
+using torneTec.Common.Types.Utilities;
+using torneTec.Common.VariableFramework.RasterService.Core;
+using torneTec.Common.VOCoordinatorServices;
+using torneTec.COORDINAOTRINTERFACESLib2;
+using torneTec.ControlDesk.VariablesManagementInterfaces;
+using torneTec.ControlDeskSequenceController.Enums;
+using torneTec.ControlDeskSequenceController.Interfaces;
+using torneTec.InterfaceDefinitions.PlatformManagement;
+using torneTec.MeasurementConfiguration.Manager;
+using torneTec.ProjectExperimentInternalLib5;
+using torneTec.ToolAutomation.ControlDeskNG;
+
+namespace torneTec.Host
+{
+    public class Program
+    {
+        public SequenceController SequenceController { get; } = new SequenceController();
+
+        public DeviceCoordinator Devices { get; } = new DeviceCoordinator();
+
+        public ProjectManager ProjectManager { get; private set; }
+
+        public FrameComponentSite Site { get; } = new FrameComponentSite();
+
+        public MeasurementConfigurationComponent Component { get; private set; }
+
+        public static int Main(string[] args)
+        {
+            if (args.Length != 2)
+            {
+                Console.Error.WriteLine("usage: Host.exe <platform description file> <experiment folder>");
+                return 2;
+            }
+
+            Program host = Start(args[1]);
+            try
+            {
+                host.Publish(args[0]);
+                host.PrintPlatforms(Console.Out);
+            }
+            finally
+            {
+                Stop(host);
+            }
+
+            return 0;
+        }
+
+        /// <summary>Registers the host's services, loads the component and opens the experiment in the folder.</summary>
+        public static Program Start(string experimentFolder)
+        {
+            var host = new Program();
+            host.ProjectManager = new ProjectManager(host.SequenceController);
+            var settings = new SettingsStore(Path.Combine(Path.GetFullPath(experimentFolder) + ".settings"));
+            ServiceAccess.RegisterService<ISequenceController>(host.SequenceController);
+            ServiceAccess.RegisterService<IDSProjectManager>(host.ProjectManager);
+            ServiceAccess.RegisterService<IReadSettings>(settings);
+            ServiceAccess.RegisterService<IWriteSettings>(settings);
+            ServiceAccess.RegisterService<IVariablesManagement>(new VariablesManagement(host.Devices));
+            ServiceAccess.RegisterService<IPlatformNameProvider>(host.Devices);
+            ServiceAccess.RegisterService<IExperimentPlatformAccess>(host.Devices);
+            ServiceAccess.RegisterService<_DeviceCoordinator>(host.Devices);
+            ServiceAccess.RegisterService<_VariableObjectCoordinator>(new VariableObjectCoordinator(host.Devices));
+            ServiceAccess.RegisterService<IVariableObjectConfigurationScope>(new VariableObjectConfigurationScope());
+            ServiceAccess.RegisterService<IServiceProvider>(MeasurementTriggersServices.Create(new FeatureFlagService()));
+            ServiceAccess.RegisterService<IMeasureDataManagementAccess>(new MeasureDataManagement());
+
+            host.Component = new MeasurementConfigurationComponent();
+            host.Component.SetSite(host.Site);
+            host.Site.RaiseConnectToOtherComponents();
+            Check(host.ProjectManager.OpenExperiment(experimentFolder), "open the experiment");
+            return host;
+        }
+
+        /// <summary>Publishes the platform that the description file describes.</summary>
+        public void Publish(string descriptionFile)
+        {
+            Device device = Device.Load(descriptionFile);
+            Devices.Add(device);
+            var sequence = SequenceController.GetSequence(SequenceTypes.PublishVariableDescription);
+            var context = (PublishVariableDescriptionContext)sequence.CreateInitialContext();
+            context.PlatformId = device.Id;
+            context.NewVariableDescription = device;
+            (context.RasterService, context.AdditionalRasterProvider) = new RasterService(new[] { device }).WithReplacedAdditionalRasterProvider();
+            Check(sequence.Run(context), "publish platform " + device.Id);
+        }
+
+        /// <summary>Prints the platforms and their rasters, read through the automation objects.</summary>
+        public void PrintPlatforms(TextWriter output)
+        {
+            var acquisition = (IToolAutomationObjectsProvider)ServiceAccess.GetService<IAcquisition>();
+            var platforms = (IXaMeasurementPlatforms)acquisition.AutomationPlatforms;
+            output.WriteLine($"{platforms.Count} platform(s)");
+            foreach (IXaMeasurementPlatform platform in Enumerate(platforms.GetEnumerator()))
+            {
+                output.WriteLine($"Platform {platform.Name}");
+                foreach (IXaMeasurementRaster raster in Enumerate(platform.Rasters.GetEnumerator()))
+                {
+                    output.WriteLine($"  Raster {raster.Name}, sampling period {raster.SamplingPeriod} s");
+                }
+            }
+        }
+
+        /// <summary>Closes the experiment and disconnects the component.</summary>
+        public static void Stop(Program host)
+        {
+            Check(host.ProjectManager.CloseExperiment(), "close the experiment");
+            host.Site.RaiseRemoveComponentConnections();
+            host.Site.RaiseDisconnect();
+        }
+
+        private static IEnumerable Enumerate(IEnumerator enumerator)
+        {
+            while (enumerator.MoveNext())
+            {
+                yield return enumerator.Current;
+            }
+        }
+
+        private static void Check(ICSCErrorInfo result, string what)
+        {
+            if (!result.Success)
+            {
+                throw new InvalidOperationException("Could not " + what + ".", ((ErrorInfo)result).Error);
+            }
+        }
+    }
+}

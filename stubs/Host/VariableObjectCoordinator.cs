@@ -1,0 +1,99 @@
+// Stand-in for the host's variable-object coordinator (torneTec.COORDINAOTRINTERFACESLib2), which serves the
+// devices' variables as variable objects. Not rebuilt: one variable set per device of the experiment, one
+// observable variable object per variable, and a signal buffer per raster that records whether it is enabled.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+using torneTec.COORDINAOTRINTERFACESLib2;
+
+namespace torneTec.Host
+{
+    public class VariableObjectCoordinator : _VariableObjectCoordinator, _VariableSets
+    {
+        private readonly DeviceCoordinator devices;
+        private readonly Dictionary<string, VariableSet> sets = new Dictionary<string, VariableSet>();
+
+        public VariableObjectCoordinator(DeviceCoordinator devices)
+        {
+            this.devices = devices;
+        }
+
+        public double TimeFrame { get; set; } = 10.0;
+
+        public object VariableSets => this;
+
+        public IEnumerator GetEnumerator()
+        {
+            foreach (Device device in devices.Devices)
+            {
+                if (!sets.TryGetValue(device.Id, out VariableSet set))
+                {
+                    set = new VariableSet(device);
+                    sets.Add(device.Id, set);
+                }
+
+                yield return set;
+            }
+        }
+    }
+
+    public class VariableSet : _VariableSet4
+    {
+        private readonly Dictionary<string, VariableObject> variableObjects;
+
+        public VariableSet(Device device)
+        {
+            DeviceName = device.Id;
+            variableObjects = device.DeviceVariables.ToDictionary(variable => variable.UniqueName, variable => new VariableObject(variable));
+        }
+
+        public string DeviceName { get; }
+
+        public object GetVariableObject(string variableName)
+        {
+            if (!variableObjects.TryGetValue(variableName, out VariableObject variableObject))
+            {
+                throw new COMException("Unknown variable " + variableName);
+            }
+
+            return variableObject;
+        }
+
+        public void GetVariableTree(out object variableTree) => variableTree = variableObjects.Keys.ToArray();
+
+        public _VariableSetRaster GetVariableSetRaster(string rasterName) => null;
+    }
+
+    public class VariableObject : _VariableObject, _SimpleSignalValue3
+    {
+        private readonly Dictionary<string, SignalBuffer> signalBuffers = new Dictionary<string, SignalBuffer>();
+
+        public VariableObject(DeviceVariable variable)
+        {
+            Variable = variable;
+        }
+
+        public object Variable { get; }
+
+        public object CalibrationObject => this;
+
+        public int Observable => 1;
+
+        public object GetSignalBuffer(string rasterName)
+        {
+            if (!signalBuffers.TryGetValue(rasterName, out SignalBuffer buffer))
+            {
+                buffer = new SignalBuffer();
+                signalBuffers.Add(rasterName, buffer);
+            }
+
+            return buffer;
+        }
+    }
+
+    public class SignalBuffer : _SignalBuffer, ISignalBuffer
+    {
+        public int EnableSignal { get; set; }
+    }
+}
