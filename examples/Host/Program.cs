@@ -95,11 +95,14 @@ namespace torneTec.Host
             Check(sequence.Run(context), "publish platform " + device.Id);
         }
 
+        /// <summary>The platforms' automation object, as the host's automation root hands it to scripts.</summary>
+        public IXaMeasurementPlatforms Platforms =>
+            (IXaMeasurementPlatforms)((IToolAutomationObjectsProvider)ServiceAccess.GetService<IAcquisition>()).AutomationPlatforms;
+
         /// <summary>Prints the platforms and their rasters, read through the automation objects.</summary>
         public void PrintPlatforms(TextWriter output)
         {
-            var acquisition = (IToolAutomationObjectsProvider)ServiceAccess.GetService<IAcquisition>();
-            var platforms = (IXaMeasurementPlatforms)acquisition.AutomationPlatforms;
+            IXaMeasurementPlatforms platforms = Platforms;
             output.WriteLine($"{platforms.Count} platform(s)");
             foreach (IXaMeasurementPlatform platform in Enumerate(platforms.GetEnumerator()))
             {
@@ -119,7 +122,7 @@ namespace torneTec.Host
             host.Site.RaiseDisconnect();
         }
 
-        private static IEnumerable Enumerate(IEnumerator enumerator)
+        public static IEnumerable Enumerate(IEnumerator enumerator)
         {
             while (enumerator.MoveNext())
             {

@@ -40,7 +40,7 @@ namespace torneTec.MeasurementConfiguration.Manager
     private MeasurementSignalList measurementSignalList;
 
     /// <summary>
-    /// MeasurementConfiguration Control.
+    /// MeasurementConfiguration Control (held as object: Mono, which runs the host example, cannot load WPF types).
     /// </summary>
     private object control;
     #endregion
@@ -120,7 +120,8 @@ namespace torneTec.MeasurementConfiguration.Manager
     /// <param name="e">Event arguments containing user interface parameters. </param>
     private void SiteCreateUserInterface(object sender, torneTec.Common.FrameComponent.CreateUserInterfaceEventArgs e)
     {
-      var control = new ConfigurationControl(); this.control = control;
+      var control = new ConfigurationControl();
+      this.control = control;
       control.Recorders = MeasurementSignalList.Instance.Recorders;
       control.HostTriggers = MeasurementSignalList.Instance.HostTriggers;
       control.DurationTriggers = MeasurementSignalList.Instance.DurationTriggers;

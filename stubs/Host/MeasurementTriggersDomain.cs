@@ -1,7 +1,8 @@
 // Stand-in for the host's measurement-triggers domain (ControlDesk.MeasurementTriggers) and the application
 // messaging and feature flags it rides on: the services DomainAdapter takes from its IServiceProvider. The domain
 // keeps the platform triggers and the raster triggers, applies each command the component dispatches, and sends the
-// matching events back through the event sender, from which the component updates its own objects.
+// matching events back through the event sender, from which the component updates its own objects. The host's
+// service provider also holds its product-mode service.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,6 +49,7 @@ namespace torneTec.Host
             services.AddSingleton(provider => new MeasurementTriggersDomain(provider.GetRequiredService<IApplicationEventSender>()));
             services.AddSingleton<IApplicationCommandDispatcher>(provider => provider.GetRequiredService<MeasurementTriggersDomain>());
             services.AddSingleton<IRasterTriggerQueries>(provider => provider.GetRequiredService<MeasurementTriggersDomain>());
+            services.AddSingleton<ControlDesk.ProductMode.IProductModeService, ProductModeService>();
             return services.BuildServiceProvider();
         }
     }

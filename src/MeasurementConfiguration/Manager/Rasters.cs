@@ -11,8 +11,10 @@ namespace torneTec.MeasurementConfiguration.Manager
     /// <summary>
     /// The rasters of a raster container: rasters, triggered rasters, raster groups and additional rasters.
     /// </summary>
-    internal class Rasters : MonitoredCollection<IRasterInternal>, IModifiableRasters, IDisposable
+    internal class Rasters : MonitoredCollection<IRasterInternal>, IModifiableRasters, IDisposingProvider, IDisposable
     {
+        public event EventHandler Disposing;
+
         public Raster AddRaster(string name, RasterContainer rasterContainer, RasterTypes type, double samplingPeriod)
         {
             var raster = new Raster(this, rasterContainer, name, type, samplingPeriod);
@@ -70,6 +72,7 @@ namespace torneTec.MeasurementConfiguration.Manager
         /// </summary>
         public void Dispose()
         {
+            Disposing?.Invoke(this, EventArgs.Empty);
             foreach (IDisposable raster in this.OfType<IDisposable>().ToList())
             {
                 raster.Dispose();
