@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Reflection;
 using torneTec.Common.Configuration;
 using torneTec.Common.ExtensibleContextMenus;
 using torneTec.Common.MeasurementConfiguration;
@@ -33,6 +34,15 @@ namespace torneTec.Host
         public FrameComponentSite Site { get; } = new FrameComponentSite();
 
         public MeasurementConfigurationComponent Component { get; private set; }
+
+        static Program()
+        {
+            // As the program's .config does: the resources' reader binds to the version shipped beside the program
+            // (a C# script that loads the program has no .config).
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => e.Name.StartsWith("System.Resources.Extensions,")
+                ? Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(typeof(Program).Assembly.Location), "System.Resources.Extensions.dll"))
+                : null;
+        }
 
         public static int Main(string[] args)
         {
