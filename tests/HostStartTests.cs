@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using torneTec.Host;
@@ -8,26 +9,43 @@ using Xunit;
 
 namespace torneTec.MeasurementConfiguration.Tests
 {
+    /// <summary>The component started by the host example, with the example's platform published.</summary>
+    public sealed class StartedHost : IDisposable
+    {
+        public StartedHost()
+        {
+            Host = Program.Start(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+            Host.Publish("platform.xml");
+        }
+
+        public Program Host { get; }
+
+        public void Dispose() => Program.Stop(Host);
+    }
+
+    [CollectionDefinition("host")]
+    public class HostCollection : ICollectionFixture<StartedHost>
+    {
+    }
+
+    [Collection("host")]
     public class HostStartTests
     {
+        private readonly StartedHost started;
+
+        public HostStartTests(StartedHost started)
+        {
+            this.started = started;
+        }
+
         [Fact]
         public void StartedComponentShowsThePublishedPlatformWithItsRasters()
         {
-            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Program host = Program.Start(folder);
-            try
-            {
-                host.Publish("platform.xml");
+            IXaMeasurementPlatform platform = started.Host.Platforms.Item("MicroAutoBox");
 
-                IXaMeasurementPlatform platform = host.Platforms.Item("MicroAutoBox");
-                var rasters = Program.Enumerate(platform.Rasters.GetEnumerator()).Cast<IXaMeasurementRaster>()
-                    .Select(raster => $"{raster.Name}:{raster.SamplingPeriod}").ToList();
-                Assert.Equal(new[] { "Periodic 10 ms:0.01", "Triggered duration:0.005", "Triggered samples:0.001" }, rasters);
-            }
-            finally
-            {
-                Program.Stop(host);
-            }
+            var rasters = Program.Enumerate(platform.Rasters.GetEnumerator()).Cast<IXaMeasurementRaster>()
+                .Select(raster => $"{raster.Name}:{raster.SamplingPeriod}").ToList();
+            Assert.Equal(new[] { "Periodic 10 ms:0.01", "Triggered duration:0.005", "Triggered samples:0.001" }, rasters);
         }
     }
 }
