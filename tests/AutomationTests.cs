@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using torneTec.Host;
 using torneTec.MeasurementConfiguration.Manager;
 using torneTec.ToolAutomation.ControlDeskNG;
 using Xunit;
@@ -52,11 +54,23 @@ namespace torneTec.MeasurementConfiguration.Tests
             var recorders = (IXaRecorders)MeasurementSignalList.Instance.AutomationRecorders;
             int count = recorders.Count;
 
-            IXaMainRecorder recorder = recorders.Add("Recorder A");
+            recorders.Add("Recorder A");
 
             Assert.Equal("Recorder A", recorders.Item("Recorder A").Name);
             Assert.Throws<ArgumentOutOfRangeException>(() => recorders.Add("Recorder A"));
             Assert.Equal(count + 1, recorders.Count);
+        }
+
+        [Fact]
+        public void VariablesMenuOfTheHostOffersTheSignalListCommandsDisabledInTheRuntimeEdition()
+        {
+            Menu menu = started.Host.ContextMenus.CreateMenu("Variables");
+            menu.Open();
+
+            var buttons = menu.Items.AllButtons.ToList();
+            Assert.Equal(new[] { "Add to measurement signal list caption", "Remove from measurement signal list caption" }, buttons.Select(button => button.Caption));
+            Assert.All(buttons, button => Assert.False(button.IsEnabled));
+            menu.Close();
         }
     }
 }

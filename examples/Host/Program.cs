@@ -33,6 +33,8 @@ namespace torneTec.Host
 
         public FrameComponentSite Site { get; } = new FrameComponentSite();
 
+        public ContextMenuService ContextMenus { get; } = new ContextMenuService();
+
         public MeasurementConfigurationComponent Component { get; private set; }
 
         static Program()
@@ -82,6 +84,7 @@ namespace torneTec.Host
             ServiceAccess.RegisterService<_DeviceCoordinator>(host.Devices);
             ServiceAccess.RegisterService<_VariableObjectCoordinator>(new VariableObjectCoordinator(host.Devices));
             ServiceAccess.RegisterService<IVariableObjectConfigurationScope>(new VariableObjectConfigurationScope());
+            ServiceAccess.RegisterService<IExtensibleContextMenuService>(host.ContextMenus);
             ServiceAccess.RegisterService<IServiceProvider>(MeasurementTriggersServices.Create(new FeatureFlagService()));
             ServiceAccess.RegisterService<IMeasureDataManagementAccess>(new MeasureDataManagement());
 

@@ -2,7 +2,6 @@
 // The context-menu service is the host's (it comes with the start issue); here the interfaces the files use.
 using System;
 using System.Drawing;
-using System.Windows;
 
 namespace torneTec.Common.ExtensibleContextMenus
 {
@@ -77,7 +76,8 @@ namespace torneTec.Common.ExtensibleContextMenus
 
         IExtensibleMenuContext Context { get; }
 
-        void Show(Window owner, int x, int y);
+        /// <summary>Shows the menu at the position; the owner is the window it belongs to (typed object: Mono, which runs the host example, has no WPF).</summary>
+        void Show(object owner, int x, int y);
     }
 
     public interface IExtensibleMenuContext

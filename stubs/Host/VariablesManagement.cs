@@ -39,9 +39,9 @@ namespace torneTec.Host
 
         public IDataObjectConverter DataObjectConverter { get; set; }
 
-        public IVariableBrowser VariableBrowser { get; set; }
+        public IVariableBrowser VariableBrowser { get; set; } = new VariableBrowser();
 
-        public IMappingBrowser MappingBrowser { get; set; }
+        public IMappingBrowser MappingBrowser { get; set; } = new VariableBrowser();
 
         public IVariableStateManager VariableStateManager { get; set; } = new VariableStateManager();
 
@@ -88,6 +88,22 @@ namespace torneTec.Host
             EntityChanging?.Invoke(this, e);
             EntityChanged?.Invoke(this, e);
         }
+    }
+
+    /// <summary>The host's variable and mapping browsers: what is selected in them.</summary>
+    public class VariableBrowser : IVariableBrowser, IMappingBrowser
+    {
+        public List<VariableIdentifier> Selection { get; } = new List<VariableIdentifier>();
+
+        public IEnumerable<VariableIdentifier> SelectedVariables => Selection;
+
+        public void SelectVariable(VariableIdentifier variable)
+        {
+            Selection.Clear();
+            Selection.Add(variable);
+        }
+
+        public void SelectVariableMapping(VariableIdentifier variable, bool show) => SelectVariable(variable);
     }
 
     /// <summary>The variables' states: each is connected until the host says otherwise; measured ones are recorded.</summary>
