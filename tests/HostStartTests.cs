@@ -47,5 +47,27 @@ namespace torneTec.MeasurementConfiguration.Tests
                 .Select(raster => $"{raster.Name}:{raster.SamplingPeriod}").ToList();
             Assert.Equal(new[] { "Periodic 10 ms:0.01", "Triggered duration:0.005", "Triggered samples:0.001" }, rasters);
         }
+
+        [Fact]
+        public void WithdrawnPlatformLeavesTheExperimentAndComesBackWhenPublishedAgain()
+        {
+            started.Host.Withdraw("Platform_1");
+            Assert.False(started.Host.Platforms.Contains("MicroAutoBox"));
+
+            started.Host.Publish("platform.xml");
+            Assert.Equal(3, started.Host.Platforms.Item("MicroAutoBox").Rasters.Count);
+        }
+
+        [Fact]
+        public void GlobalMeasurementStartsAndStopsThroughTheSequences()
+        {
+            var acquisition = Common.Types.Utilities.ServiceAccess.GetService<Common.MeasurementConfiguration.IAcquisition>();
+
+            Manager.MeasurementSignalList.Instance.StartMeasurement();
+            Assert.True(acquisition.IsMeasuring);
+
+            Manager.MeasurementSignalList.Instance.StopMeasurement();
+            Assert.False(acquisition.IsMeasuring);
+        }
     }
 }

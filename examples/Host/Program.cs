@@ -108,6 +108,17 @@ namespace torneTec.Host
             Check(sequence.Run(context), "publish platform " + device.Id);
         }
 
+        /// <summary>Withdraws the platform's variable description: the platform leaves the experiment.</summary>
+        public void Withdraw(string platformId)
+        {
+            var sequence = SequenceController.GetSequence(SequenceTypes.WithdrawVariableDescription);
+            var context = (WithdrawVariableDescriptionContext)sequence.CreateInitialContext();
+            context.PlatformId = platformId;
+            context.OldVariableDescription = (Device)Devices.QueryDeviceInterface(platformId);
+            Check(sequence.Run(context), "withdraw platform " + platformId);
+            Devices.Remove(platformId);
+        }
+
         /// <summary>The platforms' automation object, as the host's automation root hands it to scripts.</summary>
         public IXaMeasurementPlatforms Platforms =>
             (IXaMeasurementPlatforms)((IToolAutomationObjectsProvider)ServiceAccess.GetService<IAcquisition>()).AutomationPlatforms;
