@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using torneTec.ControlDesk.Infrastructure.FeatureFlags;
 using torneTec.Host;
 using torneTec.MeasurementConfiguration.Manager;
 using torneTec.ToolAutomation.ControlDeskNG;
@@ -71,6 +72,30 @@ namespace torneTec.MeasurementConfiguration.Tests
             Assert.Equal(new[] { "Add to measurement signal list caption", "Remove from measurement signal list caption" }, buttons.Select(button => button.Caption));
             Assert.All(buttons, button => Assert.False(button.IsEnabled));
             menu.Close();
+        }
+
+        [Fact]
+        public void DomainPlatformTriggersAreOfferedOnlyWhileTheFeatureIsOn()
+        {
+            Assert.Throws<InvalidOperationException>(() => started.Host.Component.PlatformTriggers);
+            started.Host.FeatureFlags.Enable<PlatformTriggerFeatureFlag>();
+            try
+            {
+                IXaMeasurementPlatformTriggers triggers = started.Host.Component.PlatformTriggers;
+                IXaMeasurementPlatformTrigger trigger = triggers.Add("Domain trigger A");
+                trigger.Condition = "posedge(X1, 5)";
+                ((IXaMeasurementPlatformTriggerDefines)trigger.Defines).Add("X1", "Engine/Speed");
+
+                IXaMeasurementPlatformTrigger read = triggers.Item("Domain trigger A");
+                Assert.Equal("posedge(X1, 5)", read.Condition);
+                Assert.Equal(1, ((IXaMeasurementPlatformTriggerDefines)read.Defines).Count);
+                read.Remove();
+                Assert.False(triggers.Contains("Domain trigger A"));
+            }
+            finally
+            {
+                started.Host.FeatureFlags.Disable<PlatformTriggerFeatureFlag>();
+            }
         }
     }
 }

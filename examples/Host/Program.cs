@@ -3,7 +3,9 @@
 // platforms and their rasters as a script reads them through the component's automation objects.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using torneTec.Common.Configuration;
 using torneTec.Common.ExtensibleContextMenus;
@@ -14,6 +16,7 @@ using torneTec.Common.VariableFramework.RasterService.Core;
 using torneTec.Common.VOCoordinatorServices;
 using torneTec.COORDINAOTRINTERFACESLib2;
 using torneTec.ControlDesk.VariablesManagementInterfaces;
+using torneTec.ControlDesk.Rasters.Interfaces.Dtos;
 using torneTec.ControlDeskSequenceController.Enums;
 using torneTec.ControlDeskSequenceController.Interfaces;
 using torneTec.InterfaceDefinitions.PlatformManagement;
@@ -34,6 +37,11 @@ namespace torneTec.Host
         public FrameComponentSite Site { get; } = new FrameComponentSite();
 
         public ContextMenuService ContextMenus { get; } = new ContextMenuService();
+
+        /// <summary>The host's feature flags; the platform-trigger feature is off until the host enables it.</summary>
+        public FeatureFlagService FeatureFlags { get; } = new FeatureFlagService();
+
+        public MeasurementTriggersDomain MeasurementTriggers { get; private set; }
 
         public MeasurementConfigurationComponent Component { get; private set; }
 
@@ -85,7 +93,9 @@ namespace torneTec.Host
             ServiceAccess.RegisterService<_VariableObjectCoordinator>(new VariableObjectCoordinator(host.Devices));
             ServiceAccess.RegisterService<IVariableObjectConfigurationScope>(new VariableObjectConfigurationScope());
             ServiceAccess.RegisterService<IExtensibleContextMenuService>(host.ContextMenus);
-            ServiceAccess.RegisterService<IServiceProvider>(MeasurementTriggersServices.Create(new FeatureFlagService()));
+            IServiceProvider services = MeasurementTriggersServices.Create(host.FeatureFlags);
+            host.MeasurementTriggers = (MeasurementTriggersDomain)services.GetService(typeof(MeasurementTriggersDomain));
+            ServiceAccess.RegisterService<IServiceProvider>(services);
             ServiceAccess.RegisterService<IMeasureDataManagementAccess>(new MeasureDataManagement());
 
             host.Component = new MeasurementConfigurationComponent();
@@ -106,6 +116,10 @@ namespace torneTec.Host
             context.NewVariableDescription = device;
             (context.RasterService, context.AdditionalRasterProvider) = new RasterService(new[] { device }).WithReplacedAdditionalRasterProvider();
             Check(sequence.Run(context), "publish platform " + device.Id);
+            foreach (RasterIdDto rasterId in TriggeredRasters(device))
+            {
+                MeasurementTriggers.AddRasterTriggers(rasterId);
+            }
         }
 
         /// <summary>Withdraws the platform's variable description: the platform leaves the experiment.</summary>
@@ -114,7 +128,13 @@ namespace torneTec.Host
             var sequence = SequenceController.GetSequence(SequenceTypes.WithdrawVariableDescription);
             var context = (WithdrawVariableDescriptionContext)sequence.CreateInitialContext();
             context.PlatformId = platformId;
-            context.OldVariableDescription = (Device)Devices.QueryDeviceInterface(platformId);
+            var device = (Device)Devices.QueryDeviceInterface(platformId);
+            context.OldVariableDescription = device;
+            foreach (RasterIdDto rasterId in TriggeredRasters(device))
+            {
+                MeasurementTriggers.RemoveRasterTriggers(rasterId);
+            }
+
             Check(sequence.Run(context), "withdraw platform " + platformId);
             Devices.Remove(platformId);
         }
@@ -145,6 +165,10 @@ namespace torneTec.Host
             host.Site.RaiseRemoveComponentConnections();
             host.Site.RaiseDisconnect();
         }
+
+        /// <summary>The rasters with start and stop triggers: those whose group supports triggering.</summary>
+        private static IEnumerable<RasterIdDto> TriggeredRasters(Device device) =>
+            device.RasterGroups.Where(group => group.TriggerCapabilities != RasterCapabilities.None).Select(group => new RasterIdDto(group.Name, device.Id));
 
         public static IEnumerable Enumerate(IEnumerator enumerator)
         {

@@ -1,7 +1,9 @@
 // Stand-in for the host's service interface assemblies: namespace torneTec.ControlDesk.VariablesManagementInterfaces.Identifier.
-// The identifiers are values (equal when their parts are equal); converters and serializers are the host's.
+// The identifiers are values (equal when their parts are equal); the factory and formatter make and print a
+// variable's path within its container; converters and serializers are the host's.
 
 using System;
+using System.Collections.Generic;
 using torneTec.Common.VariableFramework.VariableDescriptionModel;
 using torneTec.Common.VariableFramework.VariableDescriptionModel.Identifier;
 
@@ -150,7 +152,20 @@ namespace torneTec.ControlDesk.VariablesManagementInterfaces.Identifier
     {
         public VariableDescriptionContainerVariableIdentifier FromVariable(IVariable variable)
         {
-            throw new NotSupportedException("The host's variable description model is not available.");
+            var names = new List<string>();
+            IVariable top = variable;
+            for (IVariable current = variable; current != null; current = current.ParentVariable)
+            {
+                names.Insert(0, current.Name);
+                top = current;
+            }
+
+            if (!string.IsNullOrEmpty(top.ParentGroup?.Name))
+            {
+                names.Insert(0, top.ParentGroup.Name);
+            }
+
+            return new VariableDescriptionContainerVariableIdentifier(variable.ParentContainerPart?.Name, names);
         }
     }
 
@@ -159,7 +174,7 @@ namespace torneTec.ControlDesk.VariablesManagementInterfaces.Identifier
     {
         public string ToPath(VariableDescriptionContainerVariableIdentifier identifier, bool forDisplay = false)
         {
-            throw new NotSupportedException("The host's variable description model is not available.");
+            return string.Join("/", identifier.Names);
         }
     }
 

@@ -29,6 +29,8 @@ namespace torneTec.Host
         public bool GetState<TFeatureFlag>() => enabledFlags.Contains(typeof(TFeatureFlag));
 
         public void Enable<TFeatureFlag>() => enabledFlags.Add(typeof(TFeatureFlag));
+
+        public void Disable<TFeatureFlag>() => enabledFlags.Remove(typeof(TFeatureFlag));
     }
 
     public class ApplicationEventSender : IApplicationEventSender

@@ -77,7 +77,7 @@ namespace torneTec.Host
 
         IVDVariable IVDVariables.Item(string uniqueName) => variables.FirstOrDefault(variable => variable.UniqueName == uniqueName);
 
-        private sealed class RasterGroup : IRasterGroup
+        private sealed class RasterGroup : IRasterGroup, IRasterDefinition
         {
             public RasterGroup(XElement raster)
             {
@@ -95,7 +95,9 @@ namespace torneTec.Host
 
             public RasterCapabilities TriggerCapabilities { get; }
 
-            public IEnumerable<IRasterDefinition> Rasters => Enumerable.Empty<IRasterDefinition>();
+            public IEnumerable<IRasterDefinition> Rasters => new IRasterDefinition[] { this };
+
+            public IVariableDescriptionPart Part => null;
         }
     }
 
@@ -145,13 +147,5 @@ namespace torneTec.Host
             devices.Values.FirstOrDefault(device => device.Id == platformName || device.DisplayName == platformName)?.Id ?? platformName;
 
         public string GetPlatformDisplayName(string platformId) => devices.TryGetValue(platformId, out Device device) ? device.DisplayName : null;
-
-        public void Rename(string platformId, string displayName)
-        {
-            Device device = devices[platformId];
-            string old = device.DisplayName;
-            device.DisplayName = displayName;
-            PlatformRenamed?.Invoke(platformId, old, displayName);
-        }
     }
 }

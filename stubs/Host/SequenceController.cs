@@ -147,9 +147,6 @@ namespace torneTec.Host
         public event CSCStepHandler FinalizeGlobalMeasurementStart_rollback;
 
         protected override IEnumerable<Func<CSCStepHandler>> Steps => new Func<CSCStepHandler>[] { () => FinalizeGlobalMeasurementStart };
-
-        /// <summary>Undoes the start (the host calls it when another component fails to start).</summary>
-        public void Rollback(ICSCContext context) => FinalizeGlobalMeasurementStart_rollback?.Invoke(context);
     }
 
     public class StopGlobalMeasurementSequence : Sequence, ICSCSequenceEventsStopGlobalMeasurement

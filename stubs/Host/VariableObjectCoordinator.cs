@@ -1,10 +1,12 @@
 // Stand-in for the host's variable-object coordinator (torneTec.COORDINAOTRINTERFACESLib2), which serves the
 // devices' variables as variable objects. Not rebuilt: one variable set per device of the experiment, one
-// observable variable object per variable, and a signal buffer per raster that records whether it is enabled.
+// observable variable object per variable, a signal buffer per raster that records whether it is enabled, and
+// the variable set's rasters, which learn the configuration's raster they measure in.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
+using torneTec.Common.MeasurementConfiguration;
 using torneTec.COORDINAOTRINTERFACESLib2;
 
 namespace torneTec.Host
@@ -41,6 +43,7 @@ namespace torneTec.Host
     public class VariableSet : _VariableSet4
     {
         private readonly Dictionary<string, VariableObject> variableObjects;
+        private readonly Dictionary<string, VariableSetRaster> rasters = new Dictionary<string, VariableSetRaster>();
 
         public VariableSet(Device device)
         {
@@ -62,7 +65,16 @@ namespace torneTec.Host
 
         public void GetVariableTree(out object variableTree) => variableTree = variableObjects.Keys.ToArray();
 
-        public _VariableSetRaster GetVariableSetRaster(string rasterName) => null;
+        public _VariableSetRaster GetVariableSetRaster(string rasterName)
+        {
+            if (!rasters.TryGetValue(rasterName, out VariableSetRaster raster))
+            {
+                raster = new VariableSetRaster();
+                rasters.Add(rasterName, raster);
+            }
+
+            return raster;
+        }
     }
 
     public class VariableObject : _VariableObject, _SimpleSignalValue3
@@ -90,6 +102,14 @@ namespace torneTec.Host
 
             return buffer;
         }
+    }
+
+    /// <summary>A raster of the device's variable set, told which raster of the configuration it measures in.</summary>
+    public class VariableSetRaster : _VariableSetRaster, IRasterClient
+    {
+        public IRaster Raster { get; private set; }
+
+        public void SetRaster(IRaster raster) => Raster = raster;
     }
 
     public class SignalBuffer : _SignalBuffer, ISignalBuffer

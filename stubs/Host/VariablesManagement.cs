@@ -56,8 +56,6 @@ namespace torneTec.Host
 
         public ISubVariableDescription GetActiveVariableDescriptionOfPlatform(string platformId) =>
             devices.QueryDeviceInterface(platformId) as ISubVariableDescription;
-
-        public void RaiseVariableIdentifierChanged(VariableIdentifierChangedEventArgs e) => VariableIdentifierChanged?.Invoke(this, e);
     }
 
     /// <summary>The experiment's calculated variables: none until the user defines some.</summary>
@@ -82,12 +80,6 @@ namespace torneTec.Host
         public string Name => "Calculated";
 
         public IVDVariable Item(string uniqueName) => null;
-
-        public void RaiseEntityChange(EntityChangedEventArgs e)
-        {
-            EntityChanging?.Invoke(this, e);
-            EntityChanged?.Invoke(this, e);
-        }
     }
 
     /// <summary>The host's variable and mapping browsers: what is selected in them.</summary>
@@ -128,8 +120,6 @@ namespace torneTec.Host
                 Measured.Remove(variable);
             }
         }
-
-        public void RaiseVariableStateChanged(VariableStateChangedEventArgs e) => VariableStateChanged?.Invoke(this, e);
     }
 
     public class VariableObjectConfigurationScope : IVariableObjectConfigurationScope

@@ -47,11 +47,6 @@ namespace torneTec.COORDINAOTRINTERFACESLib2
 
     public interface _VariableSetRaster { }
 
-    public interface IVDUserData
-    {
-        IEnumerable DataObjects { get; }
-    }
-
     public interface _DeviceCoordinator
     {
         object QueryDeviceInterface(string platformId);

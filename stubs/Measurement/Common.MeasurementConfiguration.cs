@@ -649,8 +649,6 @@ namespace torneTec.Common.MeasurementConfiguration
     public interface IDataLoggerTemplateConfiguration { }
     public interface IKeyboardContext { }
     public interface ILegacySignalAccess { }
-    public interface IMPPlatformConfig { }
-    public interface IPlatformController { }
     public interface IRasterComEvents { }
     public interface ISignalAccess { }
     public interface ISignalBufferProvider { }
