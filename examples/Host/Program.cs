@@ -23,6 +23,7 @@ using torneTec.InterfaceDefinitions.PlatformManagement;
 using torneTec.MeasurementConfiguration.Manager;
 using torneTec.ProjectExperimentInternalLib5;
 using torneTec.ToolAutomation.ControlDeskNG;
+using torneTec.Visualization.PropertyGrid;
 
 namespace torneTec.Host
 {
@@ -37,6 +38,8 @@ namespace torneTec.Host
         public FrameComponentSite Site { get; } = new FrameComponentSite();
 
         public ContextMenuService ContextMenus { get; } = new ContextMenuService();
+
+        public PropertyGrid PropertyGrid { get; } = new PropertyGrid();
 
         /// <summary>The host's feature flags; the platform-trigger feature is off until the host enables it.</summary>
         public FeatureFlagService FeatureFlags { get; } = new FeatureFlagService();
@@ -93,6 +96,7 @@ namespace torneTec.Host
             ServiceAccess.RegisterService<_VariableObjectCoordinator>(new VariableObjectCoordinator(host.Devices));
             ServiceAccess.RegisterService<IVariableObjectConfigurationScope>(new VariableObjectConfigurationScope());
             ServiceAccess.RegisterService<IExtensibleContextMenuService>(host.ContextMenus);
+            ServiceAccess.RegisterService<IXGrid>(host.PropertyGrid);
             IServiceProvider services = MeasurementTriggersServices.Create(host.FeatureFlags);
             host.MeasurementTriggers = (MeasurementTriggersDomain)services.GetService(typeof(MeasurementTriggersDomain));
             ServiceAccess.RegisterService<IServiceProvider>(services);
