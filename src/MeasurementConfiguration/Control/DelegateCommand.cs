@@ -17,7 +17,23 @@ namespace torneTec.MeasurementConfiguration.Control
             this.canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        private EventHandler canExecuteChanged;
+
+        /// <summary>Raised by <see cref="RaiseCanExecuteChanged"/> and, as WPF's commands are, whenever WPF requeries its commands.</summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add
+            {
+                this.canExecuteChanged += value;
+                CommandManager.RequerySuggested += value;
+            }
+
+            remove
+            {
+                this.canExecuteChanged -= value;
+                CommandManager.RequerySuggested -= value;
+            }
+        }
 
         public bool CanExecute(object parameter)
         {
@@ -34,7 +50,7 @@ namespace torneTec.MeasurementConfiguration.Control
 
         public void RaiseCanExecuteChanged()
         {
-            this.CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+            this.canExecuteChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows.Controls;
 using System.Windows.Input;
 using torneTec.Common.DataTypes;
@@ -59,6 +60,7 @@ namespace torneTec.MeasurementConfiguration.Control
                 mainTrigger = value;
                 Raster = GetRasterFromTrigger(mainTrigger);
                 this.RaisePropertyChanged(null);
+                this.SimpleCondition.UpdateSimpleConditionControls();
                 //Register eventhandler
                 Raster.RegisterPropertyChanged(OnRasterPropertyChanged);
                 if (Raster != null)
@@ -123,6 +125,9 @@ namespace torneTec.MeasurementConfiguration.Control
         }
 
         public ITriggeredRaster Raster { get; private set; }
+
+        /// <summary>The simple condition (variable, edge, reference value) of the domain platform trigger.</summary>
+        public SimpleConditionView SimpleCondition { get; }
 
         public bool ShowLegacyRasterTemplate
         {
@@ -249,12 +254,15 @@ namespace torneTec.MeasurementConfiguration.Control
         {
             this.startCommand = new DelegateCommand(this.StartExecute, this.StartCanExecute);
             this.stopCommand = new DelegateCommand(this.StopExecute, this.StopCanExecute);
+            this.SimpleCondition = new SimpleConditionView(() => this.DomainPlatformTrigger, () => (this.DomainPlatformTrigger as IDataErrorInfo)?["Condition"] ?? string.Empty);
             this.DataContext = this;
             InitializeComponent();
         }
 
         public void Init(IAcquisition acquisition)
         {
+            ((TriggerEditor)this.durationTriggerElement.ElementContent).Init(ConfigurationControl.Instance);
+            ((TriggerEditor)this.sampleCountTriggerElement.ElementContent).Init(ConfigurationControl.Instance);
         }
         #endregion
 
@@ -306,6 +314,14 @@ namespace torneTec.MeasurementConfiguration.Control
             {
                 startCommand.RaiseCanExecuteChanged();
                 stopCommand.RaiseCanExecuteChanged();
+            }
+        }
+
+        private void OnContextMenuOpeningDefines(object sender, ContextMenuEventArgs e)
+        {
+            if (((ListView)sender).SelectedItem is IContextMenuCreator define)
+            {
+                ContextMenuHelper.Show((ListView)sender, define);
             }
         }
 

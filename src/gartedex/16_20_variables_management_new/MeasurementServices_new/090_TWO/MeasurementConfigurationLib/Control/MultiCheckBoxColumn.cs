@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 
 using torneTec.Common.MeasurementConfiguration;
@@ -14,8 +13,9 @@ using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
 namespace torneTec.MeasurementConfiguration.Control
 {
     /// <summary>
-    /// Column of the variables list for one raster container: each cell shows one check box per displayed raster
-    /// of the container; checking a box measures the variable in that raster, unchecking removes the signal.
+    /// Column of the variables list for one raster container: each cell shows the variable's rasters of the container
+    /// (<see cref="SelectedRasters"/>): one check box per displayed raster, checking a box measures the variable in
+    /// that raster, unchecking removes the signal; the variable's other rasters; a button to configure them all.
     /// </summary>
     internal class MultiCheckBoxColumn : GridViewColumn, IDisposable
     {
@@ -56,7 +56,7 @@ namespace torneTec.MeasurementConfiguration.Control
         }
 
         /// <summary>
-        /// Gives the check box template to the variables whose raster container can configure rasters, none to the others.
+        /// Gives the rasters view to the variables whose raster container can configure rasters, none to the others.
         /// </summary>
         private class RastersTemplateSelector : DataTemplateSelector
         {
@@ -79,39 +79,27 @@ namespace torneTec.MeasurementConfiguration.Control
 
             private DataTemplate CreateTemplate()
             {
-                var checkBox = new FrameworkElementFactory(typeof(CheckBox));
-                checkBox.SetValue(FrameworkElement.MarginProperty, new Thickness(2, 0, 2, 0));
-                checkBox.SetBinding(ToggleButton.IsCheckedProperty, new Binding(nameof(VariableInfo.RasterConfiguration.RasterSelected)) { Mode = BindingMode.TwoWay });
-                checkBox.SetBinding(UIElement.IsEnabledProperty, new Binding(nameof(VariableInfo.RasterConfiguration.RasterSelectionAllowed)));
-                checkBox.SetBinding(FrameworkElement.ToolTipProperty, new Binding(nameof(VariableInfo.RasterConfiguration.ToolTip)));
-
-                var panel = new FrameworkElementFactory(typeof(StackPanel));
-                panel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
-
-                var items = new FrameworkElementFactory(typeof(ItemsControl));
-                items.SetValue(ItemsControl.ItemsPanelProperty, new ItemsPanelTemplate(panel));
-                items.SetValue(ItemsControl.ItemTemplateProperty, new DataTemplate { VisualTree = checkBox });
-                items.SetBinding(ItemsControl.ItemsSourceProperty, new Binding { Converter = new DisplayedRastersConverter(rasterContainer) });
-
-                return new DataTemplate { VisualTree = items };
+                var view = new FrameworkElementFactory(typeof(SelectedRasters));
+                view.SetBinding(FrameworkElement.DataContextProperty, new Binding { Converter = new RastersConfigurationConverter(rasterContainer) });
+                return new DataTemplate { VisualTree = view };
             }
         }
 
         /// <summary>
-        /// Converts a variable to the configurations of the displayed rasters of the raster container.
+        /// Converts a variable to the configuration of its rasters of the raster container.
         /// </summary>
-        private class DisplayedRastersConverter : IValueConverter
+        private class RastersConfigurationConverter : IValueConverter
         {
             private readonly IRasterContainer rasterContainer;
 
-            public DisplayedRastersConverter(IRasterContainer rasterContainer)
+            public RastersConfigurationConverter(IRasterContainer rasterContainer)
             {
                 this.rasterContainer = rasterContainer;
             }
 
             public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
             {
-                return (value as VariableInfo)?.GetRastersConfiguration(rasterContainer)?.DisplayedRasters;
+                return (value as VariableInfo)?.GetRastersConfiguration(rasterContainer);
             }
 
             public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
