@@ -2,11 +2,13 @@ using System.Linq;
 using torneTec.Common.ExtensibleContextMenus;
 using torneTec.Common.MeasurementConfiguration;
 using torneTec.Common.Types.Utilities;
+using torneTec.ControlDesk.Infrastructure.FeatureFlags;
 using torneTec.Host;
 using torneTec.MeasurementConfiguration.Helpers;
 using torneTec.MeasurementConfiguration.Manager;
 using torneTec.MeasurementConfiguration.Manager.ContextMenus;
 using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
+using torneTec.ToolAutomation.ControlDeskNG;
 using Xunit;
 using Resources = torneTec.MeasurementConfiguration.Properties.Resources;
 
@@ -22,7 +24,7 @@ namespace torneTec.MeasurementConfiguration.Tests
             this.started = started;
         }
 
-        /// <summary>Opens a tree item's menu as its tree wrapper builds it: the item's own buttons, then "Properties".</summary>
+        /// <summary>Opens an item's menu as the tool window builds it: the item's own buttons, then "Properties" where it has a property object (tree items).</summary>
         private static Menu OpenMenu(object item)
         {
             var menu = (Menu)ServiceAccess.GetService<IExtensibleContextMenuService>().CreateMenu();
@@ -62,5 +64,36 @@ namespace torneTec.MeasurementConfiguration.Tests
             Assert.True(raster.IsDefaultRaster);
             platform.DefaultRaster = previousDefault;
         }
+
+        [Fact]
+        public void DefineMenuOfTheTriggerPaneSelectsInTheBrowserOnlyForOneSelectedDefineAndRemovesTheDefine()
+        {
+            started.Host.FeatureFlags.Enable<PlatformTriggerFeatureFlag>();
+            try
+            {
+                IXaMeasurementPlatformTrigger automationTrigger = started.Host.Component.PlatformTriggers.Add("Domain trigger B");
+                var automationDefines = (IXaMeasurementPlatformTriggerDefines)automationTrigger.Defines;
+                automationDefines.Add("X1", "Engine/Speed");
+                automationDefines.Add("X2", "Engine/Torque");
+                IDomainPlatformTrigger trigger = MeasurementSignalList.Instance.DomainAdapter.DomainPlatformTriggers.First(item => item.Name == "Domain trigger B");
+                var define = (DomainPlatformTriggerDefine)trigger.Defines.FindBySymbol("X1");
+
+                Assert.False(SelectInBrowser(OpenMenu(define)).IsEnabled);
+                define.IsSelected = true; // as the trigger pane's define list selects it
+                Assert.True(SelectInBrowser(OpenMenu(define)).IsEnabled);
+                ((DomainPlatformTriggerDefine)trigger.Defines.FindBySymbol("X2")).IsSelected = true;
+                Assert.False(SelectInBrowser(OpenMenu(define)).IsEnabled);
+
+                OpenMenu(define).Click(Resources.stringRemove);
+                Assert.Equal(new[] { "X2" }, trigger.Defines.Select(item => item.SymbolName));
+                automationTrigger.Remove();
+            }
+            finally
+            {
+                started.Host.FeatureFlags.Disable<PlatformTriggerFeatureFlag>();
+            }
+        }
+
+        private static MenuButton SelectInBrowser(Menu menu) => menu.Items.AllButtons.Single(button => button.Caption == Resources.stringSelectInBrowser);
     }
 }
