@@ -56,12 +56,14 @@ namespace torneTec.MeasurementConfiguration.Control
                 {
                     Raster.Platform.UnregisterPropertyChanged(OnPlatformPropertyChanged);
                 }
+                DomainPlatformTrigger.UnregisterPropertyChanged(OnDomainPlatformTriggerPropertyChanged);
 
                 mainTrigger = value;
                 Raster = GetRasterFromTrigger(mainTrigger);
                 this.RaisePropertyChanged(null);
                 this.SimpleCondition.UpdateSimpleConditionControls();
                 //Register eventhandler
+                DomainPlatformTrigger.RegisterPropertyChanged(OnDomainPlatformTriggerPropertyChanged);
                 Raster.RegisterPropertyChanged(OnRasterPropertyChanged);
                 if (Raster != null)
                 {
@@ -314,6 +316,14 @@ namespace torneTec.MeasurementConfiguration.Control
             {
                 startCommand.RaiseCanExecuteChanged();
                 stopCommand.RaiseCanExecuteChanged();
+            }
+        }
+
+        private void OnDomainPlatformTriggerPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
+        {
+            if (args.PropertyName == "Condition")
+            {
+                this.SimpleCondition.UpdateSimpleConditionControls();
             }
         }
 
