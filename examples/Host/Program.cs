@@ -38,6 +38,8 @@ namespace torneTec.Host
 
         public ContextMenuService ContextMenus { get; } = new ContextMenuService();
 
+        public RibbonState Ribbon { get; } = new RibbonState();
+
         /// <summary>The host's feature flags; the platform-trigger feature is off until the host enables it.</summary>
         public FeatureFlagService FeatureFlags { get; } = new FeatureFlagService();
 
@@ -86,7 +88,10 @@ namespace torneTec.Host
             ServiceAccess.RegisterService<IDSProjectManager>(host.ProjectManager);
             ServiceAccess.RegisterService<IReadSettings>(settings);
             ServiceAccess.RegisterService<IWriteSettings>(settings);
-            ServiceAccess.RegisterService<IVariablesManagement>(new VariablesManagement(host.Devices));
+            var variablesManagement = new VariablesManagement(host.Devices);
+            ServiceAccess.RegisterService<IVariablesManagement>(variablesManagement);
+            ServiceAccess.RegisterService<IVariablesManagementToolAutomationProvider>(new VariablesManagementToolAutomationProvider(variablesManagement.Serializer));
+            ServiceAccess.RegisterService<IRibbonState>(host.Ribbon);
             ServiceAccess.RegisterService<IPlatformNameProvider>(host.Devices);
             ServiceAccess.RegisterService<IExperimentPlatformAccess>(host.Devices);
             ServiceAccess.RegisterService<_DeviceCoordinator>(host.Devices);
@@ -142,6 +147,10 @@ namespace torneTec.Host
         /// <summary>The platforms' automation object, as the host's automation root hands it to scripts.</summary>
         public IXaMeasurementPlatforms Platforms =>
             (IXaMeasurementPlatforms)((IToolAutomationObjectsProvider)ServiceAccess.GetService<IAcquisition>()).AutomationPlatforms;
+
+        /// <summary>The measurement signal list's automation object, as the host's automation root hands it to scripts.</summary>
+        public IXaMeasurementSignals Signals =>
+            (IXaMeasurementSignals)((IToolAutomationObjectsProvider)ServiceAccess.GetService<IAcquisition>()).AutomationSignals;
 
         /// <summary>Prints the platforms and their rasters, read through the automation objects.</summary>
         public void PrintPlatforms(TextWriter output)

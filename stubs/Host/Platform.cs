@@ -27,7 +27,7 @@ using IVariableDescription = torneTec.ControlDesk.VariablesManagementInterfaces.
 
 namespace torneTec.Host
 {
-    public class Device : ICaptureCapabilities, IPlatformObject, IRasterProvider, IRasterGroupProvider, IVariableDescription, ISubVariableDescription, IVDVariableDescription, IVDVariables, IVDInformation
+    public partial class Device : ICaptureCapabilities, IPlatformObject, IRasterProvider, IRasterGroupProvider, IVariableDescription, ISubVariableDescription, IVDVariableDescription, IVDVariables, IVDInformation
     {
         private readonly List<RasterGroup> rasterGroups;
         private readonly List<DeviceVariable> variables;
@@ -101,7 +101,7 @@ namespace torneTec.Host
         }
     }
 
-    public class DeviceVariable : IVDVariable
+    public partial class DeviceVariable : IVDVariable
     {
         public DeviceVariable(Device device, XElement variable)
         {

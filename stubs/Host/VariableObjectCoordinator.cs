@@ -1,7 +1,7 @@
 // Stand-in for the host's variable-object coordinator (torneTec.COORDINAOTRINTERFACESLib2), which serves the
 // devices' variables as variable objects. Not rebuilt: one variable set per device of the experiment, one
-// observable variable object per variable, a signal buffer per raster that records whether it is enabled, and
-// the variable set's rasters, which learn the configuration's raster they measure in.
+// observable variable object per variable, a signal buffer per raster that records whether it is enabled and
+// which signal it serves, and the variable set's rasters, which learn the configuration's raster they measure in.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,10 +29,10 @@ namespace torneTec.Host
         {
             foreach (Device device in devices.Devices)
             {
-                if (!sets.TryGetValue(device.Id, out VariableSet set))
+                if (!sets.TryGetValue(device.Id, out VariableSet set) || set.Device != device)
                 {
                     set = new VariableSet(device);
-                    sets.Add(device.Id, set);
+                    sets[device.Id] = set;
                 }
 
                 yield return set;
@@ -47,9 +47,12 @@ namespace torneTec.Host
 
         public VariableSet(Device device)
         {
+            Device = device;
             DeviceName = device.Id;
             variableObjects = device.DeviceVariables.ToDictionary(variable => variable.UniqueName, variable => new VariableObject(variable));
         }
+
+        public Device Device { get; }
 
         public string DeviceName { get; }
 
@@ -112,8 +115,11 @@ namespace torneTec.Host
         public void SetRaster(IRaster raster) => Raster = raster;
     }
 
-    public class SignalBuffer : _SignalBuffer, ISignalBuffer
+    public class SignalBuffer : _SignalBuffer, ISignalBuffer, ISignalBuffer2
     {
         public int EnableSignal { get; set; }
+
+        /// <summary>The configuration's signal that measures into this buffer.</summary>
+        public ISignal Signal { get; set; }
     }
 }

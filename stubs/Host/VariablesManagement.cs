@@ -1,6 +1,7 @@
 // Stand-in for the host's variables management (torneTec.ControlDesk.VariablesManagementInterfaces): the
 // active experiment's variable descriptions (one per published platform) and its calculated variables, which
-// start empty. The variable-object coordinator's configuration scope counts its nesting.
+// start empty; its identifier converter, serializers and converters (VariableIdentifiers.cs). The variable-object
+// coordinator's configuration scope counts its nesting.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,7 +22,12 @@ namespace torneTec.Host
         public VariablesManagement(DeviceCoordinator devices)
         {
             this.devices = devices;
+            IdentifierConverter = new VariableIdentifierConverter(devices, this);
+            Serializer = new SignalIdentifierSerializer(devices);
         }
+
+        /// <summary>Writes and reads the identifiers' text forms: signal identifiers, connection strings and variable URIs alike.</summary>
+        public SignalIdentifierSerializer Serializer { get; }
 
         public event EventHandler<VariableIdentifierChangedEventArgs> VariableIdentifierChanged;
 
@@ -29,15 +35,16 @@ namespace torneTec.Host
 
         public IVariableIdentifierConverter IdentifierConverter { get; set; }
 
-        public ISignalIdentifierSerializer IdentifierSerializer { get; set; }
+        public ISignalIdentifierSerializer IdentifierSerializer => Serializer;
 
-        public ISignalIdentifierSerializer ConnectionStringSerializer { get; set; }
+        public ISignalIdentifierSerializer ConnectionStringSerializer => Serializer;
 
-        public IVariableUrnSerializer VariableUriSerializer { get; set; }
+        public IVariableUrnSerializer VariableUriSerializer => Serializer;
 
-        public IVarDescWrapperConverter VarDescWrapperConverter { get; set; }
+        public IVarDescWrapperConverter VarDescWrapperConverter { get; set; } = new VarDescWrapperConverter();
 
-        public IDataObjectConverter DataObjectConverter { get; set; }
+        /// <summary>Made when first asked for: its data objects are WPF's, which only the WPF views use.</summary>
+        public IDataObjectConverter DataObjectConverter => new DataObjectConverter(Serializer);
 
         public IVariableBrowser VariableBrowser { get; set; } = new VariableBrowser();
 
