@@ -45,15 +45,83 @@ namespace torneTec.MeasurementConfiguration.Tests
                 Assert.True(signals.Contains("MicroAutoBox(Triggered duration)://Gear"));
                 Assert.False(signals.Contains("MicroAutoBox(Periodic 10 ms)://Gear"));
 
+                gear.Active = false;
+                Assert.False(signals.Item("MicroAutoBox(Triggered duration)://Gear").Active);
                 signals.Item("MicroAutoBox(Triggered duration)://Gear").Remove();
                 Assert.Equal(new[] { "MicroAutoBox|Periodic 10 ms|Engine/Speed", "MicroAutoBox|Triggered samples|Engine/Throttle" }, Listed(signals));
+
+                // What the Variables menu's commands call (they stay disabled in the runtime edition).
+                var gearId = new VariableIdentifier("Platform_1", null, "Gear");
+                MeasurementSignalList.Instance.SignalManager.CreateSignals(new List<VariableIdentifier> { gearId }, string.Empty, string.Empty);
+                Assert.True(signals.Contains("MicroAutoBox(Periodic 10 ms)://Gear"));
+                MeasurementSignalList.Instance.SignalManager.DeleteVariable(gearId);
+                Assert.False(signals.Contains("MicroAutoBox()://Gear"));
+
+                signals.RemoveAll();
+                Assert.Equal(0, signals.Count);
+                signals.Add("MicroAutoBox()://Gear");
+                started.Host.Withdraw("Platform_1");
+                Assert.Equal(0, signals.Count);
             }
             finally
             {
+                if (!started.Host.Platforms.Contains("MicroAutoBox"))
+                {
+                    started.Host.Publish("platform.xml");
+                }
+
                 signals.RemoveAll();
             }
+        }
 
-            Assert.Equal(0, signals.Count);
+        [Fact]
+        public void ConnectionChangeRemovesDisconnectedSignalsAndRestartsAMeasurementWithNewSignals()
+        {
+            IXaMeasurementSignals signals = started.Host.Signals;
+            VariableVisualizationOptions options = started.Host.VariableVisualizationOptions;
+            var properties = Common.Types.Utilities.ServiceAccess.GetService<Common.MeasurementConfiguration.IMeasurementConfigurationProperties>();
+            var speed = new VariableIdentifier("Platform_1", null, "Engine/Speed");
+            Acquisition acquisition = MeasurementSignalList.Instance.Acquisition;
+            int measuringChanges = 0;
+            EventHandler countChanges = (sender, e) => measuringChanges++;
+            try
+            {
+                signals.Add("MicroAutoBox(Periodic 10 ms)://Engine/Speed");
+                signals.Add("MicroAutoBox()://Gear");
+                options.AskBeforeRemoveUnusedSignal = false;
+
+                // RemoveSignalsForm answered Cancel: the disconnected signal stays.
+                options.AutoremoveUnusedSignals = false;
+                started.Host.ChangeConnections(false, speed);
+                Assert.False(signals.Item("MicroAutoBox(Periodic 10 ms)://Engine/Speed").IsConnected);
+                started.Host.ChangeConnections(true, speed);
+
+                // Answered OK: it goes.
+                options.AutoremoveUnusedSignals = true;
+                started.Host.ChangeConnections(false, speed);
+                Assert.Equal(new[] { "MicroAutoBox|Periodic 10 ms|Gear" }, Listed(signals));
+
+                // RestartMeasuringForm answered Yes: a signal created while measuring restarts the measurement.
+                properties.AskBeforeRestartMeasuring = false;
+                properties.AutoRestartMeasuring = true;
+                MeasurementSignalList.Instance.StartMeasurement();
+                MeasurementSignalList.Instance.GetSignal("Platform_1", "Triggered samples", "Engine/Throttle");
+                acquisition.IsMeasuringChanged += countChanges;
+                started.Host.ChangeConnections(true, speed);
+                Assert.Equal(2, measuringChanges);
+                Assert.True(acquisition.IsMeasuring);
+            }
+            finally
+            {
+                acquisition.IsMeasuringChanged -= countChanges;
+                MeasurementSignalList.Instance.StopMeasurement();
+                started.Host.ChangeConnections(true, speed);
+                options.AskBeforeRemoveUnusedSignal = true;
+                options.AutoremoveUnusedSignals = true;
+                properties.AskBeforeRestartMeasuring = true;
+                properties.AutoRestartMeasuring = false;
+                signals.RemoveAll();
+            }
         }
     }
 }

@@ -10,12 +10,14 @@ using System.Reflection;
 using torneTec.Common.Configuration;
 using torneTec.Common.ExtensibleContextMenus;
 using torneTec.Common.MeasurementConfiguration;
+using torneTec.Common.OptionsPages;
 using torneTec.Common.PlatformServices;
 using torneTec.Common.Types.Utilities;
 using torneTec.Common.VariableFramework.RasterService.Core;
 using torneTec.Common.VOCoordinatorServices;
 using torneTec.COORDINAOTRINTERFACESLib2;
 using torneTec.ControlDesk.VariablesManagementInterfaces;
+using torneTec.ControlDesk.VariablesManagementInterfaces.Identifier;
 using torneTec.ControlDesk.Rasters.Interfaces.Dtos;
 using torneTec.ControlDeskSequenceController.Enums;
 using torneTec.ControlDeskSequenceController.Interfaces;
@@ -39,6 +41,14 @@ namespace torneTec.Host
         public ContextMenuService ContextMenus { get; } = new ContextMenuService();
 
         public RibbonState Ribbon { get; } = new RibbonState();
+
+        public OptionsDialog Options { get; } = new OptionsDialog();
+
+        public ConnectionChangeNotifier ConnectionChanges { get; } = new ConnectionChangeNotifier();
+
+        public VariableVisualizationOptions VariableVisualizationOptions { get; } = new VariableVisualizationOptions();
+
+        public VariablesManagement VariablesManagement { get; private set; }
 
         /// <summary>The host's feature flags; the platform-trigger feature is off until the host enables it.</summary>
         public FeatureFlagService FeatureFlags { get; } = new FeatureFlagService();
@@ -88,10 +98,13 @@ namespace torneTec.Host
             ServiceAccess.RegisterService<IDSProjectManager>(host.ProjectManager);
             ServiceAccess.RegisterService<IReadSettings>(settings);
             ServiceAccess.RegisterService<IWriteSettings>(settings);
-            var variablesManagement = new VariablesManagement(host.Devices);
-            ServiceAccess.RegisterService<IVariablesManagement>(variablesManagement);
-            ServiceAccess.RegisterService<IVariablesManagementToolAutomationProvider>(new VariablesManagementToolAutomationProvider(variablesManagement.Serializer));
+            host.VariablesManagement = new VariablesManagement(host.Devices);
+            ServiceAccess.RegisterService<IVariablesManagement>(host.VariablesManagement);
+            ServiceAccess.RegisterService<IVariablesManagementToolAutomationProvider>(new VariablesManagementToolAutomationProvider(host.VariablesManagement.Serializer));
             ServiceAccess.RegisterService<IRibbonState>(host.Ribbon);
+            ServiceAccess.RegisterService<IOptionsPageRequest>(host.Options);
+            ServiceAccess.RegisterService<IConnectionModificationNotifier>(host.ConnectionChanges);
+            ServiceAccess.RegisterService<IVariableVisualizationOptionsChangedEvents>(host.VariableVisualizationOptions);
             ServiceAccess.RegisterService<IPlatformNameProvider>(host.Devices);
             ServiceAccess.RegisterService<IExperimentPlatformAccess>(host.Devices);
             ServiceAccess.RegisterService<_DeviceCoordinator>(host.Devices);
@@ -142,6 +155,14 @@ namespace torneTec.Host
 
             Check(sequence.Run(context), "withdraw platform " + platformId);
             Devices.Remove(platformId);
+        }
+
+        /// <summary>A connection change, as when devices connect or disconnect variables: the variables' connected state changes within it.</summary>
+        public void ChangeConnections(bool connect, params VariableIdentifier[] variables)
+        {
+            ConnectionChanges.Begin(ConnectionModificationType.Dynamic);
+            ((VariableStateManager)VariablesManagement.VariableStateManager).SetConnectedState(variables, connect);
+            ConnectionChanges.End(ConnectionModificationType.Dynamic);
         }
 
         /// <summary>The platforms' automation object, as the host's automation root hands it to scripts.</summary>

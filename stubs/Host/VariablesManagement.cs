@@ -24,6 +24,7 @@ namespace torneTec.Host
             this.devices = devices;
             IdentifierConverter = new VariableIdentifierConverter(devices, this);
             Serializer = new SignalIdentifierSerializer(devices);
+            VariableStateManager = new VariableStateManager(IdentifierConverter);
         }
 
         /// <summary>Writes and reads the identifiers' text forms: signal identifiers, connection strings and variable URIs alike.</summary>
@@ -50,7 +51,7 @@ namespace torneTec.Host
 
         public IMappingBrowser MappingBrowser { get; set; } = new VariableBrowser();
 
-        public IVariableStateManager VariableStateManager { get; set; } = new VariableStateManager();
+        public IVariableStateManager VariableStateManager { get; set; }
 
         public IVariablesManagementOptions Options { get; set; }
 
@@ -109,12 +110,33 @@ namespace torneTec.Host
     public class VariableStateManager : IVariableStateManager
     {
         private readonly HashSet<IVariable> disconnected = new HashSet<IVariable>();
+        private readonly IVariableIdentifierConverter converter;
+
+        public VariableStateManager(IVariableIdentifierConverter converter)
+        {
+            this.converter = converter;
+        }
 
         public event EventHandler<VariableStateChangedEventArgs> VariableStateChanged;
 
         public HashSet<IVariable> Measured { get; } = new HashSet<IVariable>();
 
         public bool GetConnectedState(IVariable variable) => !disconnected.Contains(variable);
+
+        /// <summary>The host connects or disconnects the variables (during a connection change) and tells who listens.</summary>
+        public void SetConnectedState(IEnumerable<VariableIdentifier> variables, bool isConnected)
+        {
+            var changed = new List<VariableIdentifier>();
+            foreach (VariableIdentifier identifier in variables)
+            {
+                if (converter.TryResolve(identifier, out IVariable variable) && (isConnected ? disconnected.Remove(variable) : disconnected.Add(variable)))
+                {
+                    changed.Add(identifier);
+                }
+            }
+
+            VariableStateChanged?.Invoke(this, new VariableStateChangedEventArgs(StateProperty.IsConnected, isConnected, changed));
+        }
 
         public void SetMeasuredState(IVariable variable, bool isMeasured)
         {
