@@ -44,7 +44,7 @@ namespace torneTec.Host
 
         public IVarDescWrapperConverter VarDescWrapperConverter { get; set; } = new VarDescWrapperConverter();
 
-        /// <summary>Made when first asked for: its data objects are WPF's, which only the WPF views use.</summary>
+        /// <summary>Made when asked for: its data objects are WPF's, which only the WPF views use (WPF does not load under Mono).</summary>
         public IDataObjectConverter DataObjectConverter => new DataObjectConverter(Serializer);
 
         public IVariableBrowser VariableBrowser { get; set; } = new VariableBrowser();
