@@ -46,7 +46,7 @@ namespace torneTec.Host
         public void StopAllRecordersNow(bool overwrite) => services.ForEach(service => service.StopNow(overwrite));
     }
 
-    public class RecorderService : IRecorderService
+    public partial class RecorderService : IRecorderService
     {
         private readonly IRecorderStateReceiver recorder;
         private int nextClientId;
@@ -56,7 +56,7 @@ namespace torneTec.Host
             this.recorder = recorder;
         }
 
-        public string[] LastRecordedFiles => new string[0];
+        public string[] LastRecordedFiles { get; private set; } = new string[0];
 
         public string[] LastExportedFiles => new string[0];
 

@@ -27,7 +27,7 @@ using IVariableDescription = torneTec.ControlDesk.VariablesManagementInterfaces.
 
 namespace torneTec.Host
 {
-    public class Device : ICaptureCapabilities, IPlatformObject, IRasterProvider, IRasterGroupProvider, IVariableDescription, ISubVariableDescription, IVDVariableDescription, IVDVariables, IVDInformation
+    public partial class Device : ICaptureCapabilities, IPlatformObject, IRasterProvider, IRasterGroupProvider, IVariableDescription, ISubVariableDescription, IVDVariableDescription, IVDVariables, IVDInformation
     {
         private readonly List<RasterGroup> rasterGroups;
         private readonly List<DeviceVariable> variables;
@@ -39,6 +39,7 @@ namespace torneTec.Host
             CaptureCapabilities = (CaptureCapabilities)Enum.Parse(typeof(CaptureCapabilities), (string)platform.Attribute("capture") ?? "Simple");
             rasterGroups = platform.Elements("raster").Select(raster => new RasterGroup(raster)).ToList();
             variables = platform.Elements("variable").Select(variable => new DeviceVariable(this, variable)).ToList();
+            SupportsDataLogging = (bool?)platform.Attribute("dataLogging") ?? false;
         }
 
         public static Device Load(string descriptionFile) => new Device(XDocument.Load(descriptionFile).Root);

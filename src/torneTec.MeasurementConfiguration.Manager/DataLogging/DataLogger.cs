@@ -397,8 +397,8 @@ namespace torneTec.MeasurementConfiguration.Manager.DataLogging
 
             var displayedRasters = DisplayedRasters as ObservableCollection<IRaster>;
             var loggerRasterTypes = new[] {
-                AcquisitionType.PERIODIC_SAMPLE,
-                AcquisitionType.EVENT_TRIGGER_SAMPLE };
+                AcquisitionType.PolledSamples,
+                AcquisitionType.EventDriven };
 
             foreach (var group in groups
                 .Where(r =>
