@@ -3,7 +3,6 @@
 // (<platform dataLogging="true">). The device keeps what the component hands it: the template file of the data
 // logger being activated, the configuration id in the real-time application and on the platform, and whether
 // logging runs.
-using System.IO;
 using torneTec.Common.MeasurementConfiguration;
 using torneTec.ControlDesk.DataLogging;
 
@@ -36,7 +35,7 @@ namespace torneTec.Host
 
         public bool PrepareToActivateDataLogger(string templateFileName)
         {
-            DataLoggerTemplateFile = File.Exists(templateFileName) ? templateFileName : null;
+            DataLoggerTemplateFile = System.IO.File.Exists(templateFileName) ? templateFileName : null;
             return DataLoggerTemplateFile != null;
         }
 

@@ -37,9 +37,11 @@ namespace torneTec.Host
             Id = (string)platform.Attribute("id");
             DisplayName = (string)platform.Attribute("displayName") ?? Id;
             CaptureCapabilities = (CaptureCapabilities)Enum.Parse(typeof(CaptureCapabilities), (string)platform.Attribute("capture") ?? "Simple");
-            rasterGroups = platform.Elements("raster").Select(raster => new RasterGroup(raster)).ToList();
+            rasterGroups = platform.Elements("raster").Select(raster => new RasterGroup(this, raster)).ToList();
             variables = platform.Elements("variable").Select(variable => new DeviceVariable(this, variable)).ToList();
             SupportsDataLogging = (bool?)platform.Attribute("dataLogging") ?? false;
+            File = (string)platform.Attribute("file");
+            processors = platform.Elements("processor").Select(processor => new Device(processor)).ToList();
         }
 
         public static Device Load(string descriptionFile) => new Device(XDocument.Load(descriptionFile).Root);
@@ -52,13 +54,9 @@ namespace torneTec.Host
 
         public PfmPlatformType ProvidedPlatformType => PfmPlatformType.Unknown;
 
-        public IEnumerable<IRasterGroup> RasterGroups => rasterGroups;
+        public IEnumerable<IRasterGroup> RasterGroups => rasterGroups.Concat(ProcessorRasterGroups);
 
         public IReadOnlyList<DeviceVariable> DeviceVariables => variables;
-
-        bool IVariableDescription.IsMultiCore => false;
-
-        IEnumerable<ISubVariableDescription> IVariableDescription.SubVariableDescriptions => new ISubVariableDescription[] { this };
 
         string ISubVariableDescription.Name => DisplayName;
 
@@ -70,18 +68,17 @@ namespace torneTec.Host
 
         IVDInformation IVDVariableDescription.Information => this;
 
-        IVDRelatedFiles IVDVariableDescription.RelatedFiles => null;
-
         IVDVariables IVDVariableDescription.Variables => this;
-
-        string IVDInformation.Name => DisplayName;
 
         IVDVariable IVDVariables.Item(string uniqueName) => variables.FirstOrDefault(variable => variable.UniqueName == uniqueName);
 
         private sealed class RasterGroup : IRasterGroup, IRasterDefinition
         {
-            public RasterGroup(XElement raster)
+            private readonly Device device;
+
+            public RasterGroup(Device device, XElement raster)
             {
+                this.device = device;
                 Name = (string)raster.Attribute("name");
                 AcquisitionType = (AcquisitionType)Enum.Parse(typeof(AcquisitionType), (string)raster.Attribute("type"));
                 CycleTime = raster.Attribute("period") == null ? (double?)null : double.Parse((string)raster.Attribute("period"), CultureInfo.InvariantCulture);
@@ -98,7 +95,7 @@ namespace torneTec.Host
 
             public IEnumerable<IRasterDefinition> Rasters => new IRasterDefinition[] { this };
 
-            public IVariableDescriptionPart Part => null;
+            public IVariableDescriptionPart Part => device.Part;
         }
     }
 
@@ -136,9 +133,20 @@ namespace torneTec.Host
 
         public IEnumerable<Device> Devices => devices.Values;
 
-        public void Add(Device device) => devices[device.Id] = device;
+        public void Add(Device device)
+        {
+            devices[device.Id] = device;
+            device.Processors.ToList().ForEach(Add);
+        }
 
-        public void Remove(string platformId) => devices.Remove(platformId);
+        public void Remove(string platformId)
+        {
+            if (devices.TryGetValue(platformId, out Device device))
+            {
+                device.Processors.ToList().ForEach(processor => Remove(processor.Id));
+                devices.Remove(platformId);
+            }
+        }
 
         public object QueryDeviceInterface(string platformId) => devices.TryGetValue(platformId, out Device device) ? device : null;
 

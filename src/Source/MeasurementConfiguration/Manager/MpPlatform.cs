@@ -142,7 +142,7 @@ namespace torneTec.MeasurementConfiguration.Manager {
             foreach (var raster in rasterShown) {
                 var rasterTypes = RasterContainer.AcquisitionTypesMapping[raster.AcquisitionType];
                 var defaultCapabilities = RasterCapabilities.None;
-                if (rasterTypes == RasterTypes.Sampled || rasterTypes == RasterTypes.AsyncQueued) {
+                if (rasterTypes == RasterTypes.PolledSamples || rasterTypes == RasterTypes.PolledDuration) {
                     defaultCapabilities = this.RasterCapabilities;
                 }
 
@@ -156,12 +156,12 @@ namespace torneTec.MeasurementConfiguration.Manager {
                             AddRasterToRasterGroup(newRaster);
                         }
                         break;
-                    case RasterTypes.AsyncImmediate:
+                    case RasterTypes.EventDriven:
                         newRaster = platform.AddRaster(rasterName, rasterCycleTime, defaultCapabilities, rasterTypes);
                         AddRasterToRasterGroup(newRaster);
                         break;
-                    case RasterTypes.Sampled:
-                    case RasterTypes.AsyncQueued:
+                    case RasterTypes.PolledSamples:
+                    case RasterTypes.PolledDuration:
                         if (defaultCapabilities == RasterCapabilities.None) {
                             newRaster = platform.AddRaster(rasterName, rasterCycleTime, defaultCapabilities, rasterTypes);
                             AddRasterToRasterGroup(newRaster);
@@ -192,11 +192,11 @@ namespace torneTec.MeasurementConfiguration.Manager {
                         triggeredRaster.StartTrigger= this.Triggers.AddUniquePlatformTrigger();
                     }
                     if (triggeredRaster.StopTrigger == null) {
-                        if (triggeredRaster.Type == RasterTypes.AsyncQueued) {
+                        if (triggeredRaster.Type == RasterTypes.PolledDuration) {
                             triggeredRaster.StopTrigger=((DurationTriggers)MeasurementSignalList.Instance.DurationTriggers).AddUniqueDurationTrigger(raster);
                         }
 
-                        if (triggeredRaster.Type == RasterTypes.Sampled) {
+                        if (triggeredRaster.Type == RasterTypes.PolledSamples) {
                             triggeredRaster.StopTrigger=((SampleCountTriggers)MeasurementSignalList.Instance.SampleCountTriggers).AddUniqueSampleCountTrigger();
                         }
                     }
