@@ -14,7 +14,10 @@ namespace torneTec.MeasurementConfiguration.Tests
     {
         public StartedHost()
         {
-            Host = Program.Start(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+            string experimentFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(experimentFolder);
+            File.Copy("calculated.cvx", Path.Combine(experimentFolder, CalculatedVariablesContainer.FileName)); // the experiment's calculated variables' rasters
+            Host = Program.Start(experimentFolder);
             Host.Publish("platform.xml");
         }
 

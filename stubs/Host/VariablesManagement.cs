@@ -59,7 +59,7 @@ namespace torneTec.Host
     }
 
     /// <summary>The experiment's calculated variables: none until the user defines some.</summary>
-    public class CalculatedVariablesContainer : IVariableDescriptionContainer, IVariableDescriptionModel, IVDVariableDescription, IVDVariables, IVDInformation
+    public partial class CalculatedVariablesContainer : IVariableDescriptionContainer, IVariableDescriptionModel, IVDVariableDescription, IVDVariables, IVDInformation
     {
         public event EventHandler<EntityChangedEventArgs> EntityChanging;
 

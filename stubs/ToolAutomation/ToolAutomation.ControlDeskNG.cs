@@ -24,7 +24,11 @@ namespace torneTec.ToolAutomation.ControlDeskNG
         void Stop();
     }
 
-    public interface IXaDataLoggerAdditionalRaster { }
+    public interface IXaDataLoggerAdditionalRaster
+    {
+        IXaDataLoggerRaster OriginalRaster { get; }
+        void Remove();
+    }
 
     public interface IXaDataLoggerPlatform
     {
