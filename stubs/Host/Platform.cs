@@ -99,7 +99,7 @@ namespace torneTec.Host
         }
     }
 
-    public class DeviceVariable : IVDVariable
+    public partial class DeviceVariable : IVDVariable
     {
         public DeviceVariable(Device device, XElement variable)
         {
