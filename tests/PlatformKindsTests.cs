@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Xml.Linq;
 using torneTec.Common.MeasurementConfiguration;
 using torneTec.Common.Types.Utilities;
 using torneTec.Host;
@@ -26,23 +28,36 @@ namespace torneTec.MeasurementConfiguration.Tests
             Program.Enumerate(items).Cast<T>().Select(name).ToArray();
 
         [Fact]
-        public void DataLoggersOfADataLoggingPlatformAreAddedRenamedAndRemoved()
+        public void DataLoggersAreAddedRenamedGivenSignalsActivatedStartedStoppedDeactivatedAndRemoved()
         {
             started.Host.Publish("datalogger.xml");
             try
             {
                 Assert.Equal(new[] { "LoggerBox" }, Names<IXaDataLoggerPlatform>(DataLoggingPlatforms.GetEnumerator(), platform => platform.Name));
                 IXaDataLoggers dataLoggers = DataLoggingPlatforms.Item("LoggerBox").DataLoggers;
+                var device = (Device)started.Host.Devices.QueryDeviceInterface("Platform_DL");
 
                 IXaDataLogger first = dataLoggers.Add("Logger 1");
                 IXaDataLogger second = dataLoggers.Add("Logger 2");
                 first.Name = "Logger A";
                 second.Name = "Logger B";
+                first.Signals.Add("LoggerBox(Sampled 10 ms)://Speed");
+                first.Signals.Add("LoggerBox(Periodic 1 ms)://Torque");
 
                 Assert.Equal(new[] { "Logger A", "Logger B" }, Names<IXaDataLogger>(dataLoggers.GetEnumerator(), logger => logger.Name));
                 Assert.Equal(new[] { "Periodic 1 ms", "Sampled 10 ms" }, Names<IXaDataLoggerRaster>(first.Rasters.GetEnumerator(), raster => raster.Name));
+                first.Activate();
+                Assert.True(first.IsActive);
+                Assert.Equal(new[] { "Speed", "Torque" }, XDocument.Load(device.DataLoggerTemplateFile).Root.Elements("signal").Select(signal => (string)signal.Attribute("variable")));
+                first.Start();
+                Assert.True(device.IsLogging);
+                first.Stop();
+                Assert.False(device.IsLogging);
+                first.Deactivate();
+                Assert.False(first.IsActive);
+                first.Remove();
                 second.Remove();
-                Assert.Equal(1, dataLoggers.Count);
+                Assert.Equal(0, dataLoggers.Count);
             }
             finally
             {
@@ -51,7 +66,7 @@ namespace torneTec.MeasurementConfiguration.Tests
         }
 
         [Fact]
-        public void DataLoggerRulesRefuseTakenNamesAndActivationWithoutSignals()
+        public void DataLoggerRulesNamesSignalsWhileActiveOneActiveLoggerAndAdditionalRasters()
         {
             Assert.False(DataLoggingPlatforms.Contains("MicroAutoBox"));
             started.Host.Publish("datalogger.xml");
@@ -64,7 +79,15 @@ namespace torneTec.MeasurementConfiguration.Tests
                 Assert.Throws<ArgumentException>(() => second.Name = "Logger 1");
                 Assert.Throws<ArgumentException>(() => second.Name = string.Empty);
                 Assert.Throws<InvalidOperationException>(() => first.Activate());
+                first.Signals.Add("LoggerBox(Periodic 1 ms)://Speed");
+                second.Signals.Add("LoggerBox(Periodic 1 ms)://Torque");
+                first.Activate();
+                var refusedWhileActive = new Action[] { () => first.Remove(), () => first.Name = "Logger X", () => first.Signals.Add("LoggerBox(Periodic 1 ms)://Torque") };
+                Assert.All(refusedWhileActive, action => Assert.Contains("41/10/47", Assert.Throws<COMException>(action).Message));
+                second.Activate();
                 Assert.False(first.IsActive);
+                Assert.True(second.IsActive);
+                second.Deactivate();
 
                 var raster = (IXaDataLoggerRaster)first.Rasters.Item("Sampled 10 ms");
                 IXaDataLoggerAdditionalRaster additional = raster.AddAdditionalRaster("Sampled 10 ms (2)");
