@@ -102,9 +102,21 @@ namespace torneTec.MeasurementConfiguration.Tests
         }
 
         [Fact]
-        public void CalculatedPlatformShowsTheExperimentsCalculatedRastersAndMultiprocessorPlatformItsProcessorsRasters()
+        public void CalculatedPlatformShowsItsRastersAndMeasuresCalculatedVariablesAndMultiprocessorPlatformShowsItsProcessorsRastersAndMappings()
         {
             Assert.Equal(new[] { "Host 100 ms", "On source event" }, Names<IXaMeasurementRaster>(started.Host.Platforms.Item("Calculated").Rasters.GetEnumerator(), raster => raster.Name));
+            IXaMeasurementSignals signals = started.Host.Signals;
+            try
+            {
+                signals.Add("Calculated(Host 100 ms)://Power");
+                Assert.Equal(
+                    new[] { "Calculated|Host 100 ms|Power", "MicroAutoBox|Periodic 10 ms|Engine/Speed", "MicroAutoBox|Periodic 10 ms|Engine/Throttle" },
+                    Names<IXaMeasurementSignal>(signals.GetEnumerator(), signal => $"{signal.PlatformName}|{signal.RasterName}|{signal.VariableName}").OrderBy(text => text));
+            }
+            finally
+            {
+                signals.RemoveAll();
+            }
 
             started.Host.Publish("mp.xml");
             try

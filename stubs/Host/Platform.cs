@@ -38,7 +38,7 @@ namespace torneTec.Host
             DisplayName = (string)platform.Attribute("displayName") ?? Id;
             CaptureCapabilities = (CaptureCapabilities)Enum.Parse(typeof(CaptureCapabilities), (string)platform.Attribute("capture") ?? "Simple");
             rasterGroups = platform.Elements("raster").Select(raster => new RasterGroup(this, raster)).ToList();
-            variables = platform.Elements("variable").Select(variable => new DeviceVariable(this, variable)).ToList();
+            variables = platform.Elements("variable").Select(variable => variable.Element("input") == null ? new DeviceVariable(this, variable) : new CalculatedVariable(this, variable)).ToList();
             SupportsDataLogging = (bool?)platform.Attribute("dataLogging") ?? false;
             File = (string)platform.Attribute("file");
             processors = platform.Elements("processor").Select(processor => new Device(processor)).ToList();

@@ -84,7 +84,9 @@ namespace torneTec.Host
             }
 
             string raster = ExtractRaster(text);
-            var variable = new VariableIdentifier(devices.GetPlatformID(platform), null, ExtractUniqueName(text), variableMappingName: ExtractVariableMapping(text));
+            string platformId = devices.GetPlatformID(platform);
+            bool isCalculated = (devices.QueryDeviceInterface(platformId) as Device)?.FindVariable(ExtractUniqueName(text)) is ICalculatedVariable;
+            var variable = new VariableIdentifier(platformId, null, ExtractUniqueName(text), isCalculated, ExtractVariableMapping(text));
             return new SignalIdentifier(variable, raster == string.Empty ? null : raster);
         }
 
