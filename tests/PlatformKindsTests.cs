@@ -129,6 +129,11 @@ namespace torneTec.MeasurementConfiguration.Tests
                 Assert.Throws<ArgumentException>(() => mappings.Add("X2", "Slave", "Slave/Torque"));
                 Assert.Throws<ArgumentException>(() => mappings.Add("X3", "Master", "Slave/Torque"));
                 Assert.Equal(1, mappings.Count);
+
+                IXaDataLogger dataLogger = DataLoggingPlatforms.Item("MultiBox").DataLoggers.Add("MP logger");
+                dataLogger.Signals.Add("MultiBox(Periodic 1 ms)://Master/Master/Speed");
+                Assert.Equal(1, dataLogger.Signals.Count);
+                dataLogger.Remove();
             }
             finally
             {

@@ -4,6 +4,7 @@ using System.Linq;
 
 using torneTec.Common.MeasurementConfiguration;
 using torneTec.Common.VariableFramework.RasterService.Interfaces.Consumer;
+using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
 
 namespace torneTec.MeasurementConfiguration.Manager.DataLogging
 {
@@ -52,6 +53,14 @@ namespace torneTec.MeasurementConfiguration.Manager.DataLogging
         public override IEnumerable<ISignalOrigin> Origins
         {
             get { return base.Origins.Concat(this.dataLoggers.SelectMany(dl => dl.Origins)); }
+        }
+
+        /// <summary>
+        /// Adds the signal to the member data logger of the variable's sub-platform.
+        /// </summary>
+        public override ISignalInternal AddSignal(string platform, string raster, string variable)
+        {
+            return this.dataLoggers.FirstOrDefault(member => member.Platform.DisplayName == platform)?.AddSignal(platform, raster, variable);
         }
 
         public override void Remove()
