@@ -3,7 +3,7 @@
 //   <platform id="..." displayName="..."><processor id="..." displayName="..." file="....sdf"> <raster .../> <variable .../> </processor> ...</platform>
 // Each processor is a sub-device of its own. The device answers as multiprocessor device when it has processors:
 // its sub-variable descriptions are the processors', and its raster groups join the processors' rasters of one
-// name, each raster being part of its processor's variable description (named after its file).
+// name, each raster being part of its processor's variable description (named after its file, see Device.Signals.cs).
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -20,7 +20,6 @@ namespace torneTec.Host
     public partial class Device : IVDRelatedFiles, IVDRelatedFile
     {
         private readonly List<Device> processors;
-        private VariableDescriptionPart part;
 
         /// <summary>The variable description file, given for a processor.</summary>
         public string File { get; }
@@ -30,7 +29,8 @@ namespace torneTec.Host
         /// <summary>The name of the variable description: its file's name, else the display name.</summary>
         public string VariableDescriptionName => File == null ? DisplayName : Path.GetFileName(File);
 
-        public IVariableDescriptionPart Part => part ?? (part = new VariableDescriptionPart(VariableDescriptionName));
+        /// <summary>The variable description part of the device's rasters and variables.</summary>
+        public IVariableDescriptionPart Part => this;
 
         private IEnumerable<IRasterGroup> ProcessorRasterGroups =>
             processors.SelectMany(processor => processor.rasterGroups).GroupBy(group => group.Name).Select(groups => new MultiprocessorRasterGroup(groups.ToList()));
@@ -46,18 +46,6 @@ namespace torneTec.Host
         IVDRelatedFile IVDRelatedFiles.Item(int index) => this;
 
         string IVDRelatedFile.FilePathName => File;
-
-        private sealed class VariableDescriptionPart : IVariableDescriptionPart
-        {
-            public VariableDescriptionPart(string name)
-            {
-                Name = name;
-            }
-
-            public string Name { get; }
-
-            public IGroup RootGroup => null;
-        }
 
         /// <summary>The rasters of one name on the processors that have it.</summary>
         private sealed class MultiprocessorRasterGroup : IRasterGroup

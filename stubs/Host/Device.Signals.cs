@@ -9,7 +9,7 @@ namespace torneTec.Host
 {
     public partial class Device : IVariableDescriptionPart
     {
-        string IVariableDescriptionPart.Name => DisplayName;
+        string IVariableDescriptionPart.Name => VariableDescriptionName;
 
         IGroup IVariableDescriptionPart.RootGroup => null;
 
