@@ -14,13 +14,32 @@ namespace torneTec.MeasurementConfiguration.Tests
     {
         public StartedHost()
         {
+            Start();
+        }
+
+        public Program Host { get; private set; }
+
+        public void Dispose() => Program.Stop(Host);
+
+        /// <summary>Stops the host, runs the action (which may start and stop hosts of its own) and starts the host again.</summary>
+        public void WhileStopped(Action action)
+        {
+            Program.Stop(Host);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Start();
+            }
+        }
+
+        private void Start()
+        {
             Host = Program.Start(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
             Host.Publish("platform.xml");
         }
-
-        public Program Host { get; }
-
-        public void Dispose() => Program.Stop(Host);
     }
 
     [CollectionDefinition("host")]

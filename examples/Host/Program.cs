@@ -17,6 +17,7 @@ using torneTec.Common.VOCoordinatorServices;
 using torneTec.COORDINAOTRINTERFACESLib2;
 using torneTec.ControlDesk.VariablesManagementInterfaces;
 using torneTec.ControlDesk.Rasters.Interfaces.Dtos;
+using torneTec.ControlDeskSequenceController.Callbacks;
 using torneTec.ControlDeskSequenceController.Enums;
 using torneTec.ControlDeskSequenceController.Interfaces;
 using torneTec.InterfaceDefinitions.PlatformManagement;
@@ -62,10 +63,9 @@ namespace torneTec.Host
                 return 2;
             }
 
-            Program host = Start(args[1]);
+            Program host = Start(args[1], args[0]);
             try
             {
-                host.Publish(args[0]);
                 host.PrintPlatforms(Console.Out);
             }
             finally
@@ -76,8 +76,11 @@ namespace torneTec.Host
             return 0;
         }
 
-        /// <summary>Registers the host's services, loads the component and opens the experiment in the folder.</summary>
-        public static Program Start(string experimentFolder)
+        /// <summary>
+        /// Registers the host's services, loads the component and opens the experiment in the folder; the platforms that the
+        /// description files describe are published while the experiment loads, as the host publishes an experiment's platforms.
+        /// </summary>
+        public static Program Start(string experimentFolder, params string[] descriptionFiles)
         {
             var host = new Program();
             host.ProjectManager = new ProjectManager(host.SequenceController);
@@ -101,7 +104,18 @@ namespace torneTec.Host
             host.Component = new MeasurementConfigurationComponent();
             host.Component.SetSite(host.Site);
             host.Site.RaiseConnectToOtherComponents();
-            Check(host.ProjectManager.OpenExperiment(experimentFolder), "open the experiment");
+            var loadExperiment = (LoadExperimentSequence)host.SequenceController.GetSequence(SequenceTypes.LoadExperiment);
+            CSCStepHandler publishPlatforms = context => Array.ForEach(descriptionFiles, host.Publish);
+            loadExperiment.LoadExperiment += publishPlatforms;
+            try
+            {
+                Check(host.ProjectManager.OpenExperiment(experimentFolder), "open the experiment");
+            }
+            finally
+            {
+                loadExperiment.LoadExperiment -= publishPlatforms;
+            }
+
             return host;
         }
 

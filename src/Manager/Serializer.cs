@@ -301,6 +301,12 @@ namespace torneTec.MeasurementConfiguration.Manager
             {
                 // In ControlDesk Runtime Edition the Measurement Configuration is not available.
                 // Only stored recorders are written to the experiment file. These are modified at first.
+                if (expStorage == null)
+                {
+                    // A new experiment has no stored tree yet: its recorders are stored.
+                    expStorage = new SectionTreeStorage();
+                    CreateRecordersSection(expStorage);
+                }
                 ModifySectionTree();
             }
             // Serialize the section tree.

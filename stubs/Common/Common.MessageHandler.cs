@@ -47,11 +47,6 @@ namespace torneTec.Common.MessageHandler
         }
     }
 
-    /// <summary>The COM message module of the host.</summary>
-    public class MessageModuleImplClass
-    {
-    }
-
     /// <summary>Only named in an alias by the files.</summary>
     public enum MessageType
     {

@@ -88,6 +88,13 @@ namespace torneTec.Host
 
         private int SetState(RecorderState state)
         {
+            if ((state == RecorderState.Acquiring || state == RecorderState.Ready) && recorder is IRecorder { IsActive: false } inactive)
+            {
+                // The server starts only active recorders; it reports the refusal on an error stack.
+                return Common.MessageHandler.MessageModuleImplClass.CreateStack(
+                    "Measure Data Management", Common.MessageHandler.Severity.SeverityError, $"Recorder '{inactive.Name}' is not active and cannot be started.");
+            }
+
             if (recorder != null)
             {
                 recorder.State = state;
