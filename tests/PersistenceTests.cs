@@ -110,7 +110,11 @@ namespace torneTec.MeasurementConfiguration.Tests
                 {
                     Assert.Equal(new[] { "Recorder 1", "Recorder A" }, Names<IXaMainRecorder>(Recorders.GetEnumerator(), recorder => recorder.Name));
                     Assert.Equal(("Runtime", 4), (Recorders.Item("Recorder A").Description, Recorders.Item("Recorder A").AutomaticNamingStartIndex));
+                    (Recorders.Item("Recorder A").Description, Recorders.Item("Recorder A").AutomaticNamingStartIndex) = ("Changed", 6);
                 });
+
+                // With a stored tree, the runtime edition updates only the recorders' automatic naming start index.
+                Session(folder, host => Assert.Equal(("Runtime", 6), (Recorders.Item("Recorder A").Description, Recorders.Item("Recorder A").AutomaticNamingStartIndex)));
             });
         }
 
