@@ -58,6 +58,12 @@ namespace torneTec.Host
 
         public MeasurementConfigurationComponent Component { get; private set; }
 
+        /// <summary>
+        /// The host's variable-object coordinator: one for the process, as the component keeps it for the process's life
+        /// (a second start in the process, as after closing and disconnecting, serves the new start's devices).
+        /// </summary>
+        private static VariableObjectCoordinator variableObjects;
+
         static Program()
         {
             // As the program's .config does: the resources' reader binds to the version shipped beside the program
@@ -111,7 +117,9 @@ namespace torneTec.Host
             ServiceAccess.RegisterService<IPlatformNameProvider>(host.Devices);
             ServiceAccess.RegisterService<IExperimentPlatformAccess>(host.Devices);
             ServiceAccess.RegisterService<_DeviceCoordinator>(host.Devices);
-            ServiceAccess.RegisterService<_VariableObjectCoordinator>(new VariableObjectCoordinator(host.Devices));
+            variableObjects = variableObjects ?? new VariableObjectCoordinator(host.Devices);
+            variableObjects.Devices = host.Devices;
+            ServiceAccess.RegisterService<_VariableObjectCoordinator>(variableObjects);
             ServiceAccess.RegisterService<IVariableObjectConfigurationScope>(new VariableObjectConfigurationScope());
             ServiceAccess.RegisterService<IExtensibleContextMenuService>(host.ContextMenus);
             IServiceProvider services = MeasurementTriggersServices.Create(host.FeatureFlags);

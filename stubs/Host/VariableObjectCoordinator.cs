@@ -13,13 +13,15 @@ namespace torneTec.Host
 {
     public class VariableObjectCoordinator : _VariableObjectCoordinator, _VariableSets
     {
-        private readonly DeviceCoordinator devices;
         private readonly Dictionary<string, VariableSet> sets = new Dictionary<string, VariableSet>();
 
         public VariableObjectCoordinator(DeviceCoordinator devices)
         {
-            this.devices = devices;
+            Devices = devices;
         }
+
+        /// <summary>The started host's devices: the coordinator is the host process's, which a component keeps for as long.</summary>
+        public DeviceCoordinator Devices { get; set; }
 
         public double TimeFrame { get; set; } = 10.0;
 
@@ -27,7 +29,7 @@ namespace torneTec.Host
 
         public IEnumerator GetEnumerator()
         {
-            foreach (Device device in devices.Devices)
+            foreach (Device device in Devices.Devices)
             {
                 if (!sets.TryGetValue(device.Id, out VariableSet set) || set.Device != device)
                 {
