@@ -72,6 +72,9 @@ namespace torneTec.MeasurementConfiguration.Tests
                         (recorder.Description, recorder.AutomaticNamingStartIndex) = ("Stored " + name, index);
                     }
 
+                    host.Signals.Add("MicroAutoBox(Periodic 10 ms)://Engine/Speed");
+                    host.Signals.Add("MicroAutoBox(Triggered samples)://Engine/Throttle");
+
                     // What the full edition's save calls; the product mode stays the runtime edition's.
                     MeasurementSignalList.Instance.Serializer.CreateSectionsTree();
                 });
@@ -87,6 +90,9 @@ namespace torneTec.MeasurementConfiguration.Tests
                     Assert.Equal((0.5, 3.0, true), (triggerB.Delay, triggerB.Timeout, triggerB.UseTimeout));
                     Assert.Equal("Trigger A", ((IXaMeasurementTrigger)((IXaMeasurementTriggeredRaster)platform.Rasters.Item("Triggered duration")).StartTrigger).Name);
                     Assert.Equal("Trigger B", ((IXaMeasurementTrigger)((IXaMeasurementTriggeredRaster)platform.Rasters.Item("Triggered samples")).StartTrigger).Name);
+                    Assert.Equal(
+                        new[] { "Periodic 10 ms|Engine/Speed", "Triggered samples|Engine/Throttle" },
+                        Names<IXaMeasurementSignal>(host.Signals.GetEnumerator(), signal => signal.RasterName + "|" + signal.VariableName).OrderBy(name => name));
                     Assert.Equal(("Stored Recorder B", 9), (Recorders.Item("Recorder B").Description, Recorders.Item("Recorder B").AutomaticNamingStartIndex));
 
                     // Unchanged default triggers are not stored, restored ones are not doubled.
@@ -132,22 +138,28 @@ namespace torneTec.MeasurementConfiguration.Tests
             {
                 Session(folder, host =>
                 {
+                    // The options dialog asks for the pages: PageRequested adds this one with its WPF control, which Mono can't create.
                     MeasurementConfigurationProperties options = MeasurementSignalList.Instance.GeneralProperties;
-                    (options.AutoRestartMeasuringBinding, options.DefaultAutoRepeatBehaviorBinding, options.MaximumNumberOfDisplayedRastersBinding) = (true, AutoRepeatBehaviorType.EndBeforeTrigger, 50);
-                    options.SaveChanges();
+                    host.Options.Pages.Add(options, null);
+                    (options.AutoRestartMeasuringBinding, options.DefaultAutoRepeatBehaviorBinding, options.MaximumNumberOfDisplayedRastersBinding) = (true, AutoRepeatBehaviorType.RepeatPreTrigger, 50);
+                    host.Options.Close(true);
                     Assert.Equal(20, options.MaximumNumberOfDisplayedRasters);
 
                     // The page's check boxes and combo boxes mark it modified (RaiseModifiedChanged, whose WPF event data Mono
-                    // can't load: set as it sets it); then the bound values are saved.
+                    // can't load: set as it sets it); then OK saves the bound values.
+                    host.Options.Pages.Add(options, null);
                     typeof(MeasurementConfigurationProperties).GetProperty(nameof(options.IsModified)).SetValue(options, true);
-                    options.SaveChanges();
-                    Assert.Equal(50, options.MaximumNumberOfDisplayedRasters);
+                    host.Options.Close(true);
+                    var saved = Common.Types.Utilities.ServiceAccess.GetService<IMeasurementConfigurationProperties>();
+                    Assert.Equal((true, AutoRepeatBehaviorType.RepeatPreTrigger, 50), (saved.AutoRestartMeasuring, options.DefaultAutoRepeatBehavior, saved.MaximumNumberOfDisplayedRasters));
                 });
 
                 Session(folder, host =>
                 {
                     MeasurementConfigurationProperties options = MeasurementSignalList.Instance.GeneralProperties;
-                    Assert.Equal((true, AutoRepeatBehaviorType.EndBeforeTrigger, 50), (options.AutoRestartMeasuring, options.DefaultAutoRepeatBehavior, options.MaximumNumberOfDisplayedRasters));
+                    Assert.Equal((true, AutoRepeatBehaviorType.RepeatPreTrigger, 50), (options.AutoRestartMeasuring, options.DefaultAutoRepeatBehavior, options.MaximumNumberOfDisplayedRasters));
+                    var raster = (IXaMeasurementTriggeredRaster)host.Platforms.Item("MicroAutoBox").Rasters.Item("Triggered samples");
+                    Assert.Equal(AutoRepeatBehaviorType.RepeatPreTrigger, raster.AutoRepeatBehavior);
                 });
             });
         }
