@@ -14,7 +14,8 @@ namespace torneTec.MeasurementConfiguration.Tests
     {
         public StartedHost()
         {
-            Start();
+            Host = Program.Start(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+            Host.Publish("platform.xml");
         }
 
         public Program Host { get; private set; }
@@ -31,14 +32,8 @@ namespace torneTec.MeasurementConfiguration.Tests
             }
             finally
             {
-                Start();
+                Host = new StartedHost().Host;
             }
-        }
-
-        private void Start()
-        {
-            Host = Program.Start(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
-            Host.Publish("platform.xml");
         }
     }
 

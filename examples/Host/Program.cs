@@ -60,7 +60,7 @@ namespace torneTec.Host
 
         /// <summary>
         /// The host's variable-object coordinator: one for the process, as the component keeps it for the process's life
-        /// (a second start in the process, as after closing and disconnecting, serves the new start's devices).
+        /// (a second start in the process, as after closing and disconnecting, serves the new start's devices through it).
         /// </summary>
         private static VariableObjectCoordinator variableObjects;
 
@@ -117,9 +117,7 @@ namespace torneTec.Host
             ServiceAccess.RegisterService<IPlatformNameProvider>(host.Devices);
             ServiceAccess.RegisterService<IExperimentPlatformAccess>(host.Devices);
             ServiceAccess.RegisterService<_DeviceCoordinator>(host.Devices);
-            variableObjects = variableObjects ?? new VariableObjectCoordinator(host.Devices);
-            variableObjects.Devices = host.Devices;
-            ServiceAccess.RegisterService<_VariableObjectCoordinator>(variableObjects);
+            ServiceAccess.RegisterService<_VariableObjectCoordinator>(new VariableObjectCoordinator(host.Devices));
             ServiceAccess.RegisterService<IVariableObjectConfigurationScope>(new VariableObjectConfigurationScope());
             ServiceAccess.RegisterService<IExtensibleContextMenuService>(host.ContextMenus);
             IServiceProvider services = MeasurementTriggersServices.Create(host.FeatureFlags);
@@ -127,6 +125,10 @@ namespace torneTec.Host
             ServiceAccess.RegisterService<IServiceProvider>(services);
             ServiceAccess.RegisterService<IMeasureDataManagementAccess>(new MeasureDataManagement());
 
+            // The component keeps the first variable-object coordinator for the process's life: it serves this start's devices.
+            variableObjects = variableObjects ?? (VariableObjectCoordinator)ServiceAccess.GetService<_VariableObjectCoordinator>();
+            variableObjects.Devices = host.Devices;
+            ServiceAccess.RegisterService<_VariableObjectCoordinator>(variableObjects);
             host.Component = new MeasurementConfigurationComponent();
             host.Component.SetSite(host.Site);
             host.Site.RaiseConnectToOtherComponents();
