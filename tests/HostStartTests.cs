@@ -21,9 +21,23 @@ namespace torneTec.MeasurementConfiguration.Tests
             Host.Publish("platform.xml");
         }
 
-        public Program Host { get; }
+        public Program Host { get; private set; }
 
         public void Dispose() => Program.Stop(Host);
+
+        /// <summary>Stops the host, runs the action (which may start and stop hosts of its own) and starts the host again.</summary>
+        public void WhileStopped(Action action)
+        {
+            Program.Stop(Host);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Host = new StartedHost().Host;
+            }
+        }
     }
 
     [CollectionDefinition("host")]

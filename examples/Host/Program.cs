@@ -19,6 +19,7 @@ using torneTec.COORDINAOTRINTERFACESLib2;
 using torneTec.ControlDesk.VariablesManagementInterfaces;
 using torneTec.ControlDesk.VariablesManagementInterfaces.Identifier;
 using torneTec.ControlDesk.Rasters.Interfaces.Dtos;
+using torneTec.ControlDeskSequenceController.Callbacks;
 using torneTec.ControlDeskSequenceController.Enums;
 using torneTec.ControlDeskSequenceController.Interfaces;
 using torneTec.InterfaceDefinitions.PlatformManagement;
@@ -60,6 +61,12 @@ namespace torneTec.Host
 
         public MeasurementConfigurationComponent Component { get; private set; }
 
+        /// <summary>
+        /// The host's variable-object coordinator: one for the process, as the component keeps it for the process's life
+        /// (a second start in the process, as after closing and disconnecting, serves the new start's devices through it).
+        /// </summary>
+        private static VariableObjectCoordinator variableObjects;
+
         static Program()
         {
             // As the program's .config does: the resources' reader binds to the version shipped beside the program
@@ -77,10 +84,9 @@ namespace torneTec.Host
                 return 2;
             }
 
-            Program host = Start(args[1]);
+            Program host = Start(args[1], args[0]);
             try
             {
-                host.Publish(args[0]);
                 host.PrintPlatforms(Console.Out);
             }
             finally
@@ -91,8 +97,11 @@ namespace torneTec.Host
             return 0;
         }
 
-        /// <summary>Registers the host's services, loads the component and opens the experiment in the folder.</summary>
-        public static Program Start(string experimentFolder)
+        /// <summary>
+        /// Registers the host's services, loads the component and opens the experiment in the folder; the platforms that the
+        /// description files describe are published while the experiment loads, as the host publishes an experiment's platforms.
+        /// </summary>
+        public static Program Start(string experimentFolder, params string[] descriptionFiles)
         {
             var host = new Program();
             host.ProjectManager = new ProjectManager(host.SequenceController);
@@ -120,10 +129,25 @@ namespace torneTec.Host
             ServiceAccess.RegisterService<IServiceProvider>(services);
             ServiceAccess.RegisterService<IMeasureDataManagementAccess>(new MeasureDataManagement());
 
+            // The component keeps the first variable-object coordinator for the process's life: it serves this start's devices.
+            variableObjects = variableObjects ?? (VariableObjectCoordinator)ServiceAccess.GetService<_VariableObjectCoordinator>();
+            variableObjects.Devices = host.Devices;
+            ServiceAccess.RegisterService<_VariableObjectCoordinator>(variableObjects);
             host.Component = new MeasurementConfigurationComponent();
             host.Component.SetSite(host.Site);
             host.Site.RaiseConnectToOtherComponents();
-            Check(host.ProjectManager.OpenExperiment(experimentFolder), "open the experiment");
+            var loadExperiment = (LoadExperimentSequence)host.SequenceController.GetSequence(SequenceTypes.LoadExperiment);
+            CSCStepHandler publishPlatforms = context => Array.ForEach(descriptionFiles, host.Publish);
+            loadExperiment.LoadExperiment += publishPlatforms;
+            try
+            {
+                Check(host.ProjectManager.OpenExperiment(experimentFolder), "open the experiment");
+            }
+            finally
+            {
+                loadExperiment.LoadExperiment -= publishPlatforms;
+            }
+
             return host;
         }
 
