@@ -97,6 +97,7 @@ namespace torneTec.Host
             host.MeasurementTriggers = (MeasurementTriggersDomain)services.GetService(typeof(MeasurementTriggersDomain));
             ServiceAccess.RegisterService<IServiceProvider>(services);
             ServiceAccess.RegisterService<IMeasureDataManagementAccess>(new MeasureDataManagement());
+            ServiceAccess.RegisterService<IMeasurementFileTypeInformation>(new MeasurementFileTypeInformation());
 
             host.Component = new MeasurementConfigurationComponent();
             host.Component.SetSite(host.Site);

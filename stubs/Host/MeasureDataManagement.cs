@@ -1,8 +1,11 @@
 // Stand-in for the host's measure data management (the recording server that records measured data to
-// files). It is not rebuilt: a recorder service keeps the recorder's state as the server would report it
-// (configured, acquiring, stopped), and no data is recorded, since no device measures here.
+// files). It is not rebuilt: a recorder service moves the recorder through the states as the server reports them
+// (idle, waiting for the start trigger, acquiring, idle again), and no data is recorded, since no device measures
+// here. The host's trigger rules are the names it holds in AvailableTriggerRules.
 using System.Collections.Generic;
+using System.Linq;
 using torneTec.Common.MeasurementConfiguration;
+using torneTec.ToolAutomation.ControlDeskNG;
 
 namespace torneTec.Host
 {
@@ -33,7 +36,7 @@ namespace torneTec.Host
 
         public object GetDataEventBuffersForAutomation(object recorder) => null;
 
-        public object GetTriggerRuleForAutomation(string ruleName) => null;
+        public object GetTriggerRuleForAutomation(string ruleName) => AvailableTriggerRules.Contains(ruleName) ? new TriggerRule(ruleName) : null;
 
         public IRasterProvider GetRasterProviderRecorded(string fileName, string platformName, string variableName) => null;
 
@@ -66,17 +69,17 @@ namespace torneTec.Host
         {
         }
 
-        public int Initialize() => SetState(RecorderState.Configured);
+        public int Initialize() => SetState(RecorderState.Idle);
 
         public int Destroy() => SetState(RecorderState.Idle);
 
-        public int StartNow(bool overwrite) => SetState(RecorderState.Acquiring);
+        public int StartNow(bool overwrite) => recorder?.State == RecorderState.Idle ? SetState(RecorderState.Acquiring) : 0;
 
-        public int StartTriggered(bool overwrite) => SetState(RecorderState.Ready);
+        public int StartTriggered(bool overwrite) => recorder?.State == RecorderState.Idle ? SetState(RecorderState.Configured) : 0;
 
-        public int StopNow(bool overwrite) => SetState(RecorderState.Stopped);
+        public int StopNow(bool overwrite) => SetState(RecorderState.Idle);
 
-        public int InvokeStartTrigger() => recorder?.State == RecorderState.Ready ? SetState(RecorderState.Acquiring) : 0;
+        public int InvokeStartTrigger() => recorder?.State == RecorderState.Configured ? SetState(RecorderState.Acquiring) : 0;
 
         public void RasterAdded(IRaster raster)
         {
@@ -95,5 +98,16 @@ namespace torneTec.Host
 
             return 0;
         }
+    }
+
+    /// <summary>A host trigger rule as the automation hands it out: its name.</summary>
+    public class TriggerRule : IXaTriggerRule
+    {
+        public TriggerRule(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; }
     }
 }

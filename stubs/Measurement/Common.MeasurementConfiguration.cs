@@ -833,26 +833,29 @@ namespace torneTec.Common.MeasurementConfiguration
         Complete,
     }
 
+    // The component's versions name one state of the recording server differently: names of one state share
+    // one value (idle: Idle, Connected, Stopped; waiting for the start trigger: Configured, Ready).
     public enum RecorderState
     {
         Inactive,
         Disabled,
         Idle,
-        Connected,
+        Connected = Idle,
+        Stopped = Idle,
         Configured,
-        Ready,
+        Ready = Configured,
         Acquiring,
-        Stopped,
         Read,
     }
 
+    // Stop on the time limit or on the stop trigger rule; the automation names them StopOnStop and StopOnTrigger.
     public enum RecorderStopType
     {
         None,
         TimeLimit,
         TriggerRule,
-        StopOnStop,
-        StopOnTrigger,
+        StopOnStop = TimeLimit,
+        StopOnTrigger = TriggerRule,
     }
 
     [Flags]

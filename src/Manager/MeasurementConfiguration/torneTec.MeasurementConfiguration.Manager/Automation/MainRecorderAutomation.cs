@@ -36,6 +36,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         private STAInvoker m_STAInvoker = new STAInvoker();
         private Dictionary<int, int> resultReadyClients = new Dictionary<int, int>();
         private Dictionary<int, int> bufferOverflowClients = new Dictionary<int, int>();
+        private StopConditionAutomation stopCondition;
 
         #endregion
 
@@ -1293,7 +1294,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         {
             get
             {
-                return new StopConditionAutomation(Owner.StopCondition);
+                return stopCondition ??= new StopConditionAutomation(Owner.StopCondition);
             }
         }
 

@@ -238,7 +238,15 @@ namespace torneTec.MeasurementConfiguration.Manager.Recording
             // Create the signal list.
             recorder.Name = proposedName;
             var serializer = MeasurementSignalList.Instance.Serializer;
-            serializer.DeserializeRecorderProperties(recorder, root);
+            try
+            {
+                serializer.DeserializeRecorderProperties(recorder, root);
+            }
+            catch
+            {
+                Remove(recorder);
+                throw;
+            }
 
             // We expect only one saved signal list.
             var sectionSignalList = root.FindSection("SignalList");
