@@ -1,6 +1,7 @@
 // Stand-in for the host's variables management (torneTec.ControlDesk.VariablesManagementInterfaces): the
 // active experiment's variable descriptions (one per published platform) and its calculated variables, which
-// start empty. The variable-object coordinator's configuration scope counts its nesting.
+// start empty; its identifier converter, serializers and converters (VariableIdentifiers.cs). The variable-object
+// coordinator's configuration scope counts its nesting.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,7 +22,13 @@ namespace torneTec.Host
         public VariablesManagement(DeviceCoordinator devices)
         {
             this.devices = devices;
+            IdentifierConverter = new VariableIdentifierConverter(devices, this);
+            Serializer = new SignalIdentifierSerializer(devices);
+            VariableStateManager = new VariableStateManager(IdentifierConverter);
         }
+
+        /// <summary>Writes and reads the identifiers' text forms: signal identifiers, connection strings and variable URIs alike.</summary>
+        public SignalIdentifierSerializer Serializer { get; }
 
         public event EventHandler<VariableIdentifierChangedEventArgs> VariableIdentifierChanged;
 
@@ -29,21 +36,22 @@ namespace torneTec.Host
 
         public IVariableIdentifierConverter IdentifierConverter { get; set; }
 
-        public ISignalIdentifierSerializer IdentifierSerializer { get; set; }
+        public ISignalIdentifierSerializer IdentifierSerializer => Serializer;
 
-        public ISignalIdentifierSerializer ConnectionStringSerializer { get; set; }
+        public ISignalIdentifierSerializer ConnectionStringSerializer => Serializer;
 
-        public IVariableUrnSerializer VariableUriSerializer { get; set; }
+        public IVariableUrnSerializer VariableUriSerializer => Serializer;
 
-        public IVarDescWrapperConverter VarDescWrapperConverter { get; set; }
+        public IVarDescWrapperConverter VarDescWrapperConverter { get; set; } = new VarDescWrapperConverter();
 
-        public IDataObjectConverter DataObjectConverter { get; set; }
+        /// <summary>Made when asked for: its data objects are WPF's, which only the WPF views use (WPF does not load under Mono).</summary>
+        public IDataObjectConverter DataObjectConverter => new DataObjectConverter(Serializer);
 
         public IVariableBrowser VariableBrowser { get; set; } = new VariableBrowser();
 
         public IMappingBrowser MappingBrowser { get; set; } = new VariableBrowser();
 
-        public IVariableStateManager VariableStateManager { get; set; } = new VariableStateManager();
+        public IVariableStateManager VariableStateManager { get; set; }
 
         public IVariablesManagementOptions Options { get; set; }
 
@@ -102,12 +110,33 @@ namespace torneTec.Host
     public class VariableStateManager : IVariableStateManager
     {
         private readonly HashSet<IVariable> disconnected = new HashSet<IVariable>();
+        private readonly IVariableIdentifierConverter converter;
+
+        public VariableStateManager(IVariableIdentifierConverter converter)
+        {
+            this.converter = converter;
+        }
 
         public event EventHandler<VariableStateChangedEventArgs> VariableStateChanged;
 
         public HashSet<IVariable> Measured { get; } = new HashSet<IVariable>();
 
         public bool GetConnectedState(IVariable variable) => !disconnected.Contains(variable);
+
+        /// <summary>The host connects or disconnects the variables (during a connection change) and tells who listens.</summary>
+        public void SetConnectedState(IEnumerable<VariableIdentifier> variables, bool isConnected)
+        {
+            var changed = new List<VariableIdentifier>();
+            foreach (VariableIdentifier identifier in variables)
+            {
+                if (converter.TryResolve(identifier, out IVariable variable) && (isConnected ? disconnected.Remove(variable) : disconnected.Add(variable)))
+                {
+                    changed.Add(identifier);
+                }
+            }
+
+            VariableStateChanged?.Invoke(this, new VariableStateChangedEventArgs(StateProperty.IsConnected, isConnected, changed));
+        }
 
         public void SetMeasuredState(IVariable variable, bool isMeasured)
         {
