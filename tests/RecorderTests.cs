@@ -14,8 +14,11 @@ namespace torneTec.MeasurementConfiguration.Tests
 
         private readonly MeasureDataManagement measureData = (MeasureDataManagement)MeasurementSignalList.Instance.MeasureDataManagementAccess;
 
+        private readonly StartedHost started;
+
         public RecorderTests(StartedHost started)
         {
+            this.started = started;
         }
 
         [Fact]
@@ -53,6 +56,37 @@ namespace torneTec.MeasurementConfiguration.Tests
             {
                 Remove(first, second);
                 measureData.AvailableTriggerRules = new string[0];
+            }
+        }
+
+        [Fact]
+        public void RecorderSignalsAreAddedAndRemoved()
+        {
+            IXaMeasurementSignals signals = started.Host.Signals;
+            IXaMainRecorder recorder = recorders.Add("Signals 1");
+            try
+            {
+                IXaMeasurementSignal speed = signals.Add("MicroAutoBox(Periodic 10 ms)://Engine/Speed");
+                IXaMeasurementSignal gear = signals.Add("MicroAutoBox(Triggered samples)://Gear");
+                recorder.Signals.Insert(speed);
+                recorder.Signals.Insert(gear);
+                Assert.True(recorder.Signals.Contains("MicroAutoBox(Triggered samples)://Gear"));
+                Assert.Equal("Engine/Speed", recorder.Signals.Item(0).VariableName);
+
+                recorder.Start(false, false);
+                Assert.Throws<InvalidOperationException>(() => recorder.Signals.Remove(0));
+                recorder.Stop();
+                recorder.Signals.Remove("MicroAutoBox(Periodic 10 ms)://Engine/Speed");
+                Assert.Equal(1, recorder.Signals.Count);
+
+                // A signal that leaves the measurement signal list leaves the recorder.
+                gear.Remove();
+                Assert.Equal(0, recorder.Signals.Count);
+            }
+            finally
+            {
+                Remove(recorder);
+                signals.RemoveAll();
             }
         }
 
