@@ -128,6 +128,7 @@ namespace torneTec.Host
             host.MeasurementTriggers = (MeasurementTriggersDomain)services.GetService(typeof(MeasurementTriggersDomain));
             ServiceAccess.RegisterService<IServiceProvider>(services);
             ServiceAccess.RegisterService<IMeasureDataManagementAccess>(new MeasureDataManagement());
+            ServiceAccess.RegisterService<IMeasurementFileTypeInformation>(new MeasurementFileTypeInformation());
 
             // The component keeps the first variable-object coordinator for the process's life: it serves this start's devices.
             variableObjects = variableObjects ?? (VariableObjectCoordinator)ServiceAccess.GetService<_VariableObjectCoordinator>();
