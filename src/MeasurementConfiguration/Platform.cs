@@ -549,7 +549,7 @@ namespace torneTec.MeasurementConfiguration.Manager
           (raster.StartTrigger as Trigger)?.Remove();
         }
 
-        if (!(raster.StartTrigger is IDomainPlatformTrigger))
+        if (!(raster.StopTrigger is IDomainPlatformTrigger))
         {
           (raster.StopTrigger as Trigger)?.Remove();
         }

@@ -457,9 +457,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         /// <see cref="IXaDataLoggerRasterInternal.SetAsDefault"/>
         public void SetAsDefault()
         {
-            if (RasterTypes.Serial == ((IRaster)Owner).Type ||
-                RasterTypes.Parallel == ((IRaster)Owner).Type ||
-                RasterTypes.EventTriggered == ((IRaster)Owner).Type)
+            if (((IRaster)Owner).Type != RasterTypes.Realtime && !(((IRaster)Owner).Platform is ICalculatedVariablesPlatform))
             {
                 var rcontainer = (Owner as Raster)?.RasterContainer ?? (Owner as RasterGroup)?.RasterContainer;
                 if (rcontainer != null)

@@ -2,7 +2,7 @@
 // device coordinator, the experiment's platform access and the platform-name provider. The platform's id,
 // display name, capture capabilities, rasters and variables are read from a description file:
 //   <platform id="..." displayName="..." capture="Simple|Advanced">
-//     <raster name="..." type="EventDriven|PolledDuration|PolledSamples" period="seconds" trigger="None|Simple|Advanced" />
+//     <raster name="..." type="EventDriven|PolledDuration|PolledSamples|HardwarePolling" period="seconds" trigger="None|Simple|Advanced" />
 //     <variable name="..." kind="..." type="Real|Int|..." />
 //   </platform>
 using System;
@@ -27,7 +27,7 @@ using IVariableDescription = torneTec.ControlDesk.VariablesManagementInterfaces.
 
 namespace torneTec.Host
 {
-    public class Device : ICaptureCapabilities, IPlatformObject, IRasterProvider, IRasterGroupProvider, IVariableDescription, ISubVariableDescription, IVDVariableDescription, IVDVariables, IVDInformation
+    public partial class Device : ICaptureCapabilities, IPlatformObject, IRasterProvider, IRasterGroupProvider, IVariableDescription, ISubVariableDescription, IVDVariableDescription, IVDVariables, IVDInformation
     {
         private readonly List<RasterGroup> rasterGroups;
         private readonly List<DeviceVariable> variables;

@@ -1,7 +1,8 @@
 // Stand-in for the host's variable-object coordinator (torneTec.COORDINAOTRINTERFACESLib2), which serves the
 // devices' variables as variable objects. Not rebuilt: one variable set per device of the experiment, one
 // observable variable object per variable, a signal buffer per raster that records whether it is enabled, and
-// the variable set's rasters, which learn the configuration's raster they measure in.
+// the variable set's rasters, which learn the configuration's raster they measure in and hand it to the device,
+// the master of its capture (stubs/Host/Device.Rasters.cs).
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,11 +48,14 @@ namespace torneTec.Host
 
         public VariableSet(Device device)
         {
+            Device = device;
             DeviceName = device.Id;
             variableObjects = device.DeviceVariables.ToDictionary(variable => variable.UniqueName, variable => new VariableObject(variable));
         }
 
         public string DeviceName { get; }
+
+        public Device Device { get; }
 
         public object GetVariableObject(string variableName)
         {
@@ -69,7 +73,7 @@ namespace torneTec.Host
         {
             if (!rasters.TryGetValue(rasterName, out VariableSetRaster raster))
             {
-                raster = new VariableSetRaster();
+                raster = new VariableSetRaster(Device);
                 rasters.Add(rasterName, raster);
             }
 
@@ -107,9 +111,16 @@ namespace torneTec.Host
     /// <summary>A raster of the device's variable set, told which raster of the configuration it measures in.</summary>
     public class VariableSetRaster : _VariableSetRaster, IRasterClient
     {
+        public VariableSetRaster(Device device)
+        {
+            Device = device;
+        }
+
+        public Device Device { get; }
+
         public IRaster Raster { get; private set; }
 
-        public void SetRaster(IRaster raster) => Raster = raster;
+        public void SetRaster(IRaster raster) => Raster = Device.Connect(Raster, raster);
     }
 
     public class SignalBuffer : _SignalBuffer, ISignalBuffer

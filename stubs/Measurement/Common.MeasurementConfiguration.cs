@@ -649,7 +649,15 @@ namespace torneTec.Common.MeasurementConfiguration
     public interface IDataLoggerTemplateConfiguration { }
     public interface IKeyboardContext { }
     public interface ILegacySignalAccess { }
-    public interface IRasterComEvents { }
+    /// <summary>The events of a triggered raster, as its COM event source interface offers them to the raster's master.</summary>
+    public interface IRasterComEvents
+    {
+        void ManualStartRequested();
+        void ManualStopRequested();
+        void BeginRestartCapture();
+        void CommitRestartCapture();
+    }
+
     public interface ISignalAccess { }
     public interface ISignalBufferProvider { }
     public interface ISignalComEvents { }
@@ -784,17 +792,19 @@ namespace torneTec.Common.MeasurementConfiguration
         Unknown,
         Simple,
         Advanced,
-        AutoRepeat,
         CalculatedVariables,
         CalibrationRaster,
         EventTriggered,
         ExpandedTrigger,
         Hardware,
-        HardwarePeriodicAndTriggerable,
         NoTimeout,
         PeriodicAndTriggered,
         StimulatedRaster,
         Timeout,
+
+        // Names of the advanced (auto-repeating) capture capability in other versions.
+        AutoRepeat = Advanced,
+        HardwarePeriodicAndTriggerable = Advanced,
     }
 
     public enum SignalClientType

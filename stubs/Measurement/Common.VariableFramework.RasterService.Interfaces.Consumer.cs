@@ -60,6 +60,7 @@ namespace torneTec.Common.VariableFramework.RasterService.Interfaces.Consumer
         PolledSamples,
         PERIODIC_SAMPLE,
         EVENT_TRIGGER_SAMPLE,
+        HardwarePolling,
     }
 
     public class RasterProvider : IRasterProvider

@@ -197,7 +197,7 @@ namespace torneTec.MeasurementConfiguration.Manager
                     // The Alias remains the same because the user has no chance to change it. 
                     // Since no alias is given within the drag and drop. Using the variable name is a convenient solution 
                     // so far.
-                    if (string.IsNullOrEmpty(Parent.Condition))
+                    if (string.IsNullOrEmpty(Parent.Condition) && FindByUniqueName(uniqueName) != null)
                     {
                         IPlatformTriggerVariableMapping var = FindByUniqueName(uniqueName);
                         Remove(var);

@@ -309,9 +309,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 
         void IXaMeasurementRasterInternal.SetAsDefault()
         {
-            if (Owner.Type == RasterTypes.VariableBased
-                || Owner.Type == RasterTypes.VariableSelectionBased
-                || Owner.Type == RasterTypes.HighSpeed)
+            if (Owner.Type != RasterTypes.Realtime && !(Owner.Platform is ICalculatedVariablesPlatform))
             {
                 IRasterContainer rasterContainer = (Owner as Raster)?.RasterContainer ?? (Owner as RasterGroup)?.RasterContainer;
                 if (rasterContainer != null)

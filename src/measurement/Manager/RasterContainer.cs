@@ -46,6 +46,7 @@ namespace torneTec.MeasurementConfiguration.Manager
             { AcquisitionType.EventDriven, RasterTypes.EventDriven },
             { AcquisitionType.PolledDuration, RasterTypes.PolledDuration },
             { AcquisitionType.PolledSamples, RasterTypes.PolledSamples },
+            { AcquisitionType.HardwarePolling, RasterTypes.HardwarePolling },
         };
 
         #region private fields

@@ -328,7 +328,7 @@ namespace torneTec.MeasurementConfiguration.Manager
       {
         if (this.name != value)
         {
-          if (MeasurementSignalList.Instance.KeyedObjects().OfType<ITrigger>().Any(t => t.Name == value))
+          if (MeasurementSignalList.Instance.KeyedObjects().OfType<ITrigger>().Concat(MeasurementSignalList.Instance.HostTriggers).Any(t => t.Name == value))
           {
             if (AutomationFlag.IsAutomated)
             {

@@ -261,7 +261,7 @@ namespace torneTec.MeasurementConfiguration.Control
 					{
 						case IDurationTrigger durationTrigger:
 						case ISampleCountTrigger sampleCountTrigger:
-						case IPlatformTrigger platformTrigger when raster.Platform.RasterCapabilities != RasterCapabilities.HardwarePeriodicAndTriggerable:
+						case IPlatformTrigger platformTrigger when raster.Platform.RasterCapabilities == RasterCapabilities.HardwarePeriodicAndTriggerable:
 							if (raster.StopTrigger is IDomainRasterTrigger idleStopTrigger)
 								idleStopTrigger.UnassignTrigger();
 

@@ -20,7 +20,7 @@ namespace torneTec.MeasurementConfiguration.Manager
     [System.ComponentModel.TypeConverter(typeof(TriggeredRasterTypeConverter))]
     [System.Runtime.InteropServices.ComVisible(true)]
     [System.Runtime.InteropServices.ComSourceInterfaces(typeof(Common.MeasurementConfiguration.IRasterComEvents))]
-    internal class TriggeredRaster : Raster, ITriggeredRasterInternal, ITriggerEventsClient
+    internal class TriggeredRaster : Raster, ITriggeredRasterInternal, ITriggerEventsClient, IRasterDownsampling
     {
         #region fields....................................................
 
@@ -575,7 +575,7 @@ namespace torneTec.MeasurementConfiguration.Manager
         public void SetCaptureStateMaster(CaptureState captureStateNew)
         {
             Action action = new Action(() => { this.CaptureState = captureStateNew; });
-            MeasurementSignalList.Instance.DispatcherMainThread.Invoke(action);
+            if (MeasurementSignalList.Instance.DispatcherMainThread.CheckAccess()) action(); else MeasurementSignalList.Instance.DispatcherMainThread.Invoke(System.Windows.Threading.DispatcherPriority.Send, action);
         }
 
         /// <summary>
@@ -585,7 +585,7 @@ namespace torneTec.MeasurementConfiguration.Manager
         public void SetCaptureActiveMaster(bool active)
         {
             Action action = new Action(() => { this.CaptureActive = active; });
-            MeasurementSignalList.Instance.DispatcherMainThread.Invoke(action);
+            if (MeasurementSignalList.Instance.DispatcherMainThread.CheckAccess()) action(); else MeasurementSignalList.Instance.DispatcherMainThread.Invoke(System.Windows.Threading.DispatcherPriority.Send, action);
         }
 
         public event SimpleEventHandler ManualStartRequested;
