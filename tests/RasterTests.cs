@@ -78,8 +78,8 @@ namespace torneTec.MeasurementConfiguration.Tests
                 IXaMeasurementAdditionalTriggeredRaster additional = samples.AddAdditionalRaster("Samples 12 more");
                 Assert.IsAssignableFrom<IXaMeasurementSampleCountTrigger>(additional.StopTrigger);
 
-                samples.AutoRepeatBehavior = AutoRepeatBehaviorType.RepeatPreTrigger;
-                Assert.Equal(AutoRepeatBehaviorType.RepeatPreTrigger, samples.AutoRepeatBehavior);
+                samples.AutoRepeatBehavior = AutoRepeatBehaviorType.EndBeforeTrigger;
+                Assert.Equal(AutoRepeatBehaviorType.EndBeforeTrigger, samples.AutoRepeatBehavior);
                 samples.Downsampling = 4;
                 Assert.Equal(4, samples.Downsampling);
                 Assert.Throws<ArgumentException>(() => samples.Downsampling = 0);

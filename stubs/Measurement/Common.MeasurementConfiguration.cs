@@ -796,13 +796,13 @@ namespace torneTec.Common.MeasurementConfiguration
         CalibrationRaster,
         EventTriggered,
         ExpandedTrigger,
-        Hardware,
         NoTimeout,
         PeriodicAndTriggered,
         StimulatedRaster,
         Timeout,
 
-        // Names of the advanced (auto-repeating) capture capability in other versions.
+        // Names of the simple and the advanced (auto-repeating) capture capability in other versions.
+        Hardware = Simple,
         AutoRepeat = Advanced,
         HardwarePeriodicAndTriggerable = Advanced,
     }
