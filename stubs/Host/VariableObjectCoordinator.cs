@@ -1,8 +1,8 @@
 // Stand-in for the host's variable-object coordinator (torneTec.COORDINAOTRINTERFACESLib2), which serves the
 // devices' variables as variable objects. Not rebuilt: one variable set per device of the experiment, one
-// observable variable object per variable, a signal buffer per raster that records whether it is enabled, and
-// the variable set's rasters, which learn the configuration's raster they measure in and hand it to the device,
-// the master of its capture (stubs/Host/Device.Rasters.cs).
+// observable variable object per variable, a signal buffer per raster that records whether it is enabled and
+// which signal it serves, and the variable set's rasters, which learn the configuration's raster they measure in
+// and hand it to the device, the master of its capture (stubs/Host/Device.Rasters.cs).
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,10 +30,10 @@ namespace torneTec.Host
         {
             foreach (Device device in devices.Devices)
             {
-                if (!sets.TryGetValue(device.Id, out VariableSet set))
+                if (!sets.TryGetValue(device.Id, out VariableSet set) || set.Device != device)
                 {
                     set = new VariableSet(device);
-                    sets.Add(device.Id, set);
+                    sets[device.Id] = set;
                 }
 
                 yield return set;
@@ -53,9 +53,9 @@ namespace torneTec.Host
             variableObjects = device.DeviceVariables.ToDictionary(variable => variable.UniqueName, variable => new VariableObject(variable));
         }
 
-        public string DeviceName { get; }
-
         public Device Device { get; }
+
+        public string DeviceName { get; }
 
         public object GetVariableObject(string variableName)
         {
@@ -123,8 +123,11 @@ namespace torneTec.Host
         public void SetRaster(IRaster raster) => Raster = Device.Connect(Raster, raster);
     }
 
-    public class SignalBuffer : _SignalBuffer, ISignalBuffer
+    public class SignalBuffer : _SignalBuffer, ISignalBuffer, ISignalBuffer2
     {
         public int EnableSignal { get; set; }
+
+        /// <summary>The configuration's signal that measures into this buffer.</summary>
+        public ISignal Signal { get; set; }
     }
 }
