@@ -27,13 +27,16 @@ namespace torneTec.MeasurementConfiguration.Tests
         }
 
         [Fact]
-        public void RasterIsSetAsDefaultAndHardwarePollingRasterIsEnabledAndDisabled()
+        public void RasterIsSetAsDefaultSupportsItsPlatformsVariablesAndHardwarePollingRasterIsEnabledAndDisabled()
         {
             IXaMeasurementPlatform platform = PublishRasterBox();
             try
             {
-                ((IXaMeasurementRaster)platform.Rasters.Item("Duration")).SetAsDefault();
+                var duration = (IXaMeasurementRaster)platform.Rasters.Item("Duration");
+                duration.SetAsDefault();
                 Assert.Equal("Duration", ((IXaMeasurementRaster)platform.Rasters.DefaultRaster).Name);
+                Assert.True(duration.IsVariableSupported("RasterBox()://Speed"));
+                Assert.False(duration.IsVariableSupported("MicroAutoBox()://Gear"));
 
                 Assert.Equal(2, platform.HardwarePollingRasters.Count);
                 IXaMeasurementHardwarePollingRaster hardwarePolling = platform.HardwarePollingRasters.Item("HWP 10 ms");
