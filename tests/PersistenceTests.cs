@@ -72,7 +72,9 @@ namespace torneTec.MeasurementConfiguration.Tests
                         (recorder.Description, recorder.AutomaticNamingStartIndex) = ("Stored " + name, index);
                     }
 
-                    host.Signals.Add("MicroAutoBox(Periodic 10 ms)://Engine/Speed");
+                    ((IXaMeasurementTriggeredRaster)platform.Rasters.Item("Triggered duration")).StopTrigger = durations.Item("Duration B");
+                    Recorders.Item("Recorder A").BaseFileName = "run.mf4";
+                    Recorders.Item("Recorder A").Signals.Insert(host.Signals.Add("MicroAutoBox(Periodic 10 ms)://Engine/Speed"));
                     host.Signals.Add("MicroAutoBox(Triggered samples)://Engine/Throttle");
 
                     // What the full edition's save calls; the product mode stays the runtime edition's.
@@ -94,10 +96,13 @@ namespace torneTec.MeasurementConfiguration.Tests
                         new[] { "Periodic 10 ms|Engine/Speed", "Triggered samples|Engine/Throttle" },
                         Names<IXaMeasurementSignal>(host.Signals.GetEnumerator(), signal => signal.RasterName + "|" + signal.VariableName).OrderBy(name => name));
                     Assert.Equal(("Stored Recorder B", 9), (Recorders.Item("Recorder B").Description, Recorders.Item("Recorder B").AutomaticNamingStartIndex));
+                    Assert.Equal("Duration B", ((IXaMeasurementDurationTrigger)((IXaMeasurementTriggeredRaster)platform.Rasters.Item("Triggered duration")).StopTrigger).Name);
+                    Assert.Equal("run.mf4", Recorders.Item("Recorder A").BaseFileName);
+                    Assert.Equal("MicroAutoBox(Periodic 10 ms)://Engine/Speed", Recorders.Item("Recorder A").Signals.Item(0).Definition);
 
-                    // Unchanged default triggers are not stored, restored ones are not doubled.
+                    // Unchanged default triggers are not stored (the replaced stop trigger is not restored), restored ones are not doubled.
                     Assert.Equal(new[] { "Trigger A", "Trigger B" }, Names<IXaMeasurementTrigger>(platform.PlatformTriggers.GetEnumerator(), trigger => trigger.Name));
-                    Assert.Equal(new[] { "Duration trigger 1", "Duration A", "Duration B" }, Names<IXaMeasurementDurationTrigger>(durations.GetEnumerator(), trigger => trigger.Name));
+                    Assert.Equal(new[] { "Duration A", "Duration B" }, Names<IXaMeasurementDurationTrigger>(durations.GetEnumerator(), trigger => trigger.Name));
                     Assert.Equal(new[] { "Sample count trigger 1", "Samples A", "Samples B" }, Names<IXaMeasurementSampleCountTrigger>(sampleCounts.GetEnumerator(), trigger => trigger.Name));
                     Assert.Equal(new[] { "Recorder 1", "Recorder A", "Recorder B" }, Names<IXaMainRecorder>(Recorders.GetEnumerator(), recorder => recorder.Name));
                 });
