@@ -46,9 +46,11 @@ namespace torneTec.MeasurementConfiguration.Tests
                 Assert.Equal((RecordingState.rsConfigured, RecordingState.rsRecordingData), (first.State, second.State));
                 first.InvokeTrigger();
                 Assert.Equal(RecordingState.rsRecordingData, first.State);
+                int ribbonUpdates = started.Host.Ribbon.Updates;
                 first.Stop();
                 second.Stop();
                 Assert.Equal((RecordingState.rsIdle, RecordingState.rsIdle), (first.State, second.State));
+                Assert.Equal(ribbonUpdates + 2, started.Host.Ribbon.Updates);
                 first.Start(false, false);
                 Assert.Equal(RecordingState.rsRecordingData, first.State);
             }

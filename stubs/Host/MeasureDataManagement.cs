@@ -1,10 +1,12 @@
 // Stand-in for the host's measure data management (the recording server that records measured data to
 // files). It is not rebuilt: a recorder service moves the recorder through the states as the server reports them
-// (idle, waiting for the start trigger, acquiring, idle again), and no data is recorded, since no device measures
-// here. The host's trigger rules are the names it holds in AvailableTriggerRules.
+// (idle, waiting for the start trigger, acquiring, idle again) and tells the component's recorders when one starts
+// and stops acquiring; no data is recorded, since no device measures here. The host's trigger rules are the names
+// it holds in AvailableTriggerRules.
 using System.Collections.Generic;
 using System.Linq;
 using torneTec.Common.MeasurementConfiguration;
+using torneTec.Common.Types.Utilities;
 using torneTec.ToolAutomation.ControlDeskNG;
 
 namespace torneTec.Host
@@ -98,9 +100,21 @@ namespace torneTec.Host
                     "Measure Data Management", Common.MessageHandler.Severity.SeverityError, $"Recorder '{inactive.Name}' is not active and cannot be started.");
             }
 
+            RecorderState previous = recorder?.State ?? state;
             if (recorder != null)
             {
                 recorder.State = state;
+            }
+
+            // The server tells the component's recorders when one starts and stops acquiring (the ribbon follows).
+            var events = ServiceAccess.GetService<IRecordersEvents>() as IRecordersEventsInvoker;
+            if (state == RecorderState.Acquiring && previous != state)
+            {
+                events?.RaiseRecorderStarted((IRecorder)recorder, 0.0);
+            }
+            else if (previous == RecorderState.Acquiring && state == RecorderState.Idle)
+            {
+                events?.RaiseRecorderStopped((IRecorder)recorder, 0.0, LastRecordedFiles.FirstOrDefault());
             }
 
             return 0;

@@ -285,7 +285,12 @@ namespace torneTec.Common.MeasurementConfiguration
         event RecorderStoppedEventHandler RecorderStopped;
     }
 
-    public interface IRecordersEventsInvoker : IRecordersEvents { }
+    public interface IRecordersEventsInvoker : IRecordersEvents
+    {
+        void RaiseRecorderStarted(IRecorder recorder, double startTime);
+
+        void RaiseRecorderStopped(IRecorder recorder, double stopTime, string path);
+    }
 
     public interface IRecorderStateReceiver
     {
