@@ -66,7 +66,7 @@ namespace torneTec.MeasurementConfiguration.Control
 		public IHostTriggers? HostTriggers
 		{
 			get => hostTriggers;
-			set => hostTriggers = value;
+			set => CreateTriggerPlatform(Resources.stringHostTriggers, TriggerPlatformWrapper.TriggerPlatformType.Host, hostTriggers = value);
 		}
 
 		/// <summary>
