@@ -1,6 +1,6 @@
 // Stand-in for the host's property grid (torneTec.Visualization.PropertyGrid, the IXGrid service): the grid
 // shows the properties of the object it is given and is brought to front as a tool window. There is no window
-// here: it keeps the selected object and its context, and whether it was brought to front.
+// here: it keeps the selected object and whether it was brought to front.
 using torneTec.Visualization.PropertyGrid;
 
 namespace torneTec.Host
@@ -9,8 +9,6 @@ namespace torneTec.Host
     {
         public object SelectedObject { get; private set; }
 
-        public object Context { get; private set; }
-
         public bool IsInFront { get; private set; }
 
         public void BringToFront() => IsInFront = true;
@@ -18,7 +16,6 @@ namespace torneTec.Host
         public void SetSelectedObject(object selectedObject, object context)
         {
             SelectedObject = selectedObject;
-            Context = context;
         }
     }
 }
