@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using torneTec.ControlDeskSequenceController.Callbacks;
+using torneTec.ControlDeskSequenceController.Enums;
 using torneTec.Host;
 using torneTec.ToolAutomation.ControlDeskNG;
 using Xunit;
@@ -84,6 +86,26 @@ namespace torneTec.MeasurementConfiguration.Tests
             Assert.True(acquisition.IsMeasuring);
 
             Manager.MeasurementSignalList.Instance.StopMeasurement();
+            Assert.False(acquisition.IsMeasuring);
+
+            // Another step of the start refuses: the host hears of the failed start, and the step's rollback ends the measurement.
+            var start = (StartGlobalMeasurementSequence)started.Host.SequenceController.GetSequence(SequenceTypes.StartGlobalMeasurement);
+            int failures = 0;
+            Action failed = () => failures++;
+            CSCStepHandler refuse = context => throw new InvalidOperationException("The device refuses to start.");
+            started.Host.MeasureDataManagement.MeasurementStartingFailed += failed;
+            start.FinalizeGlobalMeasurementStart += refuse;
+            try
+            {
+                Manager.MeasurementSignalList.Instance.StartMeasurement();
+            }
+            finally
+            {
+                start.FinalizeGlobalMeasurementStart -= refuse;
+                started.Host.MeasureDataManagement.MeasurementStartingFailed -= failed;
+            }
+
+            Assert.Equal(1, failures);
             Assert.False(acquisition.IsMeasuring);
         }
     }

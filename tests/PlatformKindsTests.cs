@@ -1,10 +1,12 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Xml.Linq;
 using torneTec.Common.MeasurementConfiguration;
 using torneTec.Common.Types.Utilities;
 using torneTec.Host;
+using torneTec.MeasurementConfiguration.Manager;
 using torneTec.ToolAutomation.ControlDeskNG;
 using Xunit;
 
@@ -139,6 +141,44 @@ namespace torneTec.MeasurementConfiguration.Tests
             {
                 started.Host.Withdraw("Platform_MP");
             }
+        }
+
+        [Fact]
+        public void HostRenamesAPlatformChangesAProcessorsFileAndEditsACalculatedVariable()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            File.Copy("calculated.cvx", Path.Combine(folder, CalculatedVariablesContainer.FileName));
+            started.WhileStopped(() =>
+            {
+                Program host = Program.Start(folder, "platform.xml", "mp.xml", "rasters.xml");
+                try
+                {
+                    SignalManager signalManager = MeasurementSignalList.Instance.SignalManager;
+                    var calculated = (CalculatedVariablesContainer)host.VariablesManagement.CalculatedVariables;
+                    host.Signals.Add("Calculated(Host 100 ms)://Power");
+                    var power = ((Device)host.Devices.QueryDeviceInterface(CalculatedVariablesContainer.PlatformId)).FindVariable("Power");
+                    Assert.Equal("Platform_1", signalManager.FindSignalOrigin(power).RasterSourcePlatform.Name);
+                    calculated.ChangeRasterSource("Power", "RasterBox");
+                    Assert.Equal("Platform_2", signalManager.FindSignalOrigin(power).RasterSourcePlatform.Name);
+                    calculated.RemoveVariable("Power");
+                    Assert.DoesNotContain("Power", Names<IXaMeasurementSignal>(host.Signals.GetEnumerator(), signal => signal.VariableName));
+
+                    IXaDataLogger dataLogger = DataLoggingPlatforms.Item("MultiBox").DataLoggers.Add("MP logger");
+                    dataLogger.Signals.Add("MultiBox(Periodic 1 ms)://Master/Master/Speed");
+                    var speed = ((Device)host.Devices.QueryDeviceInterface("Platform_MP_Master")).FindVariable("Master/Speed");
+                    host.VariablesManagement.ChangeVariableDescriptionFile("Platform_MP_Master", "Master 2.sdf");
+                    var origin = ((Manager.InternalInterfaces.ISignalInternal)((Common.Automation.Implementation.IInternalObjectProvider)dataLogger.Signals.Item(0)).InternalObject).Origin;
+                    Assert.Equal(("Master 2.sdf", speed), (origin.VariableIdentifier.VariableDescriptionContainerPartName, origin.Variable));
+
+                    host.Devices.Rename("Platform_1", "MicroAutoBox 2");
+                    Assert.Equal("MicroAutoBox 2", host.Platforms.Item("MicroAutoBox 2").Name);
+                }
+                finally
+                {
+                    Program.Stop(host);
+                }
+            });
         }
     }
 }

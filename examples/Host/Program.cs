@@ -61,6 +61,9 @@ namespace torneTec.Host
 
         public MeasurementConfigurationComponent Component { get; private set; }
 
+        /// <summary>The host's measure data management: the component's events reach its listeners.</summary>
+        public MeasureDataManagement MeasureDataManagement { get; } = new MeasureDataManagement();
+
         /// <summary>
         /// The host's variable-object coordinator: one for the process, as the component keeps it for the process's life
         /// (a second start in the process, as after closing and disconnecting, serves the new start's devices through it).
@@ -127,7 +130,7 @@ namespace torneTec.Host
             IServiceProvider services = MeasurementTriggersServices.Create(host.FeatureFlags);
             host.MeasurementTriggers = (MeasurementTriggersDomain)services.GetService(typeof(MeasurementTriggersDomain));
             ServiceAccess.RegisterService<IServiceProvider>(services);
-            ServiceAccess.RegisterService<IMeasureDataManagementAccess>(new MeasureDataManagement());
+            ServiceAccess.RegisterService<IMeasureDataManagementAccess>(host.MeasureDataManagement);
             ServiceAccess.RegisterService<IMeasurementFileTypeInformation>(new MeasurementFileTypeInformation());
 
             // The component keeps the first variable-object coordinator for the process's life: it serves this start's devices.
@@ -137,6 +140,7 @@ namespace torneTec.Host
             host.Component = new MeasurementConfigurationComponent();
             host.Component.SetSite(host.Site);
             host.Site.RaiseConnectToOtherComponents();
+            MeasurementSignalList.Instance.EventsInvoker = host.MeasureDataManagement;
             var loadExperiment = (LoadExperimentSequence)host.SequenceController.GetSequence(SequenceTypes.LoadExperiment);
             CSCStepHandler publishPlatforms = context => Array.ForEach(descriptionFiles, host.Publish);
             loadExperiment.LoadExperiment += publishPlatforms;

@@ -22,7 +22,7 @@ namespace torneTec.Host
         private readonly List<Device> processors;
 
         /// <summary>The variable description file, given for a processor.</summary>
-        public string File { get; }
+        public string File { get; set; }
 
         public IReadOnlyList<Device> Processors => processors;
 

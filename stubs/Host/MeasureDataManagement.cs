@@ -2,7 +2,9 @@
 // files). It is not rebuilt: a recorder service moves the recorder through the states as the server reports them
 // (idle, waiting for the start trigger, acquiring, idle again) and tells the component's recorders when one starts
 // and stops acquiring; no data is recorded, since no device measures here. The host's trigger rules are the names
-// it holds in AvailableTriggerRules.
+// it holds in AvailableTriggerRules. The component's events (signals added and removing, recorders created and
+// removing, a failed measurement start) reach the host here, which tells its listeners, as its automation clients.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using torneTec.Common.MeasurementConfiguration;
@@ -11,9 +13,29 @@ using torneTec.ToolAutomation.ControlDeskNG;
 
 namespace torneTec.Host
 {
-    public class MeasureDataManagement : IMeasureDataManagementAccess
+    public class MeasureDataManagement : IMeasureDataManagementAccess, IMeasureDataManagementEventsInvoker
     {
         private readonly List<RecorderService> services = new List<RecorderService>();
+
+        public event Action MeasurementStartingFailed;
+
+        public event Action<object> MeasurementRecorderCreated;
+
+        public event Action<object> MeasurementRecorderRemoving;
+
+        public event Action<ISignal> MeasurementSignalAdded;
+
+        public event Action<ISignal> MeasurementSignalRemoving;
+
+        public void InvokeMeasurementStartingFailed() => MeasurementStartingFailed?.Invoke();
+
+        public void InvokeMeasurementRecorderCreated(object recorder) => MeasurementRecorderCreated?.Invoke(recorder);
+
+        public void InvokeMeasurementRecorderRemoving(object recorder) => MeasurementRecorderRemoving?.Invoke(recorder);
+
+        public void InvokeMeasurementSignalAdded(ISignal signal) => MeasurementSignalAdded?.Invoke(signal);
+
+        public void InvokeMeasurementSignalRemoving(ISignal signal) => MeasurementSignalRemoving?.Invoke(signal);
 
         public object RootAutomationInterface => null;
 

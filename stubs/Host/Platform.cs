@@ -1,5 +1,6 @@
 // Stand-in for a platform (a device such as a prototyping system) and the host services that know it: the
-// device coordinator, the experiment's platform access and the platform-name provider. The platform's id,
+// device coordinator (where the host renames a platform), the experiment's platform access and the platform-name
+// provider. The platform's id,
 // display name, capture capabilities, rasters and variables are read from a description file:
 //   <platform id="..." displayName="..." capture="Simple|Advanced">
 //     <raster name="..." type="EventDriven|PolledDuration|PolledSamples|HardwarePolling" period="seconds" trigger="None|Simple|Advanced" />
@@ -146,6 +147,15 @@ namespace torneTec.Host
                 device.Processors.ToList().ForEach(processor => Remove(processor.Id));
                 devices.Remove(platformId);
             }
+        }
+
+        /// <summary>The host renames the platform: its device takes the new display name, and who listens is told.</summary>
+        public void Rename(string platformId, string displayName)
+        {
+            Device device = devices[platformId];
+            string oldDisplayName = device.DisplayName;
+            device.DisplayName = displayName;
+            PlatformRenamed?.Invoke(platformId, oldDisplayName, displayName);
         }
 
         public object QueryDeviceInterface(string platformId) => devices.TryGetValue(platformId, out Device device) ? device : null;

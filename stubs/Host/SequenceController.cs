@@ -1,6 +1,7 @@
 // Stand-in for the host's sequence controller (torneTec.ControlDeskSequenceController): each sequence is a
 // list of steps that the components subscribe to; Run calls the steps in their order with one context and
-// stops at the first step that throws, which the returned error information reports.
+// stops at the first step that throws, which the returned error information reports; that step's rollback, where
+// the sequence has one, undoes it.
 using System;
 using System.Collections.Generic;
 using torneTec.Common.VariableFramework.RasterService.Interfaces.Consumer;
@@ -57,21 +58,27 @@ namespace torneTec.Host
     {
         protected abstract IEnumerable<Func<CSCStepHandler>> Steps { get; }
 
+        /// <summary>The rollback of the step (by its index in Steps), raised when the step throws.</summary>
+        protected virtual CSCStepHandler Rollback(int step) => null;
+
         public virtual ICSCContext CreateInitialContext() => new SequenceContext();
 
         public ICSCErrorInfo Run(ICSCContext context)
         {
             var result = new ErrorInfo();
+            int index = 0;
             try
             {
                 foreach (Func<CSCStepHandler> step in Steps)
                 {
                     step()?.Invoke(context);
+                    index++;
                 }
             }
             catch (Exception e)
             {
                 result.Error = e;
+                Rollback(index)?.Invoke(context);
             }
 
             return result;
@@ -147,6 +154,8 @@ namespace torneTec.Host
         public event CSCStepHandler FinalizeGlobalMeasurementStart_rollback;
 
         protected override IEnumerable<Func<CSCStepHandler>> Steps => new Func<CSCStepHandler>[] { () => FinalizeGlobalMeasurementStart };
+
+        protected override CSCStepHandler Rollback(int step) => FinalizeGlobalMeasurementStart_rollback;
     }
 
     public class StopGlobalMeasurementSequence : Sequence, ICSCSequenceEventsStopGlobalMeasurement

@@ -1,6 +1,6 @@
 // Stand-in for the host's variables management services around variable identifiers
 // (torneTec.ControlDesk.VariablesManagementInterfaces): a variable's identifier is made from its platform and
-// its path; its text form ("connection string") is "<platform display name>(<raster>)://<path>", or
+// its path, and a processor's variable also from its container part (the processor's variable description file); its text form ("connection string") is "<platform display name>(<raster>)://<path>", or
 // "<platform display name>()://#<mapping>" for a variable mapping; the legacy variable and the modern one are the
 // same device variable; dragged variables travel as their text forms; the automation's variable identifier
 // shows a signal's text form.
@@ -32,7 +32,8 @@ namespace torneTec.Host
         public VariableIdentifier FromVariable(IVariable variable)
         {
             string path = new IdentifierFormatter().ToPath(new IdentifierFactory().FromVariable(variable));
-            return new VariableIdentifier(experiment.GetPlatformIdOfVariableDescription(variable.ParentContainerPart), null, path, variable is ICalculatedVariable);
+            string part = (variable.ParentContainerPart as Device)?.File == null ? null : variable.ParentContainerPart.Name;
+            return new VariableIdentifier(experiment.GetPlatformIdOfVariableDescription(variable.ParentContainerPart), part, path, variable is ICalculatedVariable);
         }
 
         public VariableIdentifier FromIdentifierComponents(string platformId, string variableDescriptionContainerPartName, string path) =>
@@ -40,7 +41,9 @@ namespace torneTec.Host
 
         public bool TryResolve(VariableIdentifier identifier, out IVariable variable)
         {
-            variable = identifier?.PlatformId == null ? null : (devices.QueryDeviceInterface(identifier.PlatformId) as Device)?.FindVariable(identifier.Path);
+            var device = identifier?.PlatformId == null ? null : devices.QueryDeviceInterface(identifier.PlatformId) as Device;
+            string part = identifier?.VariableDescriptionContainerPartName;
+            variable = part != null && part != device?.VariableDescriptionName ? null : device?.FindVariable(identifier.Path);
             return variable != null;
         }
 

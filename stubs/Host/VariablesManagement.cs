@@ -1,6 +1,7 @@
 // Stand-in for the host's variables management (torneTec.ControlDesk.VariablesManagementInterfaces): the
 // active experiment's variable descriptions (one per published platform) and its calculated variables, which
-// start empty; its identifier converter, serializers and converters (VariableIdentifiers.cs). The variable-object
+// start empty; its identifier converter, serializers and converters (VariableIdentifiers.cs). The host changes a
+// processor's variable description file here. The variable-object
 // coordinator's configuration scope counts its nesting.
 using System;
 using System.Collections.Generic;
@@ -64,6 +65,21 @@ namespace torneTec.Host
 
         public ISubVariableDescription GetActiveVariableDescriptionOfPlatform(string platformId) =>
             devices.QueryDeviceInterface(platformId) as ISubVariableDescription;
+
+        /// <summary>
+        /// The host gives the processor's variable description another file: the container part of its variables'
+        /// identifiers changes with it, and who listens is told each variable's old and new identifier.
+        /// </summary>
+        public void ChangeVariableDescriptionFile(string platformId, string file)
+        {
+            var device = (Device)devices.QueryDeviceInterface(platformId);
+            VariableIdentifier[] oldIdentifiers = device.DeviceVariables.Select(IdentifierConverter.FromVariable).ToArray();
+            device.File = file;
+            for (int index = 0; index < oldIdentifiers.Length; index++)
+            {
+                VariableIdentifierChanged?.Invoke(this, new VariableIdentifierChangedEventArgs(oldIdentifiers[index], IdentifierConverter.FromVariable(device.DeviceVariables[index])));
+            }
+        }
     }
 
     /// <summary>The experiment's calculated variables: none until the user defines some.</summary>

@@ -849,14 +849,14 @@ namespace torneTec.Common.MeasurementConfiguration
     }
 
     // The component's versions name one state of the recording server differently: names of one state share
-    // one value (idle: Idle, Connected, Stopped; waiting for the start trigger: Configured, Ready).
+    // one value (idle: Idle, Connected, Stopped, Inactive, Disabled; waiting for the start trigger: Configured, Ready).
     public enum RecorderState
     {
-        Inactive,
-        Disabled,
         Idle,
         Connected = Idle,
         Stopped = Idle,
+        Inactive = Idle,
+        Disabled = Idle,
         Configured,
         Ready = Configured,
         Acquiring,

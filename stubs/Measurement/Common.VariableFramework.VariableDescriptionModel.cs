@@ -41,7 +41,8 @@ namespace torneTec.Common.VariableFramework.VariableDescriptionModel
         event EventHandler<EntityChangedEventArgs> EntityChanged;
     }
 
-    public class ChangedEntity
+    // A value: the component reads the first matching change without a null check (none found: no entities).
+    public struct ChangedEntity
     {
         public IVariableDescriptionEntity OldEntity { get; set; }
 
