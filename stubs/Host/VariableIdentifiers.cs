@@ -1,6 +1,7 @@
 // Stand-in for the host's variables management services around variable identifiers
 // (torneTec.ControlDesk.VariablesManagementInterfaces): a variable's identifier is made from its platform and
-// its path, and a processor's variable also from its container part (the processor's variable description file); its text form ("connection string") is "<platform display name>(<raster>)://<path>", or
+// its path, and a processor's variable's also from its container part (the processor's variable description
+// file); its text form ("connection string") is "<platform display name>(<raster>)://<path>", or
 // "<platform display name>()://#<mapping>" for a variable mapping; the legacy variable and the modern one are the
 // same device variable; dragged variables travel as their text forms; the automation's variable identifier
 // shows a signal's text form.
