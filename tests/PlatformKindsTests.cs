@@ -157,10 +157,12 @@ namespace torneTec.MeasurementConfiguration.Tests
                     SignalManager signalManager = MeasurementSignalList.Instance.SignalManager;
                     var calculated = (CalculatedVariablesContainer)host.VariablesManagement.CalculatedVariables;
                     host.Signals.Add("Calculated(Host 100 ms)://Power");
+                    host.Signals.Add("Calculated(Periodic 10 ms)://Power");
                     var power = ((Device)host.Devices.QueryDeviceInterface(CalculatedVariablesContainer.PlatformId)).FindVariable("Power");
                     Assert.Equal("Platform_1", signalManager.FindSignalOrigin(power).RasterSourcePlatform.Name);
                     calculated.ChangeRasterSource("Power", "RasterBox");
                     Assert.Equal("Platform_2", signalManager.FindSignalOrigin(power).RasterSourcePlatform.Name);
+                    Assert.DoesNotContain("Power in Periodic 10 ms", Names<IXaMeasurementSignal>(host.Signals.GetEnumerator(), signal => signal.VariableName + " in " + signal.RasterName));
                     calculated.RemoveVariable("Power");
                     Assert.DoesNotContain("Power", Names<IXaMeasurementSignal>(host.Signals.GetEnumerator(), signal => signal.VariableName));
 

@@ -1,11 +1,15 @@
 // Stand-in for the maker's measurement, variable and platform interface assemblies: namespace torneTec.Common.VariableFramework.RasterService.Core.
 // A small working raster service: its raster groups are those of its providers that offer groups
-// (IRasterGroupProvider), plus the additional raster groups of its additional raster provider.
+// (IRasterGroupProvider), plus the additional raster groups of its additional raster provider. A calculated
+// variable is available in these and in the raster groups of its raster source platform, which the host serves.
 
 using System.Collections.Generic;
 using System.Linq;
 using IRasterProvider = torneTec.Common.MeasurementConfiguration.IRasterProvider;
+using torneTec.COORDINAOTRINTERFACESLib2;
 using torneTec.Common.MeasurementConfiguration;
+using torneTec.Common.PlatformServices;
+using torneTec.Common.Types.Utilities;
 using torneTec.Common.VariableFramework.RasterService.Interfaces.Consumer;
 using torneTec.Common.VariableFramework.RasterService.Interfaces.Provider;
 using torneTec.Common.VariableFramework.VariableDescriptionModel;
@@ -42,9 +46,17 @@ namespace torneTec.Common.VariableFramework.RasterService.Core
 
         public IGenericRasterServiceResult<IVariableRasterInfo> GetRasterInfo(IVariable variable, IRasterGroup defaultGroup)
         {
-            List<IRasterGroup> available = AllGroups.ToList();
+            List<IRasterGroup> available = AllGroups.Concat(RasterSourceGroups(variable)).ToList();
             IRasterGroup preferred = defaultGroup ?? available.FirstOrDefault();
             return Result.Of<IVariableRasterInfo>(new VariableRasterInfo(available, preferred == null ? new IRasterGroup[0] : new[] { preferred }));
+        }
+
+        private static IEnumerable<IRasterGroup> RasterSourceGroups(IVariable variable)
+        {
+            string rasterSource = (variable as ICalculatedVariable)?.RasterSource;
+            string platformId = rasterSource == null ? null : ServiceAccess.GetService<IPlatformNameProvider>()?.GetPlatformID(rasterSource);
+            var platform = platformId == null ? null : ServiceAccess.GetService<_DeviceCoordinator>()?.QueryDeviceInterface(platformId) as IRasterGroupProvider;
+            return platform?.RasterGroups ?? new IRasterGroup[0];
         }
 
         public (IRasterService RasterService, IAddRemoveRaster AdditionalRasterProvider) WithReplacedAdditionalRasterProvider()
