@@ -409,7 +409,7 @@ namespace torneTec.Common.DaqTCC
             int ERROR_MSG_LENGTH = 512;
             StringBuilder sbMessage = new StringBuilder(ERROR_MSG_LENGTH);
             UInt32 len = (uint)sbMessage.Capacity;
-            DaqTcc_GetErrorMessage(sbMessage, len);
+            result = DaqTcc_GetErrorMessage(sbMessage, len);
 
             errorMessage = sbMessage.ToString();
             return result;
