@@ -1038,6 +1038,10 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 
         public void Disconnect()
         {
+            if (Owner is IDisposingProvider)
+            {
+                ((IDisposingProvider)Owner).Disposing -= new EventHandler(Owner_Disposing);
+            }
             Owner = null;
         }
 
