@@ -145,7 +145,7 @@ namespace torneTec.MeasurementConfiguration.Manager
           this.conditionChanging = true;
           this.condition = value;
           this.RaisePropertyChanged("Condition");
-          String newValue = this.condition.Trim();
+          String newValue = (this.condition ?? String.Empty).Trim();
 
           this.CanBeEnabled = (newValue.Length != 0);
           if (String.IsNullOrEmpty(newValue))
