@@ -55,6 +55,7 @@ namespace torneTec.MeasurementConfiguration.Control
 
         private void SerializeSplitterPos()
         {
+            CalculateRelativeSplitterPos();
             var service = ServiceAccess.GetService<IWriteSettings>();
             service?.WriteFloat64("MeasurementConfiguration", "RelativeRowSplitterPos", RelativeRowSplitterPos);
             service?.WriteFloat64("MeasurementConfiguration", "RelativeColSplitterPos", RelativeColSplitterPos);
