@@ -3,6 +3,7 @@ namespace torneTec.MeasurementConfiguration.Control
     using System;
     using System.Collections.Specialized;
     using System.ComponentModel;
+    using System.Globalization;
     using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
@@ -396,7 +397,7 @@ namespace torneTec.MeasurementConfiguration.Control
         private void OnKeyDownVariableMappings(object sender, KeyEventArgs e)
         {
             var listView = sender as ListView;
-            if ((e.Key == Key.Space) && (listView != null))
+            if ((e.Key == Key.Delete) && (listView != null))
             {
                 foreach (var item in listView.SelectedItems.OfType<IPlatformTriggerVariableMapping>().ToArray())
                 {
@@ -501,7 +502,7 @@ namespace torneTec.MeasurementConfiguration.Control
                     this.triggerAlias = this.PlatformTrigger.VariableMappings.FindBySymbol(tokens[1]);
                     try
                     {
-                        this.referenceValue = Convert.ToDouble(tokens[2]); // system might scale down to float value
+                        this.referenceValue = Convert.ToDouble(tokens[2], CultureInfo.InvariantCulture); // system might scale down to float value
                     }
                     catch (OverflowException)
                     {
@@ -531,7 +532,7 @@ namespace torneTec.MeasurementConfiguration.Control
                 string edge = this.IsTriggerEdgePositive ? "posedge" : "negedge";
                 double compareValue = this.ReferenceValue;
 
-                string condition = string.Format("{0} ( {1}, {2} )", edge, symbol, compareValue);
+                string condition = string.Format(CultureInfo.InvariantCulture, "{0} ( {1}, {2} )", edge, symbol, compareValue);
                 this.PlatformTrigger.Condition = condition;
             }
         }
