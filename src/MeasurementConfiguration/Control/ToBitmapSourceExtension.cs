@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Markup;
 using System.Windows.Media.Imaging;
+using System.Runtime.InteropServices;
 
 namespace torneTec.MeasurementConfiguration.Control
 {
@@ -15,6 +16,10 @@ namespace torneTec.MeasurementConfiguration.Control
         {
         }
 
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(System.IntPtr hObject);
+
         public string Name { get; set; }
 
         public override object ProvideValue(System.IServiceProvider serviceProvider)
@@ -26,7 +31,14 @@ namespace torneTec.MeasurementConfiguration.Control
                 var prop = type.GetProperty(Name);
                 var img = prop.GetValue(null, null) as Bitmap;
                 var imageHandle = img.GetHbitmap();
-                source = Imaging.CreateBitmapSourceFromHBitmap(imageHandle, System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                try
+                {
+                    source = Imaging.CreateBitmapSourceFromHBitmap(imageHandle, System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    DeleteObject(imageHandle);
+                }
             }
             return source;
         }
