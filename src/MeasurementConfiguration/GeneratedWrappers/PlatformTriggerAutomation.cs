@@ -104,6 +104,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         internal PlatformTriggerAutomation(IDomainPlatformTrigger owner)
         {
             Owner = owner;
+            EstablishDisposingHandling();
         }
 
         string IXaMeasurementPlatformTrigger.Condition
