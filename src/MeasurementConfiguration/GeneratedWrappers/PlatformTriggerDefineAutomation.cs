@@ -49,6 +49,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         internal PlatformTriggerDefineAutomation(IDomainPlatformTriggerDefine owner)
         {
             Owner = owner;
+            EstablishDisposingHandling();
         }
 
         string IXaMeasurementPlatformTriggerDefine.SymbolName
