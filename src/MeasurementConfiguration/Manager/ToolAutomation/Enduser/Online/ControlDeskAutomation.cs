@@ -318,7 +318,12 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                     var oldName = origin.RasterContainer.Name;
                     var displayName = origin.DisplayName;
                     ((ISignalModification)Owner).SwitchRaster(value);
+                    if (Owner is IDisposingProvider)
+                    {
+                        ((IDisposingProvider)Owner).Disposing -= Owner_Disposing;
+                    }
                     Owner = MeasurementSignalList.Instance.SignalManager.GetSignal(oldName, value, displayName, false, false);
+                    EstablishDisposingHandling();
                 }
             }
         }
