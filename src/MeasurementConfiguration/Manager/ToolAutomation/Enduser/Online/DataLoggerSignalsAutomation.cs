@@ -289,7 +289,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 var variableId = signal as IXaVariableIdentifier;
                 if (variableId != null)
                 {
-                    return Interface.Item(variableId.Path);
+                    return Interface.Item(variableId.SPPath);
                 }
                 else
                 {
