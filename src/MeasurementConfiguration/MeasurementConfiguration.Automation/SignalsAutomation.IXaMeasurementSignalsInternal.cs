@@ -141,7 +141,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             // Is a object variable identifier parameter
             else if (signalDef is IXaVariableIdentifier varId)
             {
-                return Item(varId.Path);
+                return Item(varId.SPPath);
             }
             else // argument is an integer, search relative index instead
             {
