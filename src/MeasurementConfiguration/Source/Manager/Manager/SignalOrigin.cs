@@ -365,7 +365,7 @@ namespace torneTec.MeasurementConfiguration.Manager
                                      .Concat(this.Platform.HardwarePollingRasters)
                                      .Where(r => group != null && r != null && group.Name == r.Name)
                                      .FirstOrDefault();
-        if (raster == null && IsCalculated)
+        if (raster == null && IsCalculated && RasterSourcePlatform != null)
         {
           raster = RasterSourcePlatform.Rasters.OfType<IRasterInternal>().Where(r => group != null && r != null && group.Name == r.Name).FirstOrDefault();
         }
