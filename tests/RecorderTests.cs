@@ -126,6 +126,7 @@ namespace torneTec.MeasurementConfiguration.Tests
             try
             {
                 Assert.Throws<InvalidOperationException>(() => recorder.InvokeTrigger());
+                recorder.StopCondition.Enabled = true;
                 recorder.Start(true, false);
                 Assert.Throws<InvalidOperationException>(() => recorder.StartCondition.Enabled = true);
                 Assert.Throws<InvalidOperationException>(() => recorder.StopCondition.TimeLimit = 5);

@@ -393,7 +393,10 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             {
                 if (value == true)
                 {
-                    this.Owner.Type = previousStopOption;
+                    if (this.Owner.Type == Common.MeasurementConfiguration.RecorderStopType.None)
+                    {
+                        this.Owner.Type = previousStopOption;
+                    }
                 }
                 else
                 {
@@ -480,15 +483,20 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             {
                 if (value == StopConditionType.StopCondition)
                 {
-                    this.Owner.Type = this.previousStopOption = Common.MeasurementConfiguration.RecorderStopType.StopOnStop;
+                    this.previousStopOption = Common.MeasurementConfiguration.RecorderStopType.StopOnStop;
                 }
                 else if (StopConditionType.SpecifiedTrigger == value)
                 {
-                    this.Owner.Type = this.previousStopOption = Common.MeasurementConfiguration.RecorderStopType.StopOnTrigger;
+                    this.previousStopOption = Common.MeasurementConfiguration.RecorderStopType.StopOnTrigger;
                 }
                 else
                 {
                     throw new ArgumentOutOfRangeException();
+                }
+
+                if (this.Owner.Type != Common.MeasurementConfiguration.RecorderStopType.None)
+                {
+                    this.Owner.Type = this.previousStopOption;
                 }
             }
         }
