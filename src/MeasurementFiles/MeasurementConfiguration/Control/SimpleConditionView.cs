@@ -3,6 +3,7 @@ using torneTec.MeasurementConfiguration.Manager;
 using torneTec.MeasurementConfiguration.Manager.InternalInterfaces;
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Input;
 
@@ -106,7 +107,7 @@ namespace torneTec.MeasurementConfiguration.Control
                     define = getDomainPlatformTrigger().Defines.FindBySymbol(parseSimpleCondition[1]);
                     try
                     {
-                        referenceValue = Convert.ToDouble(parseSimpleCondition[2]);
+                        referenceValue = Convert.ToDouble(parseSimpleCondition[2], CultureInfo.InvariantCulture);
                     }
                     catch (OverflowException)
                     {
@@ -132,7 +133,7 @@ namespace torneTec.MeasurementConfiguration.Control
                 string symbol = Define.SymbolName;
                 string edge = IsTriggerEdgePositive ? "posedge" : "negedge";
                 double referenceValue = ReferenceValue;
-                var conditionFormula = string.Format("{0} ( {1}, {2} )", edge, symbol, referenceValue);
+                var conditionFormula = string.Format(CultureInfo.InvariantCulture, "{0} ( {1}, {2} )", edge, symbol, referenceValue);
                 getDomainPlatformTrigger().Condition = conditionFormula;
             }
         }
