@@ -440,9 +440,13 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                     var origin = Owner.Origin;
                     var container = origin.RasterContainer;
                     var variableIdentifier = origin.VariableIdentifier;
+                    var previousOwner = Owner;
                     ((Common.MeasurementConfiguration.ISignalModification)Owner).SwitchRaster(value);
                     var signalIdentififier = new ControlDesk.VariablesManagementInterfaces.Identifier.SignalIdentifier(variableIdentifier, value);
                     Owner = MeasurementSignalList.Instance.SignalManager.FindSignal(container, signalIdentififier);
+                    if (previousOwner is InternalInterfaces.IDisposingProvider)
+                        ((InternalInterfaces.IDisposingProvider)previousOwner).Disposing -= new EventHandler(Owner_Disposing);
+                    EstablishDisposingHandling();
                 }
             }
         }
