@@ -256,7 +256,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 }
                 else
                 {
-                    int index = (int)raster;
+                    int index = Convert.ToInt32(raster);
                     return CreateRasterAutomation(Owner[index]);
                 }
             }
