@@ -31,7 +31,7 @@ namespace torneTec.MeasurementConfiguration.Control
             }
 
             double d;
-            if (double.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d))
+            if (double.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out d))
             {
                 return d;
             }
