@@ -246,6 +246,10 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 			{
 				if ( raster is String )
 				{
+					if ( ( String ) raster == "DefaultRaster" && !Contains( raster ) )
+					{
+						return DefaultRaster;
+					}
 					return CreateRasterAutomation( Owner.First<IRasterInternal>( r => r.Name == ( String ) raster ) );
 				}
 
