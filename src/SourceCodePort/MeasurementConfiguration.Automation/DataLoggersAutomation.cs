@@ -228,6 +228,11 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 				return DataLoggers.Any( d => d.DisplayName == name );
 			}
 
+			if ( dataLogger is IInternalObjectProvider provider )
+			{
+				return provider.InternalObject is DataLogger logger && DataLoggers.Contains( logger );
+			}
+
 			return false;
 		}
 
