@@ -47,7 +47,7 @@ namespace torneTec.MeasurementConfiguration.Manager
 
                 foreach (Platform platform in mp.Platforms.OfType<Platform>())
                 {
-                    Raster raster = platform.Rasters.First<IRasterInternal>(r => r.Name == this.Name) as Raster;
+                    Raster raster = platform.Rasters.FirstOrDefault<IRasterInternal>(r => r.Name == this.Name) as Raster;
                     if (raster != null && raster.Signals.Count > 0)
                     {
                         IMessage message = MessageHandlerAccess.MessageHandler.SubmitMessage(new NotRemoveHWPollingRaster(raster.Signals.Count));
@@ -62,7 +62,7 @@ namespace torneTec.MeasurementConfiguration.Manager
                     foreach (Platform platform in mp.Platforms)
                     {
                         mp.DisplayedRastersCollection.Remove(this);
-                        Raster raster = platform.Rasters.First<IRasterInternal>(r => r.Name == this.Name) as Raster;
+                        Raster raster = platform.Rasters.FirstOrDefault<IRasterInternal>(r => r.Name == this.Name) as Raster;
                         platform.Rasters.Remove(raster);
                     }
 
