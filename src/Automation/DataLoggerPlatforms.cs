@@ -262,7 +262,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             {
                 string name = platform as string;
 
-                return (name != null) ? new DataLoggerPlatformAutomation(this.SupportingPlatforms.First(p => p.DisplayName == name)) : new DataLoggerPlatformAutomation(this.SupportingPlatforms.ElementAt((int)platform));
+                return (name != null) ? new DataLoggerPlatformAutomation(this.SupportingPlatforms.First(p => p.DisplayName == name)) : new DataLoggerPlatformAutomation(this.SupportingPlatforms.ElementAt(Convert.ToInt32(platform)));
             }
             catch (SystemException)
             {

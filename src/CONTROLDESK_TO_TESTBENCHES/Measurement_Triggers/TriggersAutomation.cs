@@ -186,7 +186,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 				}
         else
         {
-          return new TriggerAutomation(((Collection<PlatformTrigger>)Owner)[(int)trigger]);
+          return new TriggerAutomation(((Collection<PlatformTrigger>)Owner)[Convert.ToInt32(trigger)]);
 				}
 			}
       catch(SystemException)

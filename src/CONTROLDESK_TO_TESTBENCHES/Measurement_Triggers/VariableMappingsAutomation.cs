@@ -200,7 +200,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 				}
 				else
 				{
-					return new VariableMappingAutomation(Owner.Item((int)index));
+					return new VariableMappingAutomation(Owner.Item(Convert.ToInt32(index)));
 				}
 			}
 			catch(SystemException)

@@ -183,7 +183,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 }
                 else
                 {
-                    return new HardwarePollingRasterAutomation(Owner[(int)(raster)]);
+                    return new HardwarePollingRasterAutomation(Owner[Convert.ToInt32(raster)]);
                 }
             }
             catch (SystemException)

@@ -145,7 +145,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             }
             else // argument is an integer, search relative index instead
             {
-                return new SignalAutomation(AllSignals.ElementAt((int)signalDef));
+                return new SignalAutomation(AllSignals.ElementAt(Convert.ToInt32(signalDef)));
             }
         }
 

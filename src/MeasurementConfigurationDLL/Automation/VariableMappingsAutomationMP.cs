@@ -260,7 +260,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 }
                 else
                 {
-                    return new VariableMappingAutomationMP(Owner.Item((int)index));
+                    return new VariableMappingAutomationMP(Owner.Item(Convert.ToInt32(index)));
                 }
             }
             catch (SystemException)

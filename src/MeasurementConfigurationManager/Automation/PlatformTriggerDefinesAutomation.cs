@@ -223,7 +223,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             (Owner as InternalInterfaces.IDomainPlatformTriggerDefines).First(d => d.SymbolName == (string)define)
             );
         else
-          return new PlatformTriggerDefineAutomation(Owner.Item((int)define));
+          return new PlatformTriggerDefineAutomation(Owner.Item(Convert.ToInt32(define)));
       }
       catch (SystemException)
       {

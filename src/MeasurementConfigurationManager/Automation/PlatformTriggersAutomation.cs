@@ -195,7 +195,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         if (trigger is string)
           return new PlatformTriggerAutomation((Owner as IDomainPlatformTriggers).First(t => t.Name == (string)trigger));
         else
-          return new PlatformTriggerAutomation(Owner.Item((int)trigger));
+          return new PlatformTriggerAutomation(Owner.Item(Convert.ToInt32(trigger)));
       }
       catch (SystemException)
       {

@@ -309,7 +309,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 }
                 else
                 {
-                    int index = (int)recorder;
+                    int index = Convert.ToInt32(recorder);
                     return this.GetRecorderAutomation(this.Owner[index]);
                 }
             }

@@ -253,7 +253,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 					return CreateRasterAutomation( Owner.First<IRasterInternal>( r => r.Name == ( String ) raster ) );
 				}
 
-				int index = ( Int32 ) raster;
+				int index = Convert.ToInt32( raster );
 				return CreateRasterAutomation( Owner[ index ] );
 			}
 			catch ( System.SystemException )

@@ -210,7 +210,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 					return new DataLoggerAutomation( DataLoggers.First( d => d.DisplayName == name ) );
 				}
 
-				return new DataLoggerAutomation( DataLoggers.ElementAt( ( int ) dataLogger ) );
+				return new DataLoggerAutomation( DataLoggers.ElementAt( Convert.ToInt32( dataLogger ) ) );
 			}
 			catch ( System.SystemException )
 			{

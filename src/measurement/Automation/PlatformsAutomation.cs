@@ -212,7 +212,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 if (platform is string)
                     return new PlatformAutomation(Owner.First<Platform>(p => p.DisplayName == (string)platform));
 
-                return new PlatformAutomation(Owner[(int)platform]);
+                return new PlatformAutomation(Owner[Convert.ToInt32(platform)]);
             }
             catch (SystemException)
             {

@@ -68,7 +68,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 				}
 				else
 				{
-					return new SampleCountTriggerAutomation(Owner[(int)sampleCountTrigger]);
+					return new SampleCountTriggerAutomation(Owner[Convert.ToInt32(sampleCountTrigger)]);
 				}
 			}
 			catch (SystemException)

@@ -231,7 +231,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 }
                 else
                 {
-                    return new DurationTriggerAutomation(Owner[(int)durationTrigger]);
+                    return new DurationTriggerAutomation(Owner[Convert.ToInt32(durationTrigger)]);
                 }
             }
             catch (SystemException)

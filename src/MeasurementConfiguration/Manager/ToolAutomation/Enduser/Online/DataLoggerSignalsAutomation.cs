@@ -293,7 +293,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 }
                 else
                 {
-                    return new DataLoggerSignalAutomation(Signals.ElementAt((int)signal));
+                    return new DataLoggerSignalAutomation(Signals.ElementAt(Convert.ToInt32(signal)));
                 }
             }
         }
