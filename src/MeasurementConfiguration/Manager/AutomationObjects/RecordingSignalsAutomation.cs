@@ -311,7 +311,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
          => signalAutomation.SignalObject,
 
         IXaVariableIdentifier xaVariable 
-         => GetSignalByIndex(xaVariable.Path),
+         => GetSignalByIndex(xaVariable.SPPath),
 
         int num when (num >= 0 && num < signals.Count) 
          => signals[num],
