@@ -232,7 +232,7 @@ namespace torneTec.Common.DaqTCC
 
             StringBuilder message = new StringBuilder(512);
 
-            DaqTcc_GetErrorMessage(message, (uint)message.Capacity);
+            retVal = DaqTcc_GetErrorMessage(message, (uint)message.Capacity);
 
             errorMessage = message.ToString();
 
