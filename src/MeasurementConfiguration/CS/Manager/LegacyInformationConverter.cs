@@ -65,7 +65,7 @@ namespace torneTec.MeasurementConfiguration.Manager
 			{
 				string sigName = "Sig1"; // fix symbol name (from ManagerConstants)
 				string edgeType = secLegacy["TriggerEdge"].ToString() == "Pos" ? "posedge" : "negedge";
-				string triggerLevel = secLegacy["TriggerLevel"].ToString();
+				string triggerLevel = Convert.ToString(secLegacy["TriggerLevel"], System.Globalization.CultureInfo.InvariantCulture);
 				string triggerCondition = String.Format("{0} ( {1}, {2} )", edgeType, sigName, triggerLevel);
 				secTrigger["Condition"] = triggerCondition;
 				var secMapping = new SectionTreeStorage("VariableMappings");
