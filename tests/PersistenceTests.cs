@@ -74,6 +74,7 @@ namespace torneTec.MeasurementConfiguration.Tests
 
                     ((IXaMeasurementTriggeredRaster)platform.Rasters.Item("Triggered duration")).StopTrigger = durations.Item("Duration B");
                     Recorders.Item("Recorder A").BaseFileName = "run.mf4";
+                    (Recorders.Item("Recorder B").StopCondition.Type, Recorders.Item("Recorder B").StopCondition.Enabled) = (StopConditionType.SpecifiedTrigger, true);
                     Recorders.Item("Recorder A").Signals.Insert(host.Signals.Add("MicroAutoBox(Periodic 10 ms)://Engine/Speed"));
                     host.Signals.Add("MicroAutoBox(Triggered samples)://Engine/Throttle");
 
@@ -98,6 +99,8 @@ namespace torneTec.MeasurementConfiguration.Tests
                     Assert.Equal(("Stored Recorder B", 9), (Recorders.Item("Recorder B").Description, Recorders.Item("Recorder B").AutomaticNamingStartIndex));
                     Assert.Equal("Duration B", ((IXaMeasurementDurationTrigger)((IXaMeasurementTriggeredRaster)platform.Rasters.Item("Triggered duration")).StopTrigger).Name);
                     Assert.Equal("run.mf4", Recorders.Item("Recorder A").BaseFileName);
+                    Recorders.Item("Recorder B").StopCondition.Enabled = true;
+                    Assert.Equal(StopConditionType.SpecifiedTrigger, Recorders.Item("Recorder B").StopCondition.Type);
                     Assert.Equal("MicroAutoBox(Periodic 10 ms)://Engine/Speed", Recorders.Item("Recorder A").Signals.Item(0).Definition);
 
                     // Unchanged default triggers are not stored (the replaced stop trigger is not restored), restored ones are not doubled.

@@ -47,6 +47,7 @@ namespace torneTec.MeasurementConfiguration.Tests
                 first.Signals.Add("LoggerBox(Periodic 1 ms)://Torque");
 
                 Assert.Equal(new[] { "Logger A", "Logger B" }, Names<IXaDataLogger>(dataLoggers.GetEnumerator(), logger => logger.Name));
+                Assert.True(dataLoggers.Contains(first));
                 Assert.Equal(new[] { "Periodic 1 ms", "Sampled 10 ms" }, Names<IXaDataLoggerRaster>(first.Rasters.GetEnumerator(), raster => raster.Name));
                 first.Activate();
                 Assert.True(first.IsActive);

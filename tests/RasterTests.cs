@@ -35,6 +35,7 @@ namespace torneTec.MeasurementConfiguration.Tests
                 var duration = (IXaMeasurementRaster)platform.Rasters.Item("Duration");
                 duration.SetAsDefault();
                 Assert.Equal("Duration", ((IXaMeasurementRaster)platform.Rasters.DefaultRaster).Name);
+                Assert.Equal(((IXaMeasurementRaster)platform.Rasters.Item(1)).Name, ((IXaMeasurementRaster)platform.Rasters.Item((short)1)).Name);
                 Assert.True(duration.IsVariableSupported("RasterBox()://Speed"));
                 Assert.False(duration.IsVariableSupported("MicroAutoBox()://Gear"));
 

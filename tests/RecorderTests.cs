@@ -50,6 +50,9 @@ namespace torneTec.MeasurementConfiguration.Tests
                 first.Stop();
                 second.Stop();
                 Assert.Equal((RecordingState.rsIdle, RecordingState.rsIdle), (first.State, second.State));
+                second.StopCondition.Enabled = false;
+                second.StopCondition.Type = StopConditionType.SpecifiedTrigger;
+                Assert.False(second.StopCondition.Enabled);
                 Assert.Equal(ribbonUpdates + 2, started.Host.Ribbon.Updates);
                 first.Start(false, false);
                 Assert.Equal(RecordingState.rsRecordingData, first.State);
