@@ -44,7 +44,7 @@ namespace torneTec.MeasurementConfiguration.Control
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
-        private void OnButtnonStartTriggeredClick(object sender, RoutedEventArgs e)
+        private void OnButtonStartTriggeredClick(object sender, RoutedEventArgs e)
         {
             IRecorder recorder = this.DataContext as IRecorder;
             if (recorder != null)
@@ -58,7 +58,7 @@ namespace torneTec.MeasurementConfiguration.Control
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
-        private void OnButtonnInvokeStartTriggerClick(object sender, RoutedEventArgs e)
+        private void OnButtonInvokeStartTriggerClick(object sender, RoutedEventArgs e)
         {
             IRecorder recorder = this.DataContext as IRecorder;
             if (recorder != null)
