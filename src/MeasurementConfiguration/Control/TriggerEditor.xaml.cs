@@ -261,7 +261,7 @@ namespace torneTec.MeasurementConfiguration.Control
 					this.PlatformTrigger.Condition = string.Empty;
 					this.PlatformTrigger.Enabled = false;
 
-					SyncronizeFormulaStatus();
+					SynchronizeFormulaStatus();
 				}
 			}
 
@@ -283,7 +283,7 @@ namespace torneTec.MeasurementConfiguration.Control
 						CalculateSimpleFormula();
 					}
 					
-					SyncronizeFormulaStatus();
+					SynchronizeFormulaStatus();
 				}
 			}
 		}
@@ -535,16 +535,16 @@ namespace torneTec.MeasurementConfiguration.Control
 
 		void OnTextChangedTriggerSymbol(object sender, TextChangedEventArgs e)
 		{
-			SyncronizeFormulaStatus();
+			SynchronizeFormulaStatus();
 		}
 
 		void OnSelectionChangedSingleTriggerSignal(object sender, SelectionChangedEventArgs e)
 		{
 			CalculateSimpleFormula();
-			SyncronizeFormulaStatus();
+			SynchronizeFormulaStatus();
 		}
 
-		private void SyncronizeFormulaStatus()
+		private void SynchronizeFormulaStatus()
 		{
 			IDataErrorInfo iDataError = null;
 			
@@ -639,7 +639,7 @@ namespace torneTec.MeasurementConfiguration.Control
 			if (platformTriggerVariableMapping != null)
 			{
 				platformTriggerVariableMapping.Remove();
-				SyncronizeFormulaStatus();
+				SynchronizeFormulaStatus();
 			}
 		}
 
@@ -664,16 +664,16 @@ namespace torneTec.MeasurementConfiguration.Control
 
 		void listViewSymbols_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			SyncronizeFormulaStatus();
+			SynchronizeFormulaStatus();
 		}
 
 		private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{
-			IPlatformTrigger platfromTrigger = this.DataContext as IPlatformTrigger;
+			IPlatformTrigger platformTrigger = this.DataContext as IPlatformTrigger;
 			IDurationTrigger durationTrigger = this.DataContext as IDurationTrigger;
 			ISampleCountTrigger sampleCountTrigger = this.DataContext as ISampleCountTrigger;
 
-			if (platfromTrigger == null && durationTrigger == null && sampleCountTrigger == null)
+			if (platformTrigger == null && durationTrigger == null && sampleCountTrigger == null)
 			{
 				//Ungueltig
 				UnAdviseNotifyPropertyChanged();
@@ -684,7 +684,7 @@ namespace torneTec.MeasurementConfiguration.Control
 			AdviseNotifyPropertyChanged();
 			SynchronizeButtonCaptureState();
 
-			if (platfromTrigger != null)
+			if (platformTrigger != null)
 			{
 				ShowPlatformTriggerDialog();
 			

@@ -387,9 +387,9 @@ namespace torneTec.MeasurementConfiguration.Manager
                 {
                     string displayableIdentifiers = string.Join("\n", notSupportedVariables.Select(v => v.UniqueName));
                     Messages.VariablesNotSupportedByRaster message = new Messages.VariablesNotSupportedByRaster(rasterGroup.Name, displayableIdentifiers);
-                    IMessage parentMesssage = MessageHandlerAccess.MessageHandler.SubmitMessage(message, null, null);
+                    IMessage parentMessage = MessageHandlerAccess.MessageHandler.SubmitMessage(message, null, null);
                     // there is no information if the message has been displayed
-                    MessageHandlerAccess.MessageHandler.DisplayMessages(parentMesssage, null, Properties.Resources.stringDisplayModuleName);
+                    MessageHandlerAccess.MessageHandler.DisplayMessages(parentMessage, null, Properties.Resources.stringDisplayModuleName);
                 }
             }
 

@@ -153,16 +153,16 @@ namespace torneTec.MeasurementConfiguration.Manager
     {
       get
       {
-        IRaster conigurationRaster = raster;
+        IRaster configurationRaster = raster;
         if (raster != null)
         {
           IRasterGroup masterRasterGroup = MeasurementSignalList.Instance.SignalManager.GetRasterGroup(raster);
           if (masterRasterGroup != null)
           {
-            conigurationRaster = masterRasterGroup as IRaster;
+            configurationRaster = masterRasterGroup as IRaster;
           }
         }
-        return conigurationRaster;
+        return configurationRaster;
       }
       set 
       {

@@ -204,14 +204,14 @@ namespace torneTec.MeasurementConfiguration.Control
 				var list = new ObservableCollection<TriggerPlatformWrapper>();
 				foreach (string key in dictTriggerPlatforms.Keys)
 				{
-					TriggerPlatformWrapper triggerPlatforma = dictTriggerPlatforms[key];
+					TriggerPlatformWrapper triggerPlatform = dictTriggerPlatforms[key];
 					if (Resources.stringHostTriggers == key)
 					{
-						list.Insert(0, triggerPlatforma);
+						list.Insert(0, triggerPlatform);
 					}
 					else
 					{
-						list.Add(triggerPlatforma);
+						list.Add(triggerPlatform);
 					}
 				}
 
