@@ -523,10 +523,10 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 
                 if (value is DurationTriggerAutomation)
                 {
-                    var itrigger = ((DurationTriggerAutomation)value).Owner;
-                    if (itrigger.Raster == null && Owner.Type == RasterTypes.Serial)
+                    var durationTrigger = ((DurationTriggerAutomation)value).Owner;
+                    if (durationTrigger.Raster == null && Owner.Type == RasterTypes.Serial)
                     {
-                        ((ITriggeredRaster)Owner).StopTrigger = itrigger;
+                        ((ITriggeredRaster)Owner).StopTrigger = durationTrigger;
                     }
                     else
                     {
@@ -535,10 +535,10 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 }
                 else if (value is SampleCountTriggerAutomation)
                 {
-                    var rtrigger = ((SampleCountTriggerAutomation)value).Owner;
-                    if (rtrigger.Raster == null && (Owner.Type == RasterTypes.Parallel || Owner.Type == RasterTypes.Serial))
+                    var sampleCountTrigger = ((SampleCountTriggerAutomation)value).Owner;
+                    if (sampleCountTrigger.Raster == null && (Owner.Type == RasterTypes.Parallel || Owner.Type == RasterTypes.Serial))
                     {
-                        ((ITriggeredRaster)Owner).StopTrigger = rtrigger;
+                        ((ITriggeredRaster)Owner).StopTrigger = sampleCountTrigger;
                     }
                     else
                     {
@@ -547,10 +547,10 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 }
                 else if (value is TriggerAutomation)
                 {
-                    var ptrigger = ((TriggerAutomation)value).Owner;
-                    if (ptrigger.Raster == null && Owner.Platform.AvailableTriggers.Contains(ptrigger.Name) && Owner.Platform.RasterCapabilities == RasterCapabilities.EventTriggered)
+                    var platformTrigger = ((TriggerAutomation)value).Owner;
+                    if (platformTrigger.Raster == null && Owner.Platform.AvailableTriggers.Contains(platformTrigger.Name) && Owner.Platform.RasterCapabilities == RasterCapabilities.EventTriggered)
                     {
-                        ((ITriggeredRaster)Owner).StopTrigger = ptrigger;
+                        ((ITriggeredRaster)Owner).StopTrigger = platformTrigger;
                     }
                     else
                     {

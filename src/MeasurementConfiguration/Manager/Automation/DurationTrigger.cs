@@ -223,10 +223,10 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         /// <summary>
         /// Creates an automation DurationTrigger using the DurationTrigger passed.
         /// </summary>
-        /// <param name="dtrgowner">The DurationTrigger for the new automation instance.</param>
-        internal DurationTriggerAutomation(DurationTrigger dtrgowner)
+        /// <param name="owner">The DurationTrigger for the new automation instance.</param>
+        internal DurationTriggerAutomation(DurationTrigger owner)
         {
-            Owner = dtrgowner;
+            Owner = owner;
             EstablishDisposingHandling();
         }
 
