@@ -551,7 +551,7 @@ namespace torneTec.MeasurementConfiguration.Manager
             {
                 var secRecorder = new SectionTreeStorage(SerializationTreeSection.Recorder);
                 secRecorders.AddSubSection(secRecorder);
-                CreateRecoderSection(rec, secRecorder);
+                CreateRecorderSection(rec, secRecorder);
             }
         }
 
@@ -560,7 +560,7 @@ namespace torneTec.MeasurementConfiguration.Manager
         /// </summary>
         /// <param name="recorder">The recorder.</param>
         /// <param name="secRecorder">The section, which contains the data of the recorder.</param>
-        public void CreateRecoderSection(Recorder recorder, SectionTreeStorage secRecorder)
+        public void CreateRecorderSection(Recorder recorder, SectionTreeStorage secRecorder)
         {
             secRecorder[SerializationTreeSection.Key.Name] = recorder.Name;
             secRecorder[SerializationTreeSection.Key.UniqueKey] = ((IUniqueKey)recorder).Key;

@@ -758,7 +758,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Recording
         public int Export(string fullPath)
         {
             var section = new SectionTreeStorage("Recorder");
-            MeasurementSignalList.Instance.Serializer.CreateRecoderSection(this, section);
+            MeasurementSignalList.Instance.Serializer.CreateRecorderSection(this, section);
 
             XMLSerialize serialize = new XMLSerializeClass();
             int result = serialize.OpenStream(StreamMode.Write, fullPath);
