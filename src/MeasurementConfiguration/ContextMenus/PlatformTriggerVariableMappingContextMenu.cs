@@ -2,7 +2,7 @@ using ExtensibleContextMenus = torneTec.Common.ExtensibleContextMenus;
 
 namespace torneTec.MeasurementConfiguration.Manager.ContextMenus
 {
-    internal static class PlatformTriggerVariableMappingContexMenu
+    internal static class PlatformTriggerVariableMappingContextMenu
     {
         public static void Create(ExtensibleContextMenus::IExtensibleMenuItems items, PlatformTriggerVariableMapping variableMapping)
         {

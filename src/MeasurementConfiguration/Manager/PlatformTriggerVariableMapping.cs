@@ -167,7 +167,7 @@ namespace torneTec.MeasurementConfiguration.Manager
 
         public void CreateContextMenu(IExtensibleMenuItems items)
         {
-            PlatformTriggerVariableMappingContexMenu.Create(items, this);
+            PlatformTriggerVariableMappingContextMenu.Create(items, this);
         }
     }                
 }
