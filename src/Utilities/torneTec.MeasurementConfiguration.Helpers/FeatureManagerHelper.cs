@@ -38,7 +38,7 @@ namespace torneTec.MeasurementConfiguration.Helpers
         /// </summary>
         /// <param name="featureName">name of the feature</param>
         /// <returns>True if feature is enabled otherwise False</returns>
-        public bool IsFeaureEnabled(string featureName)
+        public bool IsFeatureEnabled(string featureName)
         {
             bool isSelected = false;
             if (featureManager != null)
