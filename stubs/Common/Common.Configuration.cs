@@ -1,5 +1,5 @@
 // Stand-in for the maker's common framework assemblies: namespace torneTec.Common.Configuration.
-// The settings store is the host's (it comes with the start issue); here its interfaces.
+// The settings store is the host's (stand-in: SettingsStore); here its interfaces.
 
 namespace torneTec.Common.Configuration
 {

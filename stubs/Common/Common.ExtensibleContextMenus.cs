@@ -1,5 +1,5 @@
 // Stand-in for the maker's common framework assemblies: namespace torneTec.Common.ExtensibleContextMenus.
-// The context-menu service is the host's (it comes with the start issue); here the interfaces the files use.
+// The context-menu service is the host's (stand-in: ContextMenuService); here the interfaces the files use.
 using System;
 using System.Drawing;
 
