@@ -16,23 +16,23 @@ namespace torneTec.MeasurementConfiguration.Manager
     private readonly ITriggeredRaster originalRaster;
 
     public AdditionalTriggeredRaster(string additionalRaster, TriggeredRaster triggeredRaster)
-      : base(additionalRaster, (ITriggeredRasterInternal) triggeredRaster) => this.originalRaster = (ITriggeredRaster) triggeredRaster;
+      : base(additionalRaster, triggeredRaster) => this.originalRaster = triggeredRaster;
 
     [LocalizableDisplayName("MEASUREMENTCONFIGURATION_DISPLAYNAME_ORIGINAL_RASTER", "torneTec.MeasurementConfiguration.Properties.Resources", "MeasurementConfiguration")]
     [LocalizableDescription("MEASUREMENTCONFIGURATION_DESCRIPTION_ORIGINAL_RASTER", "torneTec.MeasurementConfiguration.Properties.Resources", "MeasurementConfiguration")]
     [LocalizableCategory("MEASUREMENTCONFIGURATION_CATEGORY_RASTER", "torneTec.MeasurementConfiguration.Properties.Resources", "MeasurementConfiguration")]
     [HelpID(343932987)]
-    public string OriginalRasterName => ((IRaster) this.originalRaster).Name;
+    public string OriginalRasterName => this.originalRaster.Name;
 
     [Browsable(false)]
-    public IRaster OriginalRaster => (IRaster) this.originalRaster;
+    public IRaster OriginalRaster => this.originalRaster;
 
     public override void Remove()
     {
       if (this.Signals.Count == 0)
       {
         this.RasterContainer.UnregisterAdditionalRaster(this.Name);
-        this.RasterContainer.DisplayedRastersCollection.Remove((IRaster) this);
+        this.RasterContainer.DisplayedRastersCollection.Remove(this);
         this.RasterContainer.SetModified();
         this.Parent.Remove(this);
         MeasurementSignalList.Instance.SignalManager.UpdateAvailableRasters();
@@ -40,8 +40,8 @@ namespace torneTec.MeasurementConfiguration.Manager
       }
       else
       {
-        IMessage message = MessageHandlerAccess.MessageHandler.SubmitMessage((BaseMessage) new NotRemoveRaster(this.Signals.Count), (IMessage) null, (IMessageDataTag) null);
-        MessageHandlerAccess.MessageHandler.DisplayMessages(message, (IMessage) null, Resources.stringDisplayModuleName);
+        IMessage message = MessageHandlerAccess.MessageHandler.SubmitMessage(new NotRemoveRaster(this.Signals.Count), null, null);
+        MessageHandlerAccess.MessageHandler.DisplayMessages(message, null, Resources.stringDisplayModuleName);
       }
     }
   }

@@ -24,10 +24,10 @@ namespace torneTec.MeasurementConfiguration.Manager
     [LocalizableDescription("MEASUREMENTCONFIGURATION_DESCRIPTION_ORIGINAL_RASTER", "torneTec.MeasurementConfiguration.Properties.Resources", "MeasurementConfiguration")]
     [LocalizableCategory("MEASUREMENTCONFIGURATION_CATEGORY_RASTER", "torneTec.MeasurementConfiguration.Properties.Resources", "MeasurementConfiguration")]
     [HelpID(343932989)]
-    public string OriginalRasterName => ((IRaster) this.originalRaster).Name;
+    public string OriginalRasterName => this.originalRaster.Name;
 
     [Browsable(false)]
-    IRaster IAdditionalRaster.OriginalRaster => (IRaster) this.originalRaster;
+    IRaster IAdditionalRaster.OriginalRaster => this.originalRaster;
 
     void IAdditionalRaster.Remove()
     {
@@ -40,12 +40,12 @@ namespace torneTec.MeasurementConfiguration.Manager
         this.Parent.Remove(this);
         if (parent == null)
           return;
-        parent.DisplayedRastersCollection.Remove((IRaster) this);
+        parent.DisplayedRastersCollection.Remove(this);
       }
       else
       {
-        IMessage message = MessageHandlerAccess.MessageHandler.SubmitMessage((BaseMessage) new NotRemoveRaster(this.Signals.Count), (IMessage) null, (IMessageDataTag) null);
-        MessageHandlerAccess.MessageHandler.DisplayMessages(message, (IMessage) null, Resources.stringDisplayModuleName);
+        IMessage message = MessageHandlerAccess.MessageHandler.SubmitMessage(new NotRemoveRaster(this.Signals.Count), null, null);
+        MessageHandlerAccess.MessageHandler.DisplayMessages(message, null, Resources.stringDisplayModuleName);
       }
     }
   }

@@ -23,13 +23,13 @@ namespace torneTec.MeasurementConfiguration.Manager
     private IVariableDescriptionContainer container;
     private MeasurementSignalList msl;
 
-    public override object PropertyObject => (object) null;
+    public override object PropertyObject => null;
 
     public CalculatedVariablesPlatform(
       Platforms platforms,
       IRasterService rasterService,
       IVariableDescriptionContainer container)
-      : base("__Calculated", platforms, RasterCapabilities.None, rasterService, (IAddRemoveRaster) null)
+      : base("__Calculated", platforms, RasterCapabilities.None, rasterService, null)
     {
       this.container = container;
       this.DisplayName = "Calculated";
@@ -41,7 +41,7 @@ namespace torneTec.MeasurementConfiguration.Manager
         foreach (IRasterGroup group in rasterService.Groups.Result)
         {
           RasterTypes type = group.AcquisitionType == AcquisitionType.Cyclic ? RasterTypes.CyclicRaster : RasterTypes.CommonTriggeredRaster;
-          this.Rasters.AddRaster(group.Name, (RasterContainer) this, type, group.Rasters.First<IRasterDefinition>().CycleTime.Value);
+          this.Rasters.AddRaster(group.Name, this, type, group.Rasters.First<IRasterDefinition>().CycleTime.Value);
         }
         this.AutoFillDisplayedRasters();
       }
@@ -49,7 +49,7 @@ namespace torneTec.MeasurementConfiguration.Manager
 
     private (T oldEntity, T newEntity) GetOldAndNewEntity<T>(EntityChangedEventArgs e) where T : class, IVariableDescriptionEntity
     {
-      ChangedEntity changedEntity = e.ChangedEntities.FirstOrDefault<ChangedEntity>((Func<ChangedEntity, bool>) (c => c.OldEntity is T && c.NewEntity is T));
+      ChangedEntity changedEntity = e.ChangedEntities.FirstOrDefault<ChangedEntity>(c => c.OldEntity is T && c.NewEntity is T);
       return (changedEntity.OldEntity as T, changedEntity.NewEntity as T);
     }
 
@@ -68,18 +68,18 @@ namespace torneTec.MeasurementConfiguration.Manager
       if (oldEntity == null || newEntity == null || oldEntity.RasterSource == newEntity.RasterSource)
         return;
       string platformId = ServiceAccess.GetService<IPlatformNameProvider>().GetPlatformID(newEntity.RasterSource);
-      this.msl.SignalManager.FindSignalOrigin((IRasterContainer) this, (IVariable) oldEntity)?.RasterSourceChanged(platformId);
+      this.msl.SignalManager.FindSignalOrigin(this, oldEntity)?.RasterSourceChanged(platformId);
     }
 
     public void AddCalculatedRaster(IRaster raster)
     {
-      RasterGroup obj = this.Rasters.FirstOrDefault<IRaster>((Func<IRaster, bool>) (group => group.Name == raster.Name)) as RasterGroup;
+      RasterGroup obj = this.Rasters.FirstOrDefault<IRaster>(group => group.Name == raster.Name) as RasterGroup;
       if (obj == null)
       {
-        obj = new RasterGroup((RasterContainer) this);
+        obj = new RasterGroup(this);
         obj.Add(raster);
-        int index = raster.Type != RasterTypes.CyclicRaster ? ((Collection<IRasterInternal>) this.Rasters).Count : 0;
-        ((Collection<IRasterInternal>) this.Rasters).Insert(index, (IRasterInternal) obj);
+        int index = raster.Type != RasterTypes.CyclicRaster ? this.Rasters.Count : 0;
+        this.Rasters.Insert(index, obj);
       }
       else
         obj.Add(raster);
@@ -87,7 +87,7 @@ namespace torneTec.MeasurementConfiguration.Manager
 
     public void RemoveCalculatedRaster(IRaster raster)
     {
-      RasterGroup rasterGroup = this.Rasters.FirstOrDefault<IRaster>((Func<IRaster, bool>) (group => group.Name == raster.Name)) as RasterGroup;
+      RasterGroup rasterGroup = this.Rasters.FirstOrDefault<IRaster>(group => group.Name == raster.Name) as RasterGroup;
       if (rasterGroup == null)
         return;
       if (!(rasterGroup.Rasters is RastersCollection rasters))
@@ -95,8 +95,8 @@ namespace torneTec.MeasurementConfiguration.Manager
       rasters.Remove(raster);
       if (rasters.Count != 0)
         return;
-      ((Collection<IRasterInternal>) this.Rasters).Remove((IRasterInternal) rasterGroup);
-      this.DisplayedRastersCollection.Remove((IRaster) rasterGroup);
+      this.Rasters.Remove(rasterGroup);
+      this.DisplayedRastersCollection.Remove(rasterGroup);
     }
 
     public override void AutoFillDisplayedRasters()
@@ -110,7 +110,7 @@ namespace torneTec.MeasurementConfiguration.Manager
     {
       this.Effect = DragDropEffects.None;
       IEnumerable<SignalIdentifier> draggedVariables = MeasurementSignalList.GetDraggedVariables(args);
-      if (draggedVariables.Any<SignalIdentifier>() && draggedVariables.All<SignalIdentifier>((Func<SignalIdentifier, bool>) (id => id.VariableIdentifier.IsCalculatedVariable)))
+      if (draggedVariables.Any<SignalIdentifier>() && draggedVariables.All<SignalIdentifier>(id => id.VariableIdentifier.IsCalculatedVariable))
         this.Effect = DragDropEffects.Link;
       return this.Effect;
     }

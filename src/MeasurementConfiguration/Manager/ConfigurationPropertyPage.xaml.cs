@@ -10,7 +10,7 @@ namespace torneTec.MeasurementConfiguration.Manager
     {
       this.InitializeComponent();
       this.properties = properties;
-      this.DataContext = (object) properties;
+      this.DataContext = properties;
     }
 
     private void RaiseModified(object sender, RoutedEventArgs e) => this.properties.RaiseModifiedChanged(sender, e);

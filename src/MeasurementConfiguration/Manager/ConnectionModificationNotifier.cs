@@ -54,9 +54,9 @@ namespace torneTec.MeasurementConfiguration.Manager
       {
         this.connectionModificationNotifierEvents.ConnectionModificationStarted -= new ConnectionModificationEventHandler(this.StartModification);
         this.connectionModificationNotifierEvents.ConnectionModificationEnded -= new ConnectionModificationEventHandler(this.EndModification);
-        this.connectionModificationNotifierEvents = (IConnectionModificationNotifierEvents) null;
+        this.connectionModificationNotifierEvents = null;
       }
-      ConnectionModificationNotifier.connectionModificationNotifier = (ConnectionModificationNotifier) null;
+      ConnectionModificationNotifier.connectionModificationNotifier = null;
     }
 
     public void StartModification(ConnectionModificationType type = ConnectionModificationType.Dynamic) => this.ConnectionModification = true;
@@ -83,7 +83,7 @@ namespace torneTec.MeasurementConfiguration.Manager
 
     public void AskRemoveSignals()
     {
-      Func<ISignal, bool> predicate = (Func<ISignal, bool>) (sig => !MeasurementSignalList.Instance.AffectedClients(sig, this.signalsToCheck).Any<ISignalEventsClient>());
+      Func<ISignal, bool> predicate = sig => !MeasurementSignalList.Instance.AffectedClients(sig, this.signalsToCheck).Any<ISignalEventsClient>();
       IEnumerable<ISignal> signals = this.signalsToCheck.Where<ISignal>(predicate);
       if (signals.Any<ISignal>())
       {
@@ -103,7 +103,7 @@ namespace torneTec.MeasurementConfiguration.Manager
         if (removeSignals)
         {
           this.DeletingSignals = true;
-          foreach (ISignalInternal signalInternal in signals.OrderByDescending<ISignal, ISignalOrigin>((Func<ISignal, ISignalOrigin>) (sig => sig.Origin), (IComparer<ISignalOrigin>) new InputDependencyComparer()))
+          foreach (ISignalInternal signalInternal in signals.OrderByDescending<ISignal, ISignalOrigin>(sig => sig.Origin, new InputDependencyComparer()))
           {
             if (MeasurementSignalList.Instance.Acquisition.IsMeasuring)
               MeasurementSignalList.Instance.SignalManager.AddSignalToBeDeleted(signalInternal);
