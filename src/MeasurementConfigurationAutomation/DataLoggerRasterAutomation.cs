@@ -449,15 +449,15 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         }
 
         /// <see cref="IXaDataLoggerRasterInternal.Name"/>
-        public string Name => ((IRaster)Owner).Name;
+        public string Name => Owner.Name;
 
         /// <see cref="IXaDataLoggerRasterInternal.SamplingPeriod"/>
-        public double SamplingPeriod => ((IRaster)Owner).SamplingPeriod;
+        public double SamplingPeriod => Owner.SamplingPeriod;
 
         /// <see cref="IXaDataLoggerRasterInternal.SetAsDefault"/>
         public void SetAsDefault()
         {
-            if (((IRaster)Owner).Type != RasterTypes.Realtime && !(((IRaster)Owner).Platform is ICalculatedVariablesPlatform))
+            if (Owner.Type != RasterTypes.Realtime && !(Owner.Platform is ICalculatedVariablesPlatform))
             {
                 var rcontainer = (Owner as Raster)?.RasterContainer ?? (Owner as RasterGroup)?.RasterContainer;
                 if (rcontainer != null)
@@ -477,9 +477,9 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             get
             {
                 object triggerAutomation = null;
-                if (((ITriggeredRaster)Owner).StartTrigger is PlatformTrigger)
+                if (Owner.StartTrigger is PlatformTrigger)
                 {
-                    triggerAutomation = new TriggerAutomation((PlatformTrigger)((ITriggeredRaster)Owner).StartTrigger);
+                    triggerAutomation = new TriggerAutomation((PlatformTrigger)Owner.StartTrigger);
                 }
                 return triggerAutomation;
             }
@@ -488,7 +488,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 DataLoggerAutomation.ThrowExceptionWhenActive(Owner.RasterContainer);
                 if (value is TriggerAutomation triggerNew && (triggerNew.Owner.Raster == null) && Owner.Platform.AvailableTriggers.Contains(triggerNew.Owner.Name))
                 {
-                    ((ITriggeredRaster)Owner).StartTrigger = triggerNew.Owner;
+                    Owner.StartTrigger = triggerNew.Owner;
                 }
                 else
                 {
@@ -503,17 +503,17 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             get
             {
                 object triggerAutomation = null;
-                if (((ITriggeredRaster)Owner).StopTrigger is PlatformTrigger)
+                if (Owner.StopTrigger is PlatformTrigger)
                 {
-                    triggerAutomation = new TriggerAutomation((PlatformTrigger)((ITriggeredRaster)Owner).StopTrigger);
+                    triggerAutomation = new TriggerAutomation((PlatformTrigger)Owner.StopTrigger);
                 }
-                if (((ITriggeredRaster)Owner).StopTrigger is DurationTrigger)
+                if (Owner.StopTrigger is DurationTrigger)
                 {
-                    triggerAutomation = new DurationTriggerAutomation((DurationTrigger)((ITriggeredRaster)Owner).StopTrigger);
+                    triggerAutomation = new DurationTriggerAutomation((DurationTrigger)Owner.StopTrigger);
                 }
-                if (((ITriggeredRaster)Owner).StopTrigger is SampleCountTrigger)
+                if (Owner.StopTrigger is SampleCountTrigger)
                 {
-                    triggerAutomation = new SampleCountTriggerAutomation((SampleCountTrigger)((ITriggeredRaster)Owner).StopTrigger);
+                    triggerAutomation = new SampleCountTriggerAutomation((SampleCountTrigger)Owner.StopTrigger);
                 }
                 return triggerAutomation;
             }
@@ -526,7 +526,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                     var durationTrigger = ((DurationTriggerAutomation)value).Owner;
                     if (durationTrigger.Raster == null && Owner.Type == RasterTypes.Serial)
                     {
-                        ((ITriggeredRaster)Owner).StopTrigger = durationTrigger;
+                        Owner.StopTrigger = durationTrigger;
                     }
                     else
                     {
@@ -538,7 +538,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                     var sampleCountTrigger = ((SampleCountTriggerAutomation)value).Owner;
                     if (sampleCountTrigger.Raster == null && (Owner.Type == RasterTypes.Parallel || Owner.Type == RasterTypes.Serial))
                     {
-                        ((ITriggeredRaster)Owner).StopTrigger = sampleCountTrigger;
+                        Owner.StopTrigger = sampleCountTrigger;
                     }
                     else
                     {
@@ -550,7 +550,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                     var platformTrigger = ((TriggerAutomation)value).Owner;
                     if (platformTrigger.Raster == null && Owner.Platform.AvailableTriggers.Contains(platformTrigger.Name) && Owner.Platform.RasterCapabilities == RasterCapabilities.EventTriggered)
                     {
-                        ((ITriggeredRaster)Owner).StopTrigger = platformTrigger;
+                        Owner.StopTrigger = platformTrigger;
                     }
                     else
                     {

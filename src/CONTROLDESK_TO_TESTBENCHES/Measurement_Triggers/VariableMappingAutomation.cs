@@ -95,7 +95,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 
 		string torneTec.ToolAutomation.ControlDeskNG.Internal.IXaMeasurementVariableMappingInternal.Name
 		{
-			get { return ((IPlatformTriggerVariableMapping)Owner).SymbolName; }
+			get { return Owner.SymbolName; }
 		}
 
 		void torneTec.ToolAutomation.ControlDeskNG.Internal.IXaMeasurementVariableMappingInternal.Remove()

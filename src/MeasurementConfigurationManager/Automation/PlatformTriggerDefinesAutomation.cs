@@ -201,7 +201,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
       bool exists = false;
       if (define is string) 
       {
-        exists = (Owner as InternalInterfaces.IDomainPlatformTriggerDefines).Where(p => p.SymbolName == (string)define).FirstOrDefault() != null;
+        exists = Owner.Where(p => p.SymbolName == (string)define).FirstOrDefault() != null;
       }
       return exists;
     }
@@ -220,7 +220,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
       {
         if (define is string)
           return new PlatformTriggerDefineAutomation(
-            (Owner as InternalInterfaces.IDomainPlatformTriggerDefines).First(d => d.SymbolName == (string)define)
+            Owner.First(d => d.SymbolName == (string)define)
             );
         else
           return new PlatformTriggerDefineAutomation(Owner.Item(Convert.ToInt32(define)));

@@ -178,7 +178,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
       bool exists = false;
       if (trigger is string)
       {
-        exists = (Owner as InternalInterfaces.IDomainPlatformTriggers).Where(p => p.Name == (string)trigger).FirstOrDefault() != null;
+        exists = Owner.Where(p => p.Name == (string)trigger).FirstOrDefault() != null;
       }
       return exists;
     }
@@ -193,7 +193,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
       try
       {
         if (trigger is string)
-          return new PlatformTriggerAutomation((Owner as IDomainPlatformTriggers).First(t => t.Name == (string)trigger));
+          return new PlatformTriggerAutomation(Owner.First(t => t.Name == (string)trigger));
         else
           return new PlatformTriggerAutomation(Owner.Item(Convert.ToInt32(trigger)));
       }

@@ -25,7 +25,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 if (this.m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<AutoRepeatBehaviorType> d = new STAInvoker.STACallWrapper<AutoRepeatBehaviorType>(this.get_AutoRepeatBehavior_STA_Invoker);
-                    return (AutoRepeatBehaviorType)this.m_STAInvoker.Call<AutoRepeatBehaviorType>(d);
+                    return this.m_STAInvoker.Call<AutoRepeatBehaviorType>(d);
                 }
                 using (new AutomationFlag(true))
                 {
@@ -63,7 +63,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 if (this.m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<bool> d = new STAInvoker.STACallWrapper<bool>(this.get_AutoRepeatEnabled_STA_Invoker);
-                    return (bool)this.m_STAInvoker.Call<bool>(d);
+                    return this.m_STAInvoker.Call<bool>(d);
                 }
                 using (new AutomationFlag(true))
                 {
@@ -101,7 +101,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 if (this.m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<CaptureState> d = new STAInvoker.STACallWrapper<CaptureState>(this.get_CaptureState_STA_Invoker);
-                    return (CaptureState)this.m_STAInvoker.Call<CaptureState>(d);
+                    return this.m_STAInvoker.Call<CaptureState>(d);
                 }
                 using (new AutomationFlag(true))
                 {
@@ -121,7 +121,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 if (this.m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<int> d = new STAInvoker.STACallWrapper<int>(this.get_Downsampling_STA_Invoker);
-                    return (int)this.m_STAInvoker.Call<int>(d);
+                    return this.m_STAInvoker.Call<int>(d);
                 }
                 using (new AutomationFlag(true))
                 {
@@ -159,7 +159,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 if (this.m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<bool> d = new STAInvoker.STACallWrapper<bool>(this.get_IsDefault_STA_Invoker);
-                    return (bool)this.m_STAInvoker.Call<bool>(d);
+                    return this.m_STAInvoker.Call<bool>(d);
                 }
                 using (new AutomationFlag(true))
                 {
@@ -217,7 +217,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 if (this.m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<bool> d = new STAInvoker.STACallWrapper<bool>(this.get_MultiCaptureHistoryEnabled_STA_Invoker);
-                    return (bool)this.m_STAInvoker.Call<bool>(d);
+                    return this.m_STAInvoker.Call<bool>(d);
                 }
                 using (new AutomationFlag(true))
                 {
@@ -255,7 +255,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 if (this.m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<string> d = new STAInvoker.STACallWrapper<string>(this.get_Name_STA_Invoker);
-                    return (string)this.m_STAInvoker.Call<string>(d);
+                    return this.m_STAInvoker.Call<string>(d);
                 }
                 using (new AutomationFlag(true))
                 {
@@ -275,7 +275,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 if (this.m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<IXaMeasurementTriggeredRaster> d = new STAInvoker.STACallWrapper<IXaMeasurementTriggeredRaster>(this.get_OriginalRaster_STA_Invoker);
-                    return (IXaMeasurementTriggeredRaster)this.m_STAInvoker.Call<IXaMeasurementTriggeredRaster>(d);
+                    return this.m_STAInvoker.Call<IXaMeasurementTriggeredRaster>(d);
                 }
                 using (new AutomationFlag(true))
                 {
@@ -391,7 +391,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 if (this.m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<MeasurementRasterType> d = new STAInvoker.STACallWrapper<MeasurementRasterType>(this.get_Type_STA_Invoker);
-                    return (MeasurementRasterType)this.m_STAInvoker.Call<MeasurementRasterType>(d);
+                    return this.m_STAInvoker.Call<MeasurementRasterType>(d);
                 }
                 using (new AutomationFlag(true))
                 {
@@ -409,7 +409,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             if (this.m_STAInvoker.InvokeRequired)
             {
                 STAInvoker.STACallWrapper<IXaMeasurementAdditionalTriggeredRaster, string> d = new STAInvoker.STACallWrapper<IXaMeasurementAdditionalTriggeredRaster, string> (this.AddAdditionalRaster_STA_Invoker);
-                return (IXaMeasurementAdditionalTriggeredRaster)this.m_STAInvoker.Call<IXaMeasurementAdditionalTriggeredRaster, string>(d, Name);
+                return this.m_STAInvoker.Call<IXaMeasurementAdditionalTriggeredRaster, string>(d, Name);
             }
             using (new AutomationFlag(true))
             {
@@ -426,7 +426,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             if (this.m_STAInvoker.InvokeRequired)
             {
                 STAInvoker.STACallWrapper<bool, object> d = new STAInvoker.STACallWrapper<bool, object>(this.IsVariableSupported_STA_Invoker);
-                return (bool)this.m_STAInvoker.Call<bool, object>(d, Variable);
+                return this.m_STAInvoker.Call<bool, object>(d, Variable);
             }
             using (new AutomationFlag(true))
             {

@@ -594,7 +594,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         /// </summary>
         object IInternalObjectProvider.InternalObject
         {
-            get { return (object)Owner; }
+            get { return Owner; }
         }
 
         #endregion
@@ -640,7 +640,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         {
             get
             {
-                return ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).CaptureState;
+                return Owner.CaptureState;
             }
         }
         /// <summary>
@@ -650,12 +650,12 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         {
             get
             {
-                return ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).AutoRepeatEnabled;
+                return Owner.AutoRepeatEnabled;
             }
             set
             {
                 DataLoggerAutomation.ThrowExceptionWhenActive(Owner.RasterContainer);
-                ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).AutoRepeatEnabled = value;
+                Owner.AutoRepeatEnabled = value;
             }
         }
         /// <summary>
@@ -665,12 +665,12 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         {
             get
             {
-                return ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).AutoRepeatBehavior;
+                return Owner.AutoRepeatBehavior;
             }
             set
             {
                 DataLoggerAutomation.ThrowExceptionWhenActive(Owner.RasterContainer);
-                if (((torneTec.Common.MeasurementConfiguration.IRaster)Owner).Platform.RasterCapabilities != torneTec.Common.MeasurementConfiguration.RasterCapabilities.AutoRepeat)
+                if (Owner.Platform.RasterCapabilities != torneTec.Common.MeasurementConfiguration.RasterCapabilities.AutoRepeat)
                 {
                     throw new System.InvalidOperationException();
                 }
@@ -678,7 +678,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 {
                     throw new System.ArgumentException();
                 }
-                ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).AutoRepeatBehavior = value;
+                Owner.AutoRepeatBehavior = value;
             }
         }
         /// <summary>
@@ -703,7 +703,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         {
             get
             {
-                return ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).MultiCaptureHistoryEnabled;
+                return Owner.MultiCaptureHistoryEnabled;
             }
             set
             {
@@ -712,7 +712,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 {
                     throw new InvalidOperationException(Resources.stringInvalidOperationWhileMeasuring);
                 }
-                ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).MultiCaptureHistoryEnabled = value;
+                Owner.MultiCaptureHistoryEnabled = value;
             }
         }
         /// <summary>
@@ -722,7 +722,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         {
             get
             {
-                torneTec.Common.MeasurementConfiguration.ITrigger startTriger = ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).StartTrigger;
+                torneTec.Common.MeasurementConfiguration.ITrigger startTriger = Owner.StartTrigger;
                 if (startTriger is PlatformTrigger)
                 {
                     return new TriggerAutomation((PlatformTrigger)startTriger);
@@ -739,9 +739,9 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 DataLoggerAutomation.ThrowExceptionWhenActive(Owner.RasterContainer);
                 if (value is TriggerAutomation &&
                     ((TriggerAutomation)value).Owner.Raster == null &&
-                    ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).Platform.AvailableTriggers.Contains(((TriggerAutomation)value).Owner.Name))
+                    Owner.Platform.AvailableTriggers.Contains(((TriggerAutomation)value).Owner.Name))
                 {
-                    ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).StartTrigger = ((TriggerAutomation)value).Owner;
+                    Owner.StartTrigger = ((TriggerAutomation)value).Owner;
                 }
                 else if (value is PlatformTriggerAutomation)
                 {
@@ -760,7 +760,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         {
             get
             {
-                torneTec.Common.MeasurementConfiguration.ITrigger stopTrigger = ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).StopTrigger;
+                torneTec.Common.MeasurementConfiguration.ITrigger stopTrigger = Owner.StopTrigger;
                 if (stopTrigger is PlatformTrigger)
                 {
                     return new TriggerAutomation((PlatformTrigger)stopTrigger);
@@ -785,10 +785,10 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 DataLoggerAutomation.ThrowExceptionWhenActive(Owner.RasterContainer);
                 if (value is TriggerAutomation &&
                     ((TriggerAutomation)value).Owner.Raster == null &&
-                    ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).Platform.AvailableTriggers.Contains(((TriggerAutomation)value).Owner.Name) &&
-                    ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).Platform.RasterCapabilities == torneTec.Common.MeasurementConfiguration.RasterCapabilities.AutoRepeat)
+                    Owner.Platform.AvailableTriggers.Contains(((TriggerAutomation)value).Owner.Name) &&
+                    Owner.Platform.RasterCapabilities == torneTec.Common.MeasurementConfiguration.RasterCapabilities.AutoRepeat)
                 {
-                    ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).StopTrigger = ((TriggerAutomation)value).Owner;
+                    Owner.StopTrigger = ((TriggerAutomation)value).Owner;
                 }
                 else if (value is PlatformTriggerAutomation)
                 {
@@ -796,16 +796,16 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 }
                 else if (value is DurationTriggerAutomation &&
                     ((DurationTriggerAutomation)value).Owner.Raster == null &&
-                    ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).Type == torneTec.Common.DataTypes.RasterTypes.Timed)
+                    Owner.Type == torneTec.Common.DataTypes.RasterTypes.Timed)
                 {
-                    ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).StopTrigger = ((DurationTriggerAutomation)value).Owner;
+                    Owner.StopTrigger = ((DurationTriggerAutomation)value).Owner;
                 }
                 else if (value is SampleCountTriggerAutomation &&
                     ((SampleCountTriggerAutomation)value).Owner.Raster == null &&
-                    (((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).Type == torneTec.Common.DataTypes.RasterTypes.EventDependent ||
-                     ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).Type == torneTec.Common.DataTypes.RasterTypes.Timed))
+                    (Owner.Type == torneTec.Common.DataTypes.RasterTypes.EventDependent ||
+                     Owner.Type == torneTec.Common.DataTypes.RasterTypes.Timed))
                 {
-                    ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).StopTrigger = ((SampleCountTriggerAutomation)value).Owner;
+                    Owner.StopTrigger = ((SampleCountTriggerAutomation)value).Owner;
                 }
                 else
                 {
@@ -818,22 +818,22 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         /// </summary>
         void IXaMeasurementTriggeredRasterInternal.StartCapture()
         {
-            if (((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).CaptureState == torneTec.Common.MeasurementConfiguration.CaptureState.NotActive)
+            if (Owner.CaptureState == torneTec.Common.MeasurementConfiguration.CaptureState.NotActive)
             {
                 throw new System.InvalidOperationException();
             }
-            ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).StartCapture();
+            Owner.StartCapture();
         }
         /// <summary>
         /// Stops the capture.
         /// </summary>
         void IXaMeasurementTriggeredRasterInternal.StopCapture()
         {
-            if (((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).CaptureState == torneTec.Common.MeasurementConfiguration.CaptureState.NotActive)
+            if (Owner.CaptureState == torneTec.Common.MeasurementConfiguration.CaptureState.NotActive)
             {
                 throw new System.InvalidOperationException();
             }
-            ((torneTec.Common.MeasurementConfiguration.ITriggeredRaster)Owner).StopCapture();
+            Owner.StopCapture();
         }
         /// <summary>
         /// Adds an additional raster to the trigger.
