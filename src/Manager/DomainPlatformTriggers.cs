@@ -50,7 +50,7 @@ internal class DomainPlatformTriggers : MonitoredCollection<DomainPlatformTrigge
         return item switch
         {
             int i => this[i],
-            string name => this.FirstOrDefault<DomainPlatformTrigger>(t => t.Name == (name as string)),
+            string name => this.FirstOrDefault<DomainPlatformTrigger>(t => t.Name == name),
             _ => throw new ArgumentException()
         };
     }

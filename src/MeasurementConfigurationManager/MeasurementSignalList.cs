@@ -257,7 +257,7 @@ namespace torneTec.MeasurementConfiguration.Manager
                 return null;
 
             var vms = ServiceAccess.GetService<IVariablesManagement>();
-            VariableIdentifier variableIdentifier = ((ISignalIdentifierReader)vms.IdentifierSerializer).Deserialize(inputSignal.Uri).VariableIdentifier;
+            VariableIdentifier variableIdentifier = vms.IdentifierSerializer.Deserialize(inputSignal.Uri).VariableIdentifier;
 
             if (vms.IdentifierConverter.TryResolve(ref variableIdentifier, out IVariable variable))
                 return variable;
@@ -279,8 +279,8 @@ namespace torneTec.MeasurementConfiguration.Manager
                 }
             }
 
-            if (variable is ICalibratableAxis sharedAxis && sharedAxis.IsShared && ((IAxis)sharedAxis).InputQuantity is not null)
-                yield return ((IAxis)sharedAxis).InputQuantity;
+            if (variable is ICalibratableAxis sharedAxis && sharedAxis.IsShared && sharedAxis.InputQuantity is not null)
+                yield return sharedAxis.InputQuantity;
         }
 
         public static IEnumerable<IVariable> GetLookupDependencies(IVariable variable)
@@ -310,11 +310,11 @@ namespace torneTec.MeasurementConfiguration.Manager
 
                 foreach (string uri in calculatedVariable.Inputs.Select(input => input.Uri).Where(uri => !string.IsNullOrEmpty(uri)))
                 {
-                    VariableIdentifier inputIdentifier = ((ISignalIdentifierReader)vms.IdentifierSerializer).Deserialize(uri).VariableIdentifier;
+                    VariableIdentifier inputIdentifier = vms.IdentifierSerializer.Deserialize(uri).VariableIdentifier;
                     if (vms.IdentifierConverter.TryResolve(ref inputIdentifier, out IVariable inputVariable))
                     {
                         Platform inputPlatform = GetPlatform(inputIdentifier);
-                        if (IsValidRaster(inputVariable, rasterName, (RasterContainer)inputPlatform))
+                        if (IsValidRaster(inputVariable, rasterName, inputPlatform))
                             return true;
                     }
                 }
@@ -1312,7 +1312,7 @@ namespace torneTec.MeasurementConfiguration.Manager
             var varId = vms.IdentifierConverter.FromVariable(variable);
             var varUri = vms.VariableUriSerializer.Serialize(varId);
 
-            return ((ISignalIdentifierSerializer)vms.VariableUriSerializer).ExtractUniqueName(varUri);
+            return vms.VariableUriSerializer.ExtractUniqueName(varUri);
         }
 
         public ISignal GetSignal(ILegacySignalIdentifier identifier)

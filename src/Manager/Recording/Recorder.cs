@@ -220,7 +220,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Recording
         {
             if (!signals.Contains(signal) && IsRecordable(signal.Origin.Variable))
             {
-                ((Collection<ISignalInternal>)signals).Add(signal);
+                signals.Add(signal);
                 if (signal is ISignalEvents evts)
                 {
                     evts.SignalRemoving += OnSignalRemoving;
@@ -295,7 +295,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Recording
                     for (int i = Signals.Count - 1; i >= 0; i--)
                     {
                         ISignal signal = Signals[i];
-                        if ((object)signal.Raster.Platform == oldPlatform)
+                        if (signal.Raster.Platform == oldPlatform)
                         {
                             RemoveSignal(signal);
                         }
@@ -394,7 +394,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Recording
                 {
                     if (AutomationFlag.IsAutomated)
                     {
-                        throw new ArgumentOutOfRangeException((string)MessageHandlerAccess.MessageHandler.SubmitMessage(new RecorderWithSameName(value)).GetMessageText());
+                        throw new ArgumentOutOfRangeException(MessageHandlerAccess.MessageHandler.SubmitMessage(new RecorderWithSameName(value)).GetMessageText());
                     }
 
                     return;

@@ -158,7 +158,7 @@ namespace torneTec.MeasurementConfiguration.Manager
             if (this.Signals.Count == 0)
             {
                 this.rasterContainer.DisplayedRastersCollection.Remove(this);
-                ((Collection<IRasterInternal>)this.rasterContainer.Rasters).Remove(this);
+                this.rasterContainer.Rasters.Remove(this);
                 ProjectExperiment.Instance.SetExperimentModified();
             }
             else

@@ -92,7 +92,7 @@ internal class Acquisition : PropertyChangedBase, ICSCClientIdentity, IAcquisiti
         ((HostTriggers)MeasurementSignalList.Instance.HostTriggers).Clear();
         ((DurationTriggers)MeasurementSignalList.Instance.DurationTriggers).Clear();
         ((SampleCountTriggers)MeasurementSignalList.Instance.SampleCountTriggers).Clear();
-        ((Collection<Recorder>)MeasurementSignalList.Instance.Recorders).Clear();
+        MeasurementSignalList.Instance.Recorders.Clear();
         MeasurementSignalList.Instance.Acquisition.ResetSettings();
     }
 

@@ -232,7 +232,7 @@ namespace torneTec.MeasurementConfiguration.Control
         {
             ISignalOrigin origin;
 
-            origin = (ISignalOrigin)this.Origin;
+            origin = this.Origin;
             if (origin.IsConnected || origin.Signals.Any(signal => signal.Usage.IsVisualized))
             {
                 return VariableUsage.Visualized;

@@ -411,7 +411,7 @@ namespace torneTec.MeasurementConfiguration.Manager.DataLogging
                     this,
                     RasterContainer.AcquisitionTypesMapping[group.AcquisitionType],
                     cycleTime);
-                displayedRasters.Add(raster as IRaster);
+                displayedRasters.Add(raster);
 
                 MeasurementSignalList.Instance.Serializer.DeserializeTriggeredRaster(Name, raster);
 

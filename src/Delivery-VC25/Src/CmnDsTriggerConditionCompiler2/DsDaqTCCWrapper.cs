@@ -112,7 +112,7 @@ namespace torneTec.Common.DaqTCC
             public uint RpnEqnVarType;
             public uint TargetAddress;
             public ushort DereferenceDepth;                                 ///Dereference depth for pointer variable
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)3)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
             public uint[] AddressOffset;
         }
 

@@ -86,7 +86,7 @@ namespace torneTec.MeasurementConfiguration.Manager
         bool IDomainPlatformTrigger.UsesSimpleCondition => UsesSimpleCondition;
         double? IDomainPlatformTrigger.Timeout
         {
-            get => TimeoutEnabled ? Timeout : (double?)null;
+            get => TimeoutEnabled ? Timeout : null;
             set
             {
                 if (value.HasValue)
@@ -284,7 +284,7 @@ namespace torneTec.MeasurementConfiguration.Manager
 
             foreach (DefineDto define in defines)
             {
-                DomainPlatformTriggerDefine existingDefine = ((IEnumerable<IDomainPlatformTriggerDefine>)Defines).FirstOrDefault(d => d.SymbolName == define.SymbolName) as DomainPlatformTriggerDefine;
+                DomainPlatformTriggerDefine existingDefine = Defines.FirstOrDefault(d => d.SymbolName == define.SymbolName) as DomainPlatformTriggerDefine;
                 if (existingDefine == null)
                 {
                     Defines.DoAdd(define.SymbolName, define.Uri);
@@ -368,7 +368,7 @@ namespace torneTec.MeasurementConfiguration.Manager
             {
                 if (TimeoutEnabled != value)
                 {
-                    SetPlatformTriggerTimeoutCommand command = new(this.Id, value ? this.timeout : (double?)null);
+                    SetPlatformTriggerTimeoutCommand command = new(this.Id, value ? this.timeout : null);
                     if ((!this.domainAdapter.DispatchApplicationCommand(command)) && AutomationFlag.IsAutomated)
                     {
                         throw new ArgumentException();

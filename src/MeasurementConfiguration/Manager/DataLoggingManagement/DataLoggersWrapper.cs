@@ -25,7 +25,7 @@ namespace torneTec.MeasurementConfiguration.Control
     {
       this.InternalInterface = platforms;
       this.IsExpanded = true;
-      this.AddPlatforms(((IEnumerable)platforms).OfType<IPlatform>());
+      this.AddPlatforms(platforms.OfType<IPlatform>());
 
       if (platforms is INotifyCollectionChanged notifier)
       {
@@ -86,7 +86,7 @@ namespace torneTec.MeasurementConfiguration.Control
       if (e.Action == NotifyCollectionChangedAction.Reset)
       {
         this.RemovePlatforms(this.wrappers.Keys.ToList());
-        this.AddPlatforms(((IEnumerable)this.InternalInterface).OfType<IPlatform>());
+        this.AddPlatforms(this.InternalInterface.OfType<IPlatform>());
         return;
       }
 

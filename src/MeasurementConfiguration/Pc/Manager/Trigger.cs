@@ -159,7 +159,7 @@ namespace torneTec.MeasurementConfiguration.Manager
           IRasterGroup masterRasterGroup = MeasurementSignalList.Instance.SignalManager.GetRasterGroup(raster);
           if (masterRasterGroup != null)
           {
-            configurationRaster = masterRasterGroup as IRaster;
+            configurationRaster = masterRasterGroup;
           }
         }
         return configurationRaster;

@@ -12,7 +12,7 @@ namespace torneTec.MeasurementConfiguration.Helpers
         {
             Point pos = Mouse.GetPosition(parent);
 
-            Show(((Visual)parent).PointToScreen(pos), creators);
+            Show(parent.PointToScreen(pos), creators);
         }
 
         public static void Show(Point pos, params IContextMenuCreator[] creators)

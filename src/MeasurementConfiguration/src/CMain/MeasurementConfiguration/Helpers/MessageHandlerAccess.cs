@@ -33,7 +33,7 @@ namespace torneTec.MeasurementConfiguration.Helpers
 
         public static void HandleStack(int messageStack)
         {
-            _IDSMessageModule2 messageModuleObject = new MessageModuleImplClass() as _IDSMessageModule2;
+            _IDSMessageModule2 messageModuleObject = new MessageModuleImplClass();
             if (messageModuleObject != null)
             {
                 messageModuleObject.Initialize(null, "Measurement Configuration", 41, 10);

@@ -47,7 +47,7 @@ namespace torneTec.MeasurementConfiguration.Helpers
             if (item is int)
             {
                 int index = (int)item;
-                lPlatform = (IPlatform)this[index];
+                lPlatform = this[index];
             }
             else if (item is string)
             {

@@ -224,7 +224,7 @@ namespace torneTec.MeasurementConfiguration.Control {
             foreach (ISignalOriginInternal signalOrigin in signalOrigins) {
                 var info = SelectedRecorder == null
                     ? new VariableInfo(signalOrigin, signalOrigin.Platform, this)
-                    : new VariableInfoRec(signalOrigin, signalOrigin.Platform, this) as VariableInfo;
+                    : new VariableInfoRec(signalOrigin, signalOrigin.Platform, this);
                 origins.Add(signalOrigin, info);
                 signalOrigin.Removed += OnSignalOriginRemoved;
             }
@@ -575,7 +575,7 @@ namespace torneTec.MeasurementConfiguration.Control {
             if (IsRelevantSignal(signal)) {
                 var vi = SelectedRecorder == null
                     ? new VariableInfo(signal.Origin, signal.Origin.Platform, this)
-                    : new VariableInfoRec(signal.Origin, signal.Origin.Platform, this) as VariableInfo;
+                    : new VariableInfoRec(signal.Origin, signal.Origin.Platform, this);
                 origins.Add(signal.Origin, vi);
                 try {
                     coll.Add(vi);
