@@ -512,8 +512,7 @@ namespace torneTec.MeasurementConfiguration.Manager
         {
             var platform = ((Platforms)Acquisition.Platforms).AllPlatforms.FirstOrDefault(p => p.Name == platformName);
             var origin = SignalManager.FindSignalOrigin(platform, variableName);
-            var provider = origin?.CreateRasterProvider();
-            return provider;
+            return origin?.CreateRasterProvider();
         }
         public IRasterProvider GetRasterProviderRecorded(string fileName, string platformName, string variableName)
         {

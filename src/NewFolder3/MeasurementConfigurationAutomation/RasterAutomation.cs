@@ -393,8 +393,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
         {
             var converter = ServiceAccess.GetService<IVariablesManagement>().VarDescWrapperConverter;
             var variableModern = converter.GetModernForLegacy(variable);
-            bool isValidRaster = (Owner.Platform as Platform).RasterService.GetRasterGroup(variableModern, rasterName).Result != null; 
-            return isValidRaster;
+            return (Owner.Platform as Platform).RasterService.GetRasterGroup(variableModern, rasterName).Result != null;
         }
     }
 }

@@ -667,8 +667,7 @@ namespace torneTec.MeasurementConfiguration.Manager
             }
             else
             {
-                var assignedTrigger = recorderTrigger.AssignedPlatformTrigger;
-                return assignedTrigger;
+                return recorderTrigger.AssignedPlatformTrigger;
             }
         }
 
