@@ -10,8 +10,8 @@ namespace torneTec.MeasurementConfiguration.Manager.InternalInterfaces
         /// <summary>
         /// Adds a trigger to the triggers.
         /// </summary>
-        /// <param name="platform">Trigger to add.</param>
-        void Add(ITrigger platform);
+        /// <param name="trigger">Trigger to add.</param>
+        void Add(ITrigger trigger);
 
         /// <summary>
         /// Removes a trigger from the triggers.

@@ -10,8 +10,8 @@ namespace torneTec.MeasurementConfiguration.Manager.InternalInterfaces
         /// <summary>
         /// Adds a raster to the rasters.
         /// </summary>
-        /// <param name="platform">Raster to add.</param>
-        void Add(IRaster platform);
+        /// <param name="raster">Raster to add.</param>
+        void Add(IRaster raster);
 
         /// <summary>
         /// Removes a raster from the Rasters.
