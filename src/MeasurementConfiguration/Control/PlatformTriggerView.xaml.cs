@@ -238,13 +238,13 @@ namespace torneTec.MeasurementConfiguration.Control
         {
             get
             {
-                var carpet = false;
+                var isCalculatedVariablesPlatform = false;
                 if (this.Platform != null)
                 {
-                    carpet = this.Platform.RasterCapabilities == RasterCapabilities.CalculatedVariables;
+                    isCalculatedVariablesPlatform = this.Platform.RasterCapabilities == RasterCapabilities.CalculatedVariables;
                 }
 
-                return carpet;
+                return isCalculatedVariablesPlatform;
             }
         }
 
@@ -506,8 +506,8 @@ namespace torneTec.MeasurementConfiguration.Control
                     }
                     catch (OverflowException)
                     {
-                        bool positiveValueOveflow = !tokens[2].StartsWith("-");
-                        this.referenceValue = positiveValueOveflow ? double.MaxValue : double.MinValue;
+                        bool positiveValueOverflow = !tokens[2].StartsWith("-");
+                        this.referenceValue = positiveValueOverflow ? double.MaxValue : double.MinValue;
                     }
 
                     this.RaisePropertyChanged("IsTriggerEdgePositive");

@@ -38,7 +38,7 @@ namespace torneTec.Common.DaqTCC
             /// <summary>
             /// Specifies the error description
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = TCCConsts.TCC_ERROR_MSG_LENGTH)]
             public string ErrorMsg;
         }
 
@@ -383,8 +383,8 @@ namespace torneTec.Common.DaqTCC
             }
 
             // This must be called after reading out all error information data to prevent memory leak
-            bool reslutFreeErr = DaqTcc_FreeErrorInfos(ref errorList);
-            result = (reslutFreeErr && resultInfos ? true : false);
+            bool resultFreeErr = DaqTcc_FreeErrorInfos(ref errorList);
+            result = (resultFreeErr && resultInfos ? true : false);
             return result;
         }
 

@@ -442,8 +442,8 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                     var variableIdentifier = origin.VariableIdentifier;
                     var previousOwner = Owner;
                     ((Common.MeasurementConfiguration.ISignalModification)Owner).SwitchRaster(value);
-                    var signalIdentififier = new ControlDesk.VariablesManagementInterfaces.Identifier.SignalIdentifier(variableIdentifier, value);
-                    Owner = MeasurementSignalList.Instance.SignalManager.FindSignal(container, signalIdentififier);
+                    var signalIdentifier = new ControlDesk.VariablesManagementInterfaces.Identifier.SignalIdentifier(variableIdentifier, value);
+                    Owner = MeasurementSignalList.Instance.SignalManager.FindSignal(container, signalIdentifier);
                     if (previousOwner is InternalInterfaces.IDisposingProvider)
                         ((InternalInterfaces.IDisposingProvider)previousOwner).Disposing -= new EventHandler(Owner_Disposing);
                     EstablishDisposingHandling();

@@ -15,9 +15,7 @@ namespace torneTec.MeasurementConfiguration.Control
         {
             var unit = parameter.ToString();
 
-            var appendedunit = value + " " + unit;
-
-            return appendedunit;
+            return value + " " + unit;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
