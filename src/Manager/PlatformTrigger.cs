@@ -255,10 +255,10 @@ namespace torneTec.MeasurementConfiguration.Manager
       if (this.Raster is TriggeredRaster                                    // Capture OneShot 
         && !(this.Raster as TriggeredRaster).MultiCaptureHistoryEnabled)   // MultiCapture
       {
-        this.ClearTriggerOccurences();
+        this.ClearTriggerOccurrences();
       }
 
-      this.AddTriggerOccurence(timestamp);
+      this.AddTriggerOccurrence(timestamp);
 
       this.RaiseTriggerOccurred(timestamp);
     }

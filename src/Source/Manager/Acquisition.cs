@@ -149,7 +149,7 @@ internal class Acquisition : PropertyChangedBase, ICSCClientIdentity, IAcquisiti
         RaisePropertyChanged("IsMeasuring");
         if (IsMeasuring)
         {
-            ClearTriggerOccurences();
+            ClearTriggerOccurrences();
             IQueryable<ITriggeredRaster> source = (from p in (from p in Platforms
                 where IsSimpleTriggered(p)
                 select p).SelectMany((IPlatform p) => p.Rasters.OfType<ITriggeredRaster>())
@@ -165,22 +165,22 @@ internal class Acquisition : PropertyChangedBase, ICSCClientIdentity, IAcquisiti
         IsMeasuringChanged?.Invoke(this, new EventArgs());
     }
 
-    private void ClearTriggerOccurences()
+    private void ClearTriggerOccurrences()
     {
         foreach (Platform item in MeasurementSignalList.Instance.Acquisition.Platforms.OfType<Platform>())
         {
             foreach (Trigger item2 in item.AvailableTriggers.OfType<Trigger>())
             {
-                item2.ClearTriggerOccurences();
+                item2.ClearTriggerOccurrences();
             }
         }
         foreach (Trigger item3 in MeasurementSignalList.Instance.DurationTriggers.OfType<Trigger>())
         {
-            item3.ClearTriggerOccurences();
+            item3.ClearTriggerOccurrences();
         }
         foreach (Trigger item4 in MeasurementSignalList.Instance.SampleCountTriggers.OfType<Trigger>())
         {
-            item4.ClearTriggerOccurences();
+            item4.ClearTriggerOccurrences();
         }
     }
 

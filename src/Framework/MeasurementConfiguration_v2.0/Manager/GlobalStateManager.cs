@@ -191,18 +191,18 @@ namespace torneTec.MeasurementConfiguration.Manager
                             {
                                 foreach (Trigger trigger in platform.AvailableTriggers)
                                 {
-                                    trigger.ClearTriggerOccurences();
+                                    trigger.ClearTriggerOccurrences();
                                 }
                             }
 
                             foreach (Trigger duTrigger in MeasurementSignalList.Instance.DurationTriggers)
                             {
-                                duTrigger.ClearTriggerOccurences();
+                                duTrigger.ClearTriggerOccurrences();
                             }
 
                             foreach (Trigger scTrigger in MeasurementSignalList.Instance.SampleCountTriggers)
                             {
-                                scTrigger.ClearTriggerOccurences();
+                                scTrigger.ClearTriggerOccurrences();
                             }    
                         }
                         // Re-read settings after enabling/disabling connections

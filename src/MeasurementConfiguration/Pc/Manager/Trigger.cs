@@ -34,7 +34,7 @@ namespace torneTec.MeasurementConfiguration.Manager
     private string name;
     private IRaster raster;
 
-    private readonly LinkedList<double> triggerOccurences = new LinkedList<double>();
+    private readonly LinkedList<double> triggerOccurrences = new LinkedList<double>();
 
     private static readonly string LoggingDir;
 #endregion
@@ -222,9 +222,9 @@ namespace torneTec.MeasurementConfiguration.Manager
       writer.Close();
     }
 
-    public void ClearTriggerOccurences()
+    public void ClearTriggerOccurrences()
     {
-      this.triggerOccurences.Clear();
+      this.triggerOccurrences.Clear();
 
       if (!string.IsNullOrEmpty(LoggingDir))
       {
@@ -232,14 +232,14 @@ namespace torneTec.MeasurementConfiguration.Manager
       }
     }
 
-    protected void AddTriggerOccurence(double timestamp)
+    protected void AddTriggerOccurrence(double timestamp)
     {
       double showWindow = VoCoordinator.Interface.TimeFrame;
-      while (this.triggerOccurences.Any() && this.triggerOccurences.First.Value < timestamp - showWindow * 2.0)
+      while (this.triggerOccurrences.Any() && this.triggerOccurrences.First.Value < timestamp - showWindow * 2.0)
       {
-        this.triggerOccurences.RemoveFirst();
+        this.triggerOccurrences.RemoveFirst();
       }
-      this.triggerOccurences.AddLast(timestamp);
+      this.triggerOccurrences.AddLast(timestamp);
 
       if (!string.IsNullOrEmpty(LoggingDir))
       {
@@ -352,7 +352,7 @@ namespace torneTec.MeasurementConfiguration.Manager
     {
       get
       {
-        return triggerOccurences.ToArray();
+        return triggerOccurrences.ToArray();
       }
     }
 

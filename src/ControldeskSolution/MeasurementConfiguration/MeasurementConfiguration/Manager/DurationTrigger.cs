@@ -148,7 +148,7 @@ namespace torneTec.MeasurementConfiguration.Manager
 
         public virtual void Invoke(double timestamp)
         {
-            AddTriggerOccurence(timestamp);
+            AddTriggerOccurrence(timestamp);
             RaiseTriggerOccurred(timestamp);
         }
         #endregion
