@@ -79,7 +79,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
 
             set
             {
-                Owner.Timeout = value ? 1 : (double?)null;
+                Owner.Timeout = value ? 1 : null;
             }
         }
 

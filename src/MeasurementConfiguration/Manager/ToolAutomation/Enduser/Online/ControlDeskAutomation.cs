@@ -36,7 +36,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STACallWrapper<bool> del = () => ((IXaDataLoggerSignal)this).Active;
-                    return (bool)m_STAInvoker.Call(del);
+                    return m_STAInvoker.Call(del);
                 }
                 else
                 {
@@ -110,7 +110,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STACallWrapper<IXaVariableIdentifier> del = () => ((IXaDataLoggerSignal)this).Identifier;
-                    return (IXaVariableIdentifier)m_STAInvoker.Call(del);
+                    return m_STAInvoker.Call(del);
                 }
                 else
                 {
@@ -136,7 +136,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STACallWrapper<string> del = () => ((IXaDataLoggerSignal)this).PlatformName;
-                    return (string)m_STAInvoker.Call(del);
+                    return m_STAInvoker.Call(del);
                 }
                 else
                 {
@@ -162,7 +162,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STACallWrapper<string> del = () => ((IXaDataLoggerSignal)this).RasterName;
-                    return (string)m_STAInvoker.Call(del);
+                    return m_STAInvoker.Call(del);
                 }
                 else
                 {
@@ -210,7 +210,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STACallWrapper<string> del = () => ((IXaDataLoggerSignal)this).VariableName;
-                    return (string)m_STAInvoker.Call(del);
+                    return m_STAInvoker.Call(del);
                 }
                 else
                 {

@@ -39,7 +39,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STACallWrapper<int> del = () => ((IXaDataLoggerSignals)this).Count;
-                    return (int)m_STAInvoker.Call(del);
+                    return m_STAInvoker.Call(del);
                 }
                 else
                 {
@@ -63,7 +63,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             if (m_STAInvoker.InvokeRequired)
             {
                 STACallWrapper<IXaDataLoggerSignal, object> del = definition => ((IXaDataLoggerSignals)this).Add(definition);
-                return (IXaDataLoggerSignal)m_STAInvoker.Call(del, SignalDefinition);
+                return m_STAInvoker.Call(del, SignalDefinition);
             }
             else
             {
@@ -86,7 +86,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             if (m_STAInvoker.InvokeRequired)
             {
                 STACallWrapper<bool, object> del = definition => ((IXaDataLoggerSignals)this).Contains(definition);
-                return (bool)m_STAInvoker.Call(del, SignalDefinition);
+                return m_STAInvoker.Call(del, SignalDefinition);
             }
             else
             {
@@ -109,7 +109,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             if (m_STAInvoker.InvokeRequired)
             {
                 STACallWrapper<IEnumerator> del = () => ((IXaDataLoggerSignals)this).GetEnumerator();
-                return (IEnumerator)m_STAInvoker.Call(del);
+                return m_STAInvoker.Call(del);
             }
             else
             {
@@ -132,7 +132,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
             if (m_STAInvoker.InvokeRequired)
             {
                 STACallWrapper<IXaDataLoggerSignal, object> del = index => ((IXaDataLoggerSignals)this).Item(index);
-                return (IXaDataLoggerSignal)m_STAInvoker.Call(del, Index);
+                return m_STAInvoker.Call(del, Index);
             }
             else
             {
