@@ -1,6 +1,6 @@
 /*
  * Stand-in for the native trigger-condition compiler library (CmnDsTriggerConditionCompiler2.dll),
- * called by src/Delivery-VC25/Src/CmnDsTriggerConditionCompiler2/DsDaqTCCWrapper.cs through DllImport.
+ * called by src/Common/DaqTCC/DsDaqTCCWrapper.cs through DllImport.
  * Built by stubs/stubs.csproj as libCmnDsTriggerConditionCompiler2.so (the name Mono probes on Linux).
  *
  * It parses a trigger condition:
