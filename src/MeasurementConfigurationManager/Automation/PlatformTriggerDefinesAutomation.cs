@@ -193,6 +193,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
     internal PlatformTriggerDefinesAutomation(IDomainPlatformTriggerDefines owner)
     {
       Owner = owner;
+      EstablishDisposingHandling();
     }
 
     #endregion

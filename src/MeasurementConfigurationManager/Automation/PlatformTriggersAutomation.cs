@@ -170,6 +170,7 @@ namespace torneTec.MeasurementConfiguration.Manager.Automation
     internal PlatformTriggersAutomation(IDomainPlatformTriggers owner)
     {
       Owner = owner;
+      EstablishDisposingHandling();
     }
 
     #endregion
