@@ -73,7 +73,7 @@ namespace torneTec.MeasurementConfiguration.Tests
                     }
 
                     ((IXaMeasurementTriggeredRaster)platform.Rasters.Item("Triggered duration")).StopTrigger = durations.Item("Duration B");
-                    Recorders.Item("Recorder A").BaseFileName = "run.mf4";
+                    (Recorders.Item("Recorder A").BaseFileName, Recorders.Item("Recorder B").BaseFileName) = ("run.mf4", "run.csv");
                     (Recorders.Item("Recorder B").StopCondition.Type, Recorders.Item("Recorder B").StopCondition.Enabled) = (StopConditionType.SpecifiedTrigger, true);
                     Recorders.Item("Recorder A").Signals.Insert(host.Signals.Add("MicroAutoBox(Periodic 10 ms)://Engine/Speed"));
                     host.Signals.Add("MicroAutoBox(Triggered samples)://Engine/Throttle");
@@ -98,7 +98,7 @@ namespace torneTec.MeasurementConfiguration.Tests
                         Names<IXaMeasurementSignal>(host.Signals.GetEnumerator(), signal => signal.RasterName + "|" + signal.VariableName).OrderBy(name => name));
                     Assert.Equal(("Stored Recorder B", 9), (Recorders.Item("Recorder B").Description, Recorders.Item("Recorder B").AutomaticNamingStartIndex));
                     Assert.Equal("Duration B", ((IXaMeasurementDurationTrigger)((IXaMeasurementTriggeredRaster)platform.Rasters.Item("Triggered duration")).StopTrigger).Name);
-                    Assert.Equal("run.mf4", Recorders.Item("Recorder A").BaseFileName);
+                    Assert.Equal(("run.mf4", "run.csv"), (Recorders.Item("Recorder A").BaseFileName, Recorders.Item("Recorder B").BaseFileName));
                     Recorders.Item("Recorder B").StopCondition.Enabled = true;
                     Assert.Equal(StopConditionType.SpecifiedTrigger, Recorders.Item("Recorder B").StopCondition.Type);
                     Assert.Equal("MicroAutoBox(Periodic 10 ms)://Engine/Speed", Recorders.Item("Recorder A").Signals.Item(0).Definition);

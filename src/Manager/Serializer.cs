@@ -1005,8 +1005,8 @@ namespace torneTec.MeasurementConfiguration.Manager
                     // Since Release 9.0 IDF is no more supported in cdmstream case nor MCD files. This experiment has set the file type to that file type for the specific recorder. Ask the user to change it.
                     string topic = Resources.MEASUREMENTCONFIGURATION_DISPLAYNAME_RECORDERSTORAGEINFORMATION_RECORDINGFILETYPE;
                     Helpers.MessageHandlerAccess.MessageHandler.SubmitMessage(new IDFMigration(topic, sectionName, mf4Type), null, null);
+                    rec.RecordingFileType = mf4Type;
                 }
-                rec.RecordingFileType = mf4Type;
 
                 if (rec.AutomaticExportFileType.Contains(IdfExtension))
                 {
